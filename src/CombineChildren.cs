@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty behaviour with no fields or methods; attaching it changes nothing at runtime.
+/// </summary>
+public class CombineChildren : MonoBehaviour
+{
+}

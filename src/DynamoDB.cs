@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Declares no members, fields or methods.
+/// </summary>
+public class DynamoDB
+{
+}

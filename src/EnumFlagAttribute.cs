@@ -1,0 +1,15 @@
+using UnityEngine;
+
+/// <summary>
+/// enumName stays null when the parameterless constructor is used.
+/// </summary>
+public class EnumFlagAttribute : PropertyAttribute {
+    public string enumName;
+
+    public EnumFlagAttribute() {
+    }
+
+    public EnumFlagAttribute(string name) {
+        this.enumName = name;
+    }
+}

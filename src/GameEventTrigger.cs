@@ -1,0 +1,53 @@
+using UnityEngine;
+using System;
+
+/// <summary>
+/// Conditions that fire a GameEventTrigger; value holds the parameter for each kind as a string.
+/// </summary>
+public enum GameTriggerType {
+	ModuleIndex,
+	JumpDown,
+	Slide,
+	Freeze,
+	Obstacle,
+	TriggerZone,
+	Distance
+}
+public enum GameEventType {
+	Time,
+	Message,
+	SetSpeed,
+	StartSyncMove,
+	NotificationCenter,
+	DisableFallingStars,
+	EnableFallingStars,
+	PlaySfx,
+	ModuleIndex,
+	AmbientIntensity,
+	FlashloLight,
+	PointOfInterest,
+	Instruction,
+	LightSource
+}
+
+[Serializable]
+public class GameEvent {
+	public GameEventType type;
+	public string inputValue;
+	[HideInInspector]
+	public Transform[] inputTransform;
+	[HideInInspector]
+	public bool triggered;
+}
+
+[Serializable]
+public class GameEventTrigger {
+	public string value;
+	public GameTriggerType trigger;
+	public GameEvent[] gameEvents;
+	
+	[HideInInspector]
+	public float triggerValue;
+	[HideInInspector]
+	public bool triggered;
+}

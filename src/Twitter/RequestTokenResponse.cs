@@ -1,0 +1,11 @@
+namespace Twitter
+{
+    /// <summary>
+    /// Token pair returned by the request-token step of the sign-in.
+    /// </summary>
+    public class RequestTokenResponse
+    {
+        public string Token { get; set; }
+        public string TokenSecret { get; set; }
+    }
+}
