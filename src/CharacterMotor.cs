@@ -121,6 +121,7 @@ public class CharacterMotor : MonoBehaviour {
     //sync move
     int syncMoveAnimHashID = 0;
     SyncMove otherCharacterSyncMove;
+    public bool forceSyncStartOnContact = false;
 
     public System.Action OnInit;
 	public System.Action OnJumpStart;
@@ -131,6 +132,7 @@ public class CharacterMotor : MonoBehaviour {
 	public System.Action OnDrop;
 	public System.Action OnDodgeDown;
 	public System.Action OnModuleCrossed;
+	public System.Action<SyncMove> OnSyncMoveStart;
 
 	float startDeathPlane;
 
@@ -496,6 +498,16 @@ public class CharacterMotor : MonoBehaviour {
                     NotificationCenter.DefaultCenter.PostNotification(this, "OnMinigameEnd");
                     return;
                 }
+            }
+
+            // When forced, touching a flyer from any side mounts it instead of hurting.
+            if (forceSyncStartOnContact && !state.syncMoveActive && col.name.StartsWith("Flyer"))
+            {
+                SyncMove contactSyncMove = col.GetComponent<SyncMove>();
+                if (contactSyncMove != null)
+                    StartSyncMove(HashIDs.enterFlierRide, contactSyncMove);
+                if (state.syncMoveActive)
+                    return;
             }
 
             bool isShieldActive = powerUpper.IsPowerActive(ItemType.Shield);
@@ -2643,6 +2655,9 @@ public class CharacterMotor : MonoBehaviour {
 
         animator.speed = 1f;
         animator.Play(syncMoveAnimHashID, 0, 0f);
+
+        if (OnSyncMoveStart != null)
+            OnSyncMoveStart(otherCharacterSyncMove);
     }
 
     public void StartSyncMove(int syncAnimHash)
@@ -3103,9 +3118,9 @@ public class CharacterMotor : MonoBehaviour {
     public void PlayLookback(Lane lookLane)
     {
         //if in middle lane, lookback to either side
-        if (currentLane == (int)Lane.Middle)
+        if (currentLane == (int)Lane.Center)
         {
-            if (lookLane == Lane.Middle)
+            if (lookLane == Lane.Center)
             {
                 if (UnityEngine.Random.Range(0, 2) == 1)
                 {

@@ -3,7 +3,7 @@ using System.Collections;
 
 //This script is attached to a parent with multi children objects.
 [AddComponentMenu ("Mesh/Combine Children")]
-public class CombineChildren : MonoBehaviour 
+public partial class CombineChildren : MonoBehaviour 
 {		
 	public bool generateTriangleStrips = true;
 	

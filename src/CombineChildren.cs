@@ -3,6 +3,6 @@ using UnityEngine;
 /// <summary>
 /// Empty behaviour with no fields or methods; attaching it changes nothing at runtime.
 /// </summary>
-public class CombineChildren : MonoBehaviour
+public partial class CombineChildren : MonoBehaviour
 {
 }

@@ -67,6 +67,15 @@ public static class ExtensionMethods
 		}  
 	}
 //ENDIListExtensions
+
+	/// <summary>
+	/// Limits value to the range min..max.
+	/// </summary>
+	public static int Clamp(int value, int min, int max)
+	{
+		return value < min ? min : (value > max ? max : value);
+	}
+
     /// <summary>
     /// Recursively searches the children of a transform for one with the given name.
     /// </summary>

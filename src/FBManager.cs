@@ -191,11 +191,11 @@ public class FBManager : Singlet<FBManager>
 
                 if (!PreviewLabs.PlayerPrefs.GetBool("faceBookStarsGranted", false))
                 {
-                    GameStatsSecure gameStats = Singlet<GameState>.Instance.gameStats;
+                    GameStats gameStats = Singlet<GameState>.Instance.gameStats;
                     // Adds 5000 to the stars count, e.g. 1200 becomes 6200, and mirrors the
                     // decrypted value into prefs.
                     gameStats.stars = (int)gameStats.stars + 5000;
-                    PreviewLabs.PlayerPrefs.SetInt("stars", Singlet<GameState>.Instance.gameStats.stars.GetDecrypted());
+                    PreviewLabs.PlayerPrefs.SetInt("stars", Singlet<GameState>.Instance.gameStats.stars);
                     PreviewLabs.PlayerPrefs.SetBool("faceBookStarsGranted", true);
 
                     // Prefs are flushed at once only in the main menu.

@@ -11,23 +11,50 @@ public enum GameTriggerType {
 	Freeze,
 	Obstacle,
 	TriggerZone,
-	Distance
+	Distance,
+	PlayerModuleIndex,
+	Time
 }
+/// <summary>
+/// GameManager runs an event by sending its name as a message, so each name is a GameManager
+/// handler.
+/// </summary>
 public enum GameEventType {
-	Time,
-	Message,
-	SetSpeed,
-	StartSyncMove,
-	NotificationCenter,
-	DisableFallingStars,
-	EnableFallingStars,
-	PlaySfx,
-	ModuleIndex,
-	AmbientIntensity,
-	FlashloLight,
-	PointOfInterest,
-	Instruction,
-	LightSource
+	IncreaseObstacleToRoadRatio,
+	IncreaseCharacterSpeed,
+	IncreaseModuleObstacleCount,
+	IncreaseLaneObstacleCount,
+	IncreaseTotalModules,
+	AddModule,
+	AddObstacle,
+	AddObstacleModule,
+	AddPickupItem,
+	AddProp,
+	AddPowerUp,
+	AddPropLayout,
+	RemoveModule,
+	RemoveObstacle,
+	RemoveObstacleModule,
+	RemovePickupItem,
+	RemoveProp,
+	RemovePowerUp,
+	RemovePropLayout,
+	SetObstacleToRoadRatio,
+	SetCharacterSpeed,
+	SetModuleObstacleCount,
+	SetLaneObstacleCount,
+	SetTotalModules,
+	SetScatterStars,
+	SetScatterDensity,
+	SetCollectorAllowedRotation,
+	SetFlyerAllowedRotation,
+	SetParticleEmissionRate,
+	ToggleCharacterState,
+	SetModulesOnScreen,
+	SetRareItemManagerActive,
+	DeactivateTutorial,
+	SetPowerUpMinDistance,
+	SetModuleOffsetFrequency
 }
 
 [Serializable]

@@ -347,4 +347,50 @@ public class GameParameters : ScriptableObject
 		get { return m_googleShowFriendProgress; }
 	}
 	
+	[SerializeField]
+	private bool m_googleFlurryActive = true;
+	[SerializeField]
+	private bool m_appleFlurryActive = true;
+	public bool flurryActive
+	{
+		get { return m_googleFlurryActive; }
+	}
+	
+	[SerializeField]
+	private bool m_googleFacebookAnalyticsActive;
+	[SerializeField]
+	private bool m_appleFacebookAnalyticsActive;
+	public bool facebookAnalyticsActive
+	{
+		get { return m_googleFacebookAnalyticsActive; }
+	}
+	
+	[SerializeField]
+	private bool m_googleAdMobMediationActive;
+	[SerializeField]
+	private bool m_appleAdMobMediationActive;
+	public bool adMobMediationActive
+	{
+		get { return m_googleAdMobMediationActive; }
+	}
+	
+	//stamina
+	[SerializeField]
+	private bool m_googleUseStamina;
+	[SerializeField]
+	private bool m_appleUseStamina;
+	public bool useStamina
+	{
+		get { return m_googleUseStamina; }
+	}
+	[SerializeField]
+	private float m_staminaRechargeTime = 30f;
+	/// <summary>
+	/// Minutes to recharge one stamina point; the fraction is seconds, so 2.5 is 2 min 30 s.
+	/// </summary>
+	public float staminaRechargeTime
+	{
+		get { return m_staminaRechargeTime; }
+	}
+	
 }

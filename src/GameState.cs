@@ -866,6 +866,21 @@ public class GameState : Singlet<GameState>{
 		Application.LoadLevel("Menu");
 	}
 	
+	/// <summary>
+	/// Starts the game over from scene 0. The kept singletons are destroyed first so that the
+	/// reload does not leave duplicates behind.
+	/// </summary>
+	public void ResetGame() {
+		if (Singlet<AdsManager>.IsReady())
+			Destroy(Singlet<AdsManager>.Instance.gameObject);
+		if (Singlet<UpdateManager>.IsReady())
+			Destroy(Singlet<UpdateManager>.Instance.gameObject);
+		if (Singlet<LoadingScreen>.IsReady())
+			Destroy(Singlet<LoadingScreen>.Instance.gameObject);
+		
+		Application.LoadLevel(0);
+	}
+	
 	public void QuitLevel() {
 		//Flurry click logging
 		Dictionary<string, string> parameters = new Dictionary<string, string>();

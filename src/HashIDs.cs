@@ -120,5 +120,6 @@ public static class HashIDs
     public readonly static int done = Animator.StringToHash("done");
     public readonly static int starCoinFloat = Animator.StringToHash("starCoinFloat");
     public readonly static int starCoinFall = Animator.StringToHash("starCoinFall");
+    public readonly static int reset = Animator.StringToHash("reset");
 
 }

@@ -24,6 +24,7 @@ public class MenuUIManager : Singlet <MenuUIManager>
 	public GameObject helpWindow;
 	public GameObject characterLevelButton;
 	public GameObject characterLevelWindow;
+	public GameObject objectivesWindow;
 	public GameObject[] buyButtons;
 	public GameObject dailyPrize;
 	public GameObject characterBubble;
@@ -589,6 +590,38 @@ public class MenuUIManager : Singlet <MenuUIManager>
 		OpenShop();
 		// Runs after OpenShop so the store window is active before it scrolls to the bookmark.
 		Singlet<StoreMenu>.Instance.GoToBookmark(bookmark);
+	}
+
+	/// <summary>
+	/// Opens the shop at its first product. Product rows are bookmarked by ItemID, so the ids go
+	/// in shop order and the store scrolls to the first one it lists.
+	/// </summary>
+	public void OpenShopToProducts()
+	{
+		List<string> ids = new List<string>();
+		Mono.Data.Sqlite.SqliteDataReader reader = gameState.OpenDB().ExecuteQuery("SELECT ItemID FROM Products ORDER BY ItemOrder");
+		while( reader.Read() )
+		{
+			ids.Add( reader.GetInt32(0).ToString() );
+		}
+		reader.Close();
+
+		OpenShopToBookmark( string.Join( ",", ids.ToArray() ) );
+	}
+
+	/// <summary>
+	/// Closes the level objectives window if one is assigned and showing.
+	/// </summary>
+	public void CloseObjectives()
+	{
+		if( objectivesWindow != null && objectivesWindow.activeSelf )
+		{
+			objectivesWindow.SetActive( false );
+			if( OnWindowClosed != null )
+			{
+				OnWindowClosed( "objectives" );
+			}
+		}
 	}
 
 	public void OpenHelp()

@@ -482,6 +482,22 @@
 		}
 
 		/// <summary>
+		/// Places the item on a free point of the lane: a random point, or the next free one after
+		/// it. Returns null when the lane has no free point.
+		/// </summary>
+		public Transform Add(LevelModule parentModule, Transform item, Lane theLane) {
+			PointSet pSet = parentModule.Points(theLane);
+			int count = pSet != null ? pSet.Count : 0;
+			int start = UnityEngine.Random.Range(0, count);
+			for(int i = 0; i < count; i++) {
+				if(pSet.GetPoint((start + i) % count).pointActive) {
+					return Add(parentModule, item, theLane, (start + i) % count);
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Picks a bank item that the point's include or exclude list allows, trying each bank
 		/// entry at most once after a random start.
 		/// </summary>

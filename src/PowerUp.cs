@@ -12,7 +12,12 @@ public enum ItemType {
 	Wall,
 	Leprechaun,
 	Stomp,
-	Dynamite
+	Dynamite,
+	Flythrough,
+	Obstacle,
+	PickUp,
+	Prop,
+	Score
 }
 
 /// <summary>

@@ -260,7 +260,7 @@ public class PowerUpper : MonoBehaviour {
 	/// <summary>
 	/// Are any of the powers in the list active?
 	/// </summary>
-	public bool IsPowerActive(ItemType[] itemTypes) {
+	public bool IsPowerActive(params ItemType[] itemTypes) {
 		for (int i = 0; i != powerUps.Length; i++) {
 			if (powerUps[i].isActive) {
 				for (int j = 0; j != itemTypes.Length; j++) {

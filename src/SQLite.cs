@@ -236,6 +236,76 @@ public class SQLite
     }
 
     /// <summary>
+    /// Like ExecuteQuery, with values[i] bound to the parameter @pi of the text, e.g.
+    /// ExecuteQuery("SELECT ItemID FROM Products WHERE ProductID = @p0", productID).
+    /// </summary>
+    public SqliteDataReader ExecuteQuery(string sqlQuery, params object[] values)
+    {
+        if (dbConnection == null)
+		{
+			return null;
+		}
+		
+        dbCommand = dbConnection.CreateCommand();
+        dbCommand.CommandText = sqlQuery;
+        AddParameters(dbCommand, values);
+        reader = dbCommand.ExecuteReader();
+		dbCommand.Dispose();
+        dbCommand = null;
+		
+        return reader;
+    }
+
+    /// <summary>
+    /// Like ExecuteNonQuery, with values[i] bound to the parameter @pi of the text.
+    /// </summary>
+    public int ExecuteNonQuery(string sqlQuery, params object[] values)
+    {
+		if(dbExists == false || dbConnection == null)
+		{
+			if (Debug.isDebugBuild) {Debug.LogError("Database Not Connected");}
+			return -1;
+		}
+
+        if (Debug.isDebugBuild) {Debug.Log("ExecuteNonQuery: " + sqlQuery);}
+        int result = 0;
+
+        try
+        {
+            dbCommand = dbConnection.CreateCommand();
+            dbCommand.CommandText = sqlQuery;
+            AddParameters(dbCommand, values);
+            result = dbCommand.ExecuteNonQuery();
+        }
+        catch (SqliteException e)
+        {
+			if (Debug.isDebugBuild)
+            {
+                Debug.LogError("Could not execute SQL string: " + sqlQuery);
+                Debug.LogError("SQL error: " + e.ToString());
+            }
+        } 
+        finally
+        {
+			dbCommand.Dispose();
+            dbCommand = null;
+        }
+
+        //Set rehash flag
+        rehash = true;
+
+        return result;
+    }
+
+    static void AddParameters(SqliteCommand command, object[] values)
+    {
+        for (int i = 0; i < values.Length; i++)
+        {
+            command.Parameters.Add(new SqliteParameter("@p" + i, values[i]));
+        }
+    }
+
+    /// <summary>
     /// Returns -1 when not connected; on a SQL error it returns 0 and still sets rehash.
     /// </summary>
     public int ExecuteNonQuery(string sqlQuery)

@@ -135,7 +135,7 @@ public class UIUpgradeItem : UIStoreItem
 		{
 			{"ItemID",itemId.ToString() },{"Item",upgradeName},{"Description",description.text}
 		};
-		BraneZo.Instance.LogEvent ("Upgrade_Item", articleParams, false);
+		NerdFlurry.Instance.LogEvent ("Upgrade_Item", articleParams, false);
 		if (Debug.isDebugBuild) 
 		{
 			Debug.Log ("Upgraded: " + itemId);

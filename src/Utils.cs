@@ -320,4 +320,26 @@ public static class Utils
         if (string.IsNullOrEmpty(value)) return value;
         return value.Length <= maxLength ? value : value.Substring(0, maxLength);
     }
+
+    /// <summary>
+    /// Digits by value, for building number text without allocating.
+    /// </summary>
+    public static readonly char[] numberChars = { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9' };
+
+    /// <summary>
+    /// Puts every bool, float and int parameter back to its default and clears every trigger.
+    /// </summary>
+    public static void ResetAnimatorParameters(Animator animator)
+    {
+        foreach (AnimatorControllerParameter p in animator.parameters)
+        {
+            switch (p.type)
+            {
+                case AnimatorControllerParameterType.Bool: animator.SetBool(p.nameHash, p.defaultBool); break;
+                case AnimatorControllerParameterType.Float: animator.SetFloat(p.nameHash, p.defaultFloat); break;
+                case AnimatorControllerParameterType.Int: animator.SetInteger(p.nameHash, p.defaultInt); break;
+                case AnimatorControllerParameterType.Trigger: animator.ResetTrigger(p.nameHash); break;
+            }
+        }
+    }
 }

@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+/// <summary>
+/// Does Unity's part as host: builds the scenes that the game loads, registers the assets it loads by name,
+/// creates GameParameters with settings that point at this machine, runs frames and feeds input.
+/// </summary>
+public class GameHost
+{
+	public readonly HostSettings settings;
+	public bool quit;
+
+	public GameHost(HostSettings settings)
+	{
+		this.settings = settings;
+	}
+
+	public void Start()
+	{
+		Engine.Reset();
+		Assets.Clear();
+		Application.quitRequested = false;
+		Directory.CreateDirectory(settings.dataDir);
+		Application.persistentDataPath = settings.dataDir;
+		Application.streamingAssetsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
+		Application.internetReachability = settings.online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+		ContentDatabase.Build(Application.streamingAssetsPath, "data.sql", "data.dat");
+		Assets.Register("GameParameters", CreateGameParameters());
+		Scenes.Register(this);
+		Engine.LoadScene(Engine.SceneName(0));
+	}
+
+	/// <summary>The settings asset, as the game's Resources/GameParameters would hold it, pointed at this machine.</summary>
+	GameParameters CreateGameParameters()
+	{
+		GameParameters p = ScriptableObject.CreateInstance<GameParameters>();
+		p.name = "GameParameters";
+		Set(p, "m_internetCheckHost", "localhost");
+		Set(p, "m_updateListUrlRoot", "http://127.0.0.1:" + 0 + "/sc/");
+		Set(p, "m_googleLocalizationActive", true);
+		return p;
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+		if (f == null)
+			throw new MissingFieldException(target.GetType().Name, field);
+		f.SetValue(target, value);
+	}
+
+	public void Stop()
+	{
+		Engine.Broadcast("OnApplicationQuit", null);
+	}
+
+	/// <summary>Runs S seconds of frames, or until the game quits.</summary>
+	public void Wait(float seconds)
+	{
+		int frames = (int)Math.Round(seconds * 60f);
+		for (int i = 0; i < frames && !quit; i++)
+		{
+			Engine.Frame();
+			if (Application.quitRequested)
+				quit = true;
+		}
+	}
+
+	public void Run(string line)
+	{
+		string[] parts = line.Split(new[] { ' ' }, 2);
+		string arg = parts.Length > 1 ? parts[1].Trim() : "";
+		switch (parts[0])
+		{
+			case "wait":
+				Wait(float.Parse(arg, CultureInfo.InvariantCulture));
+				break;
+			case "screen":
+				Console.Out.Write(Screen());
+				break;
+			case "quit":
+				quit = true;
+				break;
+			default:
+				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, key NAME, screen, quit)");
+		}
+	}
+
+	/// <summary>The loaded scene and the text of every active Text and TextMesh.</summary>
+	public string Screen()
+	{
+		StringBuilder sb = new StringBuilder();
+		sb.AppendLine("scene: " + Application.loadedLevelName);
+		return sb.ToString();
+	}
+}

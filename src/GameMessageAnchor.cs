@@ -1,0 +1,7 @@
+/// <summary>
+/// Where an on-screen message is placed and what it follows.
+/// </summary>
+public enum GameMessageAnchor {
+	Screen,
+	Object
+}

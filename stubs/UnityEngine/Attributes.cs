@@ -1,0 +1,93 @@
+// Stand-in for the attributes of UnityEngine (Unity engine): markers only.
+using System;
+
+namespace UnityEngine
+{
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class SerializeField : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field)]
+	public sealed class HideInInspector : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed class RequireComponent : Attribute
+	{
+		public RequireComponent(Type requiredComponent)
+		{
+		}
+
+		public RequireComponent(Type requiredComponent, Type requiredComponent2)
+		{
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class ExecuteInEditMode : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class AddComponentMenu : Attribute
+	{
+		public AddComponentMenu(string menuName)
+		{
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.Class)]
+	public sealed class DisallowMultipleComponent : Attribute
+	{
+	}
+
+	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
+	public abstract class PropertyAttribute : Attribute
+	{
+	}
+
+	public sealed class HeaderAttribute : PropertyAttribute
+	{
+		public readonly string header;
+
+		public HeaderAttribute(string header)
+		{
+			this.header = header;
+		}
+	}
+
+	public sealed class TooltipAttribute : PropertyAttribute
+	{
+		public TooltipAttribute(string tooltip)
+		{
+		}
+	}
+
+	public sealed class RangeAttribute : PropertyAttribute
+	{
+		public RangeAttribute(float min, float max)
+		{
+		}
+	}
+
+	public sealed class SpaceAttribute : PropertyAttribute
+	{
+		public SpaceAttribute()
+		{
+		}
+
+		public SpaceAttribute(float height)
+		{
+		}
+	}
+
+	public sealed class TextAreaAttribute : PropertyAttribute
+	{
+	}
+
+	public sealed class MultilineAttribute : PropertyAttribute
+	{
+	}
+}

@@ -1,0 +1,55 @@
+// Stand-in for UnityEngine.Debug (Unity engine): each log call prints one line to standard output.
+using System;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		/// <summary>Where the lines go; the host and the tests may listen.</summary>
+		public static event Action<string, LogType> logged;
+
+		public static bool isDebugBuild
+		{
+			get { return true; }
+		}
+
+		public static bool developerConsoleVisible { get; set; }
+
+		static void Write(LogType type, object message)
+		{
+			string text = message == null ? "Null" : message.ToString();
+			string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
+			Console.Out.WriteLine(prefix + text);
+			if (logged != null)
+				logged(text, type);
+		}
+
+		public static void Log(object message) { Write(LogType.Log, message); }
+		public static void Log(object message, Object context) { Write(LogType.Log, message); }
+		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+		public static void LogWarning(object message) { Write(LogType.Warning, message); }
+		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
+		public static void LogError(object message) { Write(LogType.Error, message); }
+		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
+		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+	}
+
+	public enum LogType
+	{
+		Error = 0,
+		Assert = 1,
+		Warning = 2,
+		Log = 3,
+		Exception = 4
+	}
+}

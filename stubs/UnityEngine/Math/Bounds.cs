@@ -1,0 +1,161 @@
+// Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box given by its centre and extents (half the size).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Bounds
+	{
+		Vector3 m_Center;
+		Vector3 m_Extents;
+
+		public Bounds(Vector3 center, Vector3 size)
+		{
+			m_Center = center;
+			m_Extents = size * 0.5f;
+		}
+
+		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
+		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
+		public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
+		public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
+
+		public void SetMinMax(Vector3 min, Vector3 max)
+		{
+			m_Extents = (max - min) * 0.5f;
+			m_Center = min + m_Extents;
+		}
+
+		public void Encapsulate(Vector3 point)
+		{
+			SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+		}
+
+		public void Encapsulate(Bounds bounds)
+		{
+			Encapsulate(bounds.center - bounds.extents);
+			Encapsulate(bounds.center + bounds.extents);
+		}
+
+		// Grows the size by amount on each axis.
+		public void Expand(float amount)
+		{
+			amount *= 0.5f;
+			m_Extents += new Vector3(amount, amount, amount);
+		}
+
+		public void Expand(Vector3 amount)
+		{
+			m_Extents += amount * 0.5f;
+		}
+
+		// Points on the surface count as inside.
+		public bool Contains(Vector3 point)
+		{
+			Vector3 lo = min;
+			Vector3 hi = max;
+			return point.x >= lo.x && point.x <= hi.x
+				&& point.y >= lo.y && point.y <= hi.y
+				&& point.z >= lo.z && point.z <= hi.z;
+		}
+
+		public bool Intersects(Bounds bounds)
+		{
+			Vector3 lo = min;
+			Vector3 hi = max;
+			Vector3 otherLo = bounds.min;
+			Vector3 otherHi = bounds.max;
+			return lo.x <= otherHi.x && hi.x >= otherLo.x
+				&& lo.y <= otherHi.y && hi.y >= otherLo.y
+				&& lo.z <= otherHi.z && hi.z >= otherLo.z;
+		}
+
+		// The point of the box nearest to point; point itself when it is inside.
+		public Vector3 ClosestPoint(Vector3 point)
+		{
+			return Vector3.Min(Vector3.Max(point, min), max);
+		}
+
+		public bool IntersectRay(Ray ray)
+		{
+			float distance;
+			return IntersectRay(ray, out distance);
+		}
+
+		// Slab test. distance is where the ray enters the box; it is negative when the ray starts
+		// inside.
+		public bool IntersectRay(Ray ray, out float distance)
+		{
+			Vector3 origin = ray.origin;
+			Vector3 direction = ray.direction;
+			Vector3 lo = min;
+			Vector3 hi = max;
+			float enter = float.NegativeInfinity;
+			float exit = float.PositiveInfinity;
+			for (int axis = 0; axis < 3; axis++)
+			{
+				float o = origin[axis];
+				float d = direction[axis];
+				if (Math.Abs(d) < 1E-12f)
+				{
+					if (o < lo[axis] || o > hi[axis])
+					{
+						distance = 0f;
+						return false;
+					}
+					continue;
+				}
+				float t1 = (lo[axis] - o) / d;
+				float t2 = (hi[axis] - o) / d;
+				if (t1 > t2)
+				{
+					float temp = t1;
+					t1 = t2;
+					t2 = temp;
+				}
+				if (t1 > enter)
+					enter = t1;
+				if (t2 < exit)
+					exit = t2;
+			}
+			if (enter > exit || exit < 0f)
+			{
+				distance = 0f;
+				return false;
+			}
+			distance = enter;
+			return true;
+		}
+
+		public static bool operator ==(Bounds lhs, Bounds rhs)
+		{
+			return lhs.center == rhs.center && lhs.extents == rhs.extents;
+		}
+
+		public static bool operator !=(Bounds lhs, Bounds rhs) { return !(lhs == rhs); }
+
+		public override bool Equals(object other)
+		{
+			if (!(other is Bounds))
+				return false;
+			Bounds b = (Bounds)other;
+			return center.Equals(b.center) && extents.Equals(b.extents);
+		}
+
+		public override int GetHashCode()
+		{
+			return center.GetHashCode() ^ (extents.GetHashCode() << 2);
+		}
+
+		public override string ToString()
+		{
+			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center, m_Extents);
+		}
+
+		public string ToString(string format)
+		{
+			return string.Format(CultureInfo.InvariantCulture, "Center: {0}, Extents: {1}", m_Center.ToString(format), m_Extents.ToString(format));
+		}
+	}
+}
