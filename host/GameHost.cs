@@ -81,6 +81,16 @@ public class GameHost
 			case "wait":
 				Wait(float.Parse(arg, CultureInfo.InvariantCulture));
 				break;
+			case "tap":
+				Tap(arg);
+				break;
+			case "swipe":
+				Swipe(arg);
+				break;
+			case "key":
+				InputFeed.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
+				Wait(Time.frameLength * 2);
+				break;
 			case "screen":
 				Console.Out.Write(Screen());
 				break;
@@ -92,11 +102,63 @@ public class GameHost
 		}
 	}
 
+	/// <summary>Clicks the active object of that name the way the event system would: a uGUI Button or Toggle,
+	/// else the TouchScript gestures (press, release, tap) of the object and its parents.</summary>
+	public void Tap(string name)
+	{
+		GameObject target = null;
+		foreach (GameObject go in Engine.RootObjects())
+		{
+			foreach (Transform t in go.GetComponentsInChildren<Transform>())
+			{
+				if (t.name == name)
+				{
+					target = t.gameObject;
+					break;
+				}
+			}
+			if (target != null)
+				break;
+		}
+		if (target == null)
+			throw new ArgumentException("no active object named " + name);
+		if (!UIInput.Click(target) && !Gestures.Tap(target))
+			throw new ArgumentException(name + " takes no click or tap");
+		Wait(Time.frameLength * 2);
+	}
+
+	/// <summary>A quick swipe across the middle of the screen, then the frames it takes.</summary>
+	public void Swipe(string direction)
+	{
+		Vector2 centre = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		Vector2 d;
+		switch (direction)
+		{
+			case "left": d = Vector2.left; break;
+			case "right": d = Vector2.right; break;
+			case "up": d = Vector2.up; break;
+			case "down": d = Vector2.down; break;
+			default: throw new ArgumentException("swipe left|right|up|down");
+		}
+		InputFeed.Swipe(centre, centre + d * 200f, 3);
+		Wait(Time.frameLength * 6);
+	}
+
 	/// <summary>The loaded scene and the text of every active Text and TextMesh.</summary>
 	public string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
 		sb.AppendLine("scene: " + Application.loadedLevelName);
+		foreach (UnityEngine.UI.Text text in UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>())
+		{
+			if (text.enabled && !string.IsNullOrEmpty(text.text))
+				sb.AppendLine("  " + text.name + ": " + text.text.Replace("\n", " "));
+		}
+		foreach (TextMesh mesh in UnityEngine.Object.FindObjectsOfType<TextMesh>())
+		{
+			if (!string.IsNullOrEmpty(mesh.text))
+				sb.AppendLine("  " + mesh.name + ": " + mesh.text.Replace("\n", " "));
+		}
 		return sb.ToString();
 	}
 }

@@ -1,14 +1,42 @@
+using System.Collections.Generic;
+using Mono.Data.Sqlite;
 using UnityEngine;
 using UnityEngine.StandIn;
 
-/// <summary>The scenes of the build, in build order: the boot scene (index 0), "Intro", "Menu" and the level scenes.</summary>
+/// <summary>The scenes of the build, in build order: the boot scene (index 0), "Intro", "Menu" and the level scenes
+/// that the Levels table names.</summary>
 public static class Scenes
 {
 	public static void Register(GameHost host)
 	{
 		Engine.RegisterScene("Boot", BootScene.Build);
-		Engine.RegisterScene("Intro", () => { });
-		Engine.RegisterScene("Menu", () => { });
+		Engine.RegisterScene("Intro", IntroScene.Build);
+		Engine.RegisterScene("Menu", MenuScene.Build);
+		foreach (string level in LevelFiles())
+		{
+			string name = level;
+			Engine.RegisterScene(name, () => LevelScene.Build(name));
+		}
+		MenuScene.RegisterPrefabs();
+		LevelScene.RegisterPrefabs();
+	}
+
+	/// <summary>The level scenes: Levels.LevelFile of the content DB in StreamingAssets.</summary>
+	static List<string> LevelFiles()
+	{
+		List<string> files = new List<string>();
+		string path = System.IO.Path.Combine(Application.streamingAssetsPath, "data.dat");
+		using (SqliteConnection connection = new SqliteConnection("URI=file:" + path))
+		{
+			connection.Open();
+			using (SqliteCommand command = new SqliteCommand("SELECT LevelFile FROM Levels ORDER BY LevelOrder", connection))
+			using (SqliteDataReader reader = command.ExecuteReader())
+			{
+				while (reader.Read())
+					files.Add(reader.GetString(0));
+			}
+		}
+		return files;
 	}
 
 	/// <summary>A new object in the scene, under a parent if one is given.</summary>
