@@ -25,9 +25,14 @@ public class GameHost
 	{
 		Engine.Reset();
 		Assets.Clear();
+		AnimationEvents.Clear();
+		InputFeed.Clear();
+		Sounds.Clear();
+		Billing.Clear();
 		Application.quitRequested = false;
 		Directory.CreateDirectory(settings.dataDir);
 		Application.persistentDataPath = settings.dataDir;
+		PrefsStore.Reset();
 		Application.streamingAssetsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
 		Application.internetReachability = settings.online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		ContentDatabase.Build(Application.streamingAssetsPath, "data.sql", "data.dat");
