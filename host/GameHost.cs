@@ -15,6 +15,7 @@ public class GameHost
 {
 	public readonly HostSettings settings;
 	public bool quit;
+	GameServer server;
 
 	public GameHost(HostSettings settings)
 	{
@@ -29,12 +30,34 @@ public class GameHost
 		InputFeed.Clear();
 		Sounds.Clear();
 		Billing.Clear();
+		SocialAchievements.Reset();
 		Application.quitRequested = false;
 		Directory.CreateDirectory(settings.dataDir);
 		Application.persistentDataPath = settings.dataDir;
 		PrefsStore.Reset();
 		Application.streamingAssetsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
 		Application.internetReachability = settings.online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
+		SocialSettings.Reset();
+		SocialSettings.online = settings.online;
+		if (settings.playerId != null)
+		{
+			SocialSettings.playerId = settings.playerId;
+			SocialSettings.playerName = settings.playerName;
+		}
+		foreach (HostSettings.Friend friend in settings.friends)
+			SocialSettings.AddFriend(friend.id, friend.name, friend.score);
+		Analytics.lines.Clear();
+		Push.registered = false;
+		AdSettings.noAdAvailable = false;
+		WebSettings.hostMap.Clear();
+		if (settings.online)
+		{
+			if (server == null || server.folder != Path.GetFullPath(settings.updateDir))
+				server = new GameServer(settings.updateDir, settings.saveDir);
+			server.Start();
+			WebSettings.hostMap[HostSettings.gameServerHost] = server.baseUrl;
+			WebSettings.hostMap[HostSettings.saveServerHost] = server.baseUrl;
+		}
 		ContentDatabase.Build(Application.streamingAssetsPath, "data.sql", "data.dat");
 		Assets.Register("GameParameters", CreateGameParameters());
 		Scenes.Register(this);
@@ -47,8 +70,24 @@ public class GameHost
 		GameParameters p = ScriptableObject.CreateInstance<GameParameters>();
 		p.name = "GameParameters";
 		Set(p, "m_internetCheckHost", "localhost");
-		Set(p, "m_updateListUrlRoot", "http://127.0.0.1:" + 0 + "/sc/");
+		Set(p, "m_updateListUrlRoot", "https://" + HostSettings.gameServerHost + "/sc/");
 		Set(p, "m_googleLocalizationActive", true);
+		foreach (KeyValuePair<string, string> param in settings.parameters)
+		{
+			FieldInfo f = typeof(GameParameters).GetField(param.Key, BindingFlags.Instance | BindingFlags.NonPublic);
+			if (f == null)
+				throw new MissingFieldException("GameParameters", param.Key);
+			if (!f.FieldType.IsArray)
+			{
+				Set(p, param.Key, Convert.ChangeType(param.Value, f.FieldType, CultureInfo.InvariantCulture));
+				continue;
+			}
+			string[] parts = param.Value.Split(',');
+			Array values = Array.CreateInstance(f.FieldType.GetElementType(), parts.Length);
+			for (int i = 0; i < parts.Length; i++)
+				values.SetValue(Convert.ChangeType(parts[i], f.FieldType.GetElementType(), CultureInfo.InvariantCulture), i);
+			Set(p, param.Key, values);
+		}
 		return p;
 	}
 
@@ -96,6 +135,11 @@ public class GameHost
 				InputFeed.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				Wait(Time.frameLength * 2);
 				break;
+			case "type":
+				if (!KeyboardFeed.Type(arg))
+					throw new ArgumentException("no on-screen keyboard is open");
+				Wait(Time.frameLength * 2);
+				break;
 			case "screen":
 				Console.Out.Write(Screen());
 				break;
@@ -103,7 +147,7 @@ public class GameHost
 				quit = true;
 				break;
 			default:
-				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, key NAME, screen, quit)");
+				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, key NAME, type TEXT, screen, quit)");
 		}
 	}
 

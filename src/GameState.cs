@@ -867,18 +867,13 @@ public class GameState : Singlet<GameState>{
 	}
 	
 	/// <summary>
-	/// Starts the game over from scene 0. The kept singletons are destroyed first so that the
-	/// reload does not leave duplicates behind.
+	/// Shows the game in a newly chosen language: the strings and fonts are read again for it and
+	/// the menu is loaded anew, so that every text is set again.
 	/// </summary>
 	public void ResetGame() {
-		if (Singlet<AdsManager>.IsReady())
-			Destroy(Singlet<AdsManager>.Instance.gameObject);
-		if (Singlet<UpdateManager>.IsReady())
-			Destroy(Singlet<UpdateManager>.Instance.gameObject);
-		if (Singlet<LoadingScreen>.IsReady())
-			Destroy(Singlet<LoadingScreen>.Instance.gameObject);
-		
-		Application.LoadLevel(0);
+		GameStrings.Refresh();
+		Singlet<GameFonts>.Instance.Refresh();
+		ExitLevel();
 	}
 	
 	public void QuitLevel() {

@@ -52,6 +52,7 @@ public class StaminaManager : Singlet<StaminaManager> {
             int add = GetStaminaCharged();
             
             playerStamina = (ObscuredInt)ExtensionMethods.Clamp(playerStamina.GetDecrypted()+add,0,maxStamina.GetDecrypted());
+            chargeStartTime = (ObscuredLong)(chargeStartTime.GetDecrypted() + add * rechargeMinutesTicks.GetDecrypted());
             
             if ( playerStamina < maxStamina )
 			{

@@ -50,6 +50,9 @@ INSERT INTO Strings VALUES ('REVIVES', 'Revives', 'Vies');
 INSERT INTO Strings VALUES ('SIGNINATTEMPTS', 'Could not sign in. Try again later.', 'Connexion impossible. Réessayez plus tard.');
 INSERT INTO Strings VALUES ('SUGGESTREVIVES', 'Get more revives in the store?', 'Obtenir plus de vies dans la boutique ?');
 INSERT INTO Strings VALUES ('SUGGESTUPGRADES', 'You can afford an upgrade. Visit the store?', 'Vous pouvez acheter une amélioration. Aller à la boutique ?');
+INSERT INTO Strings VALUES ('SURPRISEMAGNET', 'A magnet!', 'Un aimant !');
+INSERT INTO Strings VALUES ('SURPRISESHIELD', 'A shield!', 'Un bouclier !');
+INSERT INTO Strings VALUES ('SURPRISESTARS', '100 stars!', '100 étoiles !');
 INSERT INTO Strings VALUES ('UPGRADE', 'Upgrade', 'Améliorer');
 INSERT INTO Strings VALUES ('YES', 'Yes', 'Oui');
 
@@ -85,7 +88,7 @@ CREATE VIEW ObjectiveCompareFactors AS SELECT lo.LevelID AS LevelID, lo.Objectiv
 CREATE TABLE Stars (StarID INTEGER PRIMARY KEY, ConID TEXT NOT NULL, RA REAL, DEC REAL, MAG REAL NOT NULL DEFAULT 5, PlotStar INTEGER NOT NULL DEFAULT 1, StarColor INTEGER NOT NULL DEFAULT -1, LevelID INTEGER);
 INSERT INTO Stars VALUES (1, 'ORI', 5.6, -1.9, 2.0, 1, -1, 1);
 INSERT INTO Stars VALUES (2, 'ORI', 5.9, 7.4, 0.5, 1, -1, 2);
-INSERT INTO Stars VALUES (3, 'ORI', 5.2, -8.2, 0.1, 1, -1, 3);
+INSERT INTO Stars VALUES (3, 'CAS', 0.7, 56.5, 2.2, 1, -1, 3);
 INSERT INTO Stars VALUES (4, 'ORI', 5.4, 6.3, 1.6, 1, -1, NULL);
 
 CREATE VIEW LevelsAndStars AS SELECT s.StarID AS StarID, s.ConID AS ConID, s.RA AS RA, s.DEC AS DEC, s.MAG AS MAG, s.PlotStar AS PlotStar, s.StarColor AS StarColor, l.LevelID AS LevelID, l.LevelFile AS LevelFile, l.LevelCompleted AS LevelCompleted, CASE WHEN l.LevelID IS NULL THEN NULL ELSE (SELECT COUNT(*) FROM LevelObjectives o WHERE o.LevelID = l.LevelID) END AS LevelObjectives FROM Stars s LEFT JOIN Levels l ON l.LevelID = s.LevelID;
@@ -117,3 +120,6 @@ INSERT INTO Tips VALUES (1, 'Swipe up to jump.', 'Glissez vers le haut pour saut
 INSERT INTO Tips VALUES (2, 'Swipe down to slide.', 'Glissez vers le bas pour glisser.', 0, 0, 1);
 
 CREATE TABLE Promos (PromoCode TEXT PRIMARY KEY, PromoData TEXT NOT NULL, PromoUsed INTEGER NOT NULL DEFAULT 0, PromoActive INTEGER NOT NULL DEFAULT 1);
+-- ORIONFREE unlocks the character player01; SKIPTWO completes the levels up to Level02 (StringCipher, the game's pass phrase).
+INSERT INTO Promos VALUES ('PfHdN4/5ebb2gdXWnmvNRw==', 'YVq0snYBTuIEj/ihN+gANxl+/VZKtHq5E+5kaFz6z7cozQaa9WNFVEmLKPynpsqn', 0, 1);
+INSERT INTO Promos VALUES ('v5wsXLjNFybN33Nr6/jHBA==', '0G5SMSubm31Ifyq1fIe3faGfJEN26mvONqi//b2XLr3BM+r0lQJdf+9WzYrYQTPj', 0, 1);

@@ -73,12 +73,24 @@ namespace UnityEngine
 				ServiceQueue.Later(() => callback(success));
 		}
 
+		internal static void SignOutLocalUser()
+		{
+			user.SignOut();
+		}
+
 		class LocalUser : ILocalUser
 		{
 			string userId = "0";
 			string name = "";
 
 			public bool authenticated { get; private set; }
+
+			internal void SignOut()
+			{
+				authenticated = false;
+				userId = "0";
+				name = "";
+			}
 
 			public string id
 			{
@@ -138,5 +150,12 @@ namespace UnityEngine.StandIn
 	public static class SocialAchievements
 	{
 		public static readonly Dictionary<string, double> progress = new Dictionary<string, double>();
+
+		/// <summary>Forgets the progress and signs the local player out of the game services, for a new start.</summary>
+		public static void Reset()
+		{
+			progress.Clear();
+			Social.SignOutLocalUser();
+		}
 	}
 }

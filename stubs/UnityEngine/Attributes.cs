@@ -16,12 +16,16 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponent : Attribute
 	{
+		internal readonly Type[] types;
+
 		public RequireComponent(Type requiredComponent)
 		{
+			types = new[] { requiredComponent };
 		}
 
 		public RequireComponent(Type requiredComponent, Type requiredComponent2)
 		{
+			types = new[] { requiredComponent, requiredComponent2 };
 		}
 	}
 

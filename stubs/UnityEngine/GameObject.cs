@@ -135,6 +135,15 @@ namespace UnityEngine
 				throw new ArgumentException("Cannot add an abstract component: " + componentType.Name);
 			if (typeof(Transform).IsAssignableFrom(componentType))
 				return RectTransform.ReplaceTransformOf(this, componentType);
+			// Components that the type requires come first, as Unity adds them.
+			foreach (RequireComponent required in componentType.GetCustomAttributes(typeof(RequireComponent), true))
+			{
+				foreach (Type t in required.types)
+				{
+					if (t != null && GetComponent(t) == null)
+						AddComponent(t);
+				}
+			}
 			Component c = AddComponentQuiet(componentType);
 			Engine.ComponentAdded(c);
 			return c;

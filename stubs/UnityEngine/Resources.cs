@@ -116,6 +116,13 @@ namespace UnityEngine.StandIn
 					if (type.IsInstanceOfType(o))
 						return o;
 				}
+				// A component type asked of a prefab gives that component of the prefab.
+				foreach (Object o in list)
+				{
+					GameObject go = o as GameObject;
+					if (go != null && typeof(Component).IsAssignableFrom(type) && go.GetComponent(type) != null)
+						return go.GetComponent(type);
+				}
 			}
 			foreach (Type art in artTypes)
 			{

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.WWW, WWWForm and Caching (Unity engine): file:// and loopback http URLs are read for real on a background thread (isDone flips when done); other hosts go to the local base URL that the host mapped them to, or fail as unresolved; LoadFromCacheOrDownload keeps a real on-disk cache by URL and version.
+// Stand-in for UnityEngine.WWW, WWWForm and Caching (Unity engine): file:// and loopback http URLs are read for real on a background thread (a look at isDone waits for the answer, since frames run faster than real time); other hosts go to the local base URL that the host mapped them to, or fail as unresolved; LoadFromCacheOrDownload keeps a real on-disk cache by URL and version.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,6 +18,7 @@ namespace UnityEngine
 		string m_error;
 		Dictionary<string, string> m_headers = new Dictionary<string, string>();
 		volatile bool done;
+		readonly ManualResetEvent finished = new ManualResetEvent(false);
 		bool disposed;
 		AssetBundle bundle;
 
@@ -78,7 +79,7 @@ namespace UnityEngine
 
 		public bool isDone
 		{
-			get { return done; }
+			get { return Finished(); }
 		}
 
 		public float progress
@@ -134,7 +135,16 @@ namespace UnityEngine
 
 		public override bool keepWaiting
 		{
-			get { return !done; }
+			get { return !Finished(); }
+		}
+
+		/// <summary>Waits for the request still in flight: the servers here are local and answer at once, and the game's
+		/// frames, which run faster than real time, would otherwise pass before any answer.</summary>
+		bool Finished()
+		{
+			if (!done)
+				finished.WaitOne();
+			return done;
 		}
 
 		public void Dispose()
@@ -178,6 +188,7 @@ namespace UnityEngine
 			finally
 			{
 				done = true;
+				finished.Set();
 			}
 		}
 

@@ -1,0 +1,84 @@
+using System.Collections.Generic;
+
+/// <summary>What each level scene holds, as its inspector would: the number of modules (0: endless), the set-piece
+/// modules at fixed places, the items placed at fixed points, the game events and the tutorials.
+/// Level01: a short level with stars, a power-up, an obstacle, an enemy, a surprise gift and the end.
+/// Level02: the tutorials, then a course of the set pieces. Level03: endless, with each power-up and the set pieces.</summary>
+public class LevelDesign
+{
+	public class Placement
+	{
+		public int module;
+		public Lane lane;
+		public int point;
+		public string item;
+	}
+
+	public int totalModules;
+	public readonly List<KeyValuePair<int, string>> modules = new List<KeyValuePair<int, string>>();
+	public readonly List<Placement> obstacles = new List<Placement>();
+	public readonly List<Placement> pickups = new List<Placement>();
+	public readonly List<Placement> powerUps = new List<Placement>();
+	public List<GameEventTrigger> events = new List<GameEventTrigger>();
+	public List<Tutorial> tutorials;
+
+	public static LevelDesign For(string levelFile)
+	{
+		LevelDesign d = new LevelDesign();
+		switch (levelFile)
+		{
+			case "Level01":
+				d.totalModules = 6;
+				Place(d.powerUps, 1, Lane.Center, 5, "magnetPowerUp");
+				Place(d.obstacles, 2, Lane.Left, 5, "barrier");
+				Place(d.obstacles, 3, Lane.Right, 6, "guard");
+				Place(d.pickups, 4, Lane.Center, 3, "surpriseGift");
+				break;
+			case "Level02":
+				d.totalModules = 15;
+				string[] course = { "jumpFancy", "pit", "dodgeDown", "vault", "pushOut", "showcase", "gapRail", "suspendSwipe" };
+				for (int i = 0; i < course.Length; i++)
+					d.modules.Add(new KeyValuePair<int, string>(6 + i, course[i]));
+				d.tutorials = new List<Tutorial>();
+				Teach(d, 2, "tutorialLeft", 1, TutorialType.SwipeLeft, "Swipe left to dodge");
+				Teach(d, 3, "tutorialJump", 2, TutorialType.SwipeUp, "Swipe up to jump");
+				Teach(d, 4, "tutorialSlide", 3, TutorialType.SwipeDown, "Swipe down to slide");
+				break;
+			default:
+				d.totalModules = 0;
+				d.modules.Add(new KeyValuePair<int, string>(2, "cornerRight"));
+				// One of each power-up, four modules apart, so each runs out before the next (the speed last: it refuses
+				// some of the others while it runs).
+				string[] items = { "magnetPowerUp", "multiplierPowerUp", "shieldPowerUp", "leapPowerUp", "stompPowerUp", "flythroughPowerUp", "speedPowerUp" };
+				for (int i = 0; i < items.Length; i++)
+					Place(d.powerUps, 1 + 4 * i, Lane.Center, 5, items[i]);
+				break;
+		}
+		return d;
+	}
+
+	/// <summary>A tutorial module at a place in the level and the tutorial its trigger plays: the game slowed down
+	/// with the message, until the input it asks for.</summary>
+	static void Teach(LevelDesign d, int module, string name, int id, TutorialType type, string text)
+	{
+		d.modules.Add(new KeyValuePair<int, string>(module, name));
+		Tutorial t = new Tutorial();
+		t.tutorialID = id;
+		t.type = type;
+		t.tutorialText = text;
+		t.suspendOtherInputs = true;
+		t.duration = 4f;
+		t.timeScale = 0.1f;
+		d.tutorials.Add(t);
+	}
+
+	static void Place(List<Placement> list, int module, Lane lane, int point, string item)
+	{
+		Placement p = new Placement();
+		p.module = module;
+		p.lane = lane;
+		p.point = point;
+		p.item = item;
+		list.Add(p);
+	}
+}

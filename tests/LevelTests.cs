@@ -1,0 +1,405 @@
+using System;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
+
+/// <summary>The jobs of a level scene, each from the start of the game with the level loaded by name (as the menu's
+/// level tap loads it): Level01 is short and ends, Level02 has the tutorials, Level03 is endless.</summary>
+public class LevelTests
+{
+	/// <summary>Boots to the intro, lets the caller set what the player did before, then loads the level and waits
+	/// until the runner has spawned and the start menu shows.</summary>
+	static Run Level(string level, Action before = null)
+	{
+		Run run = new Run();
+		run.WaitForScene("Intro", 10f);
+		if (before != null)
+			before();
+		Engine.LoadScene(level);
+		run.Wait(3f);
+		return run;
+	}
+
+	static GameState State
+	{
+		get { return Singlet<GameState>.Instance; }
+	}
+
+	static CharacterMotor Runner
+	{
+		get { return State.playerMotor; }
+	}
+
+	/// <summary>Runs frames until the condition holds, or fails after the limit.</summary>
+	static void Until(Run run, Func<bool> condition, float limitSeconds, string what)
+	{
+		for (float t = 0f; !condition(); t += 0.1f)
+		{
+			Assert.True(t < limitSeconds, "no " + what + " within " + limitSeconds + " s");
+			run.Wait(0.1f);
+		}
+	}
+
+	static void UntilZ(Run run, float z)
+	{
+		Until(run, () => Runner.transform.position.z >= z, 10f, "z " + z);
+	}
+
+	static void Do(Run run, params string[] commands)
+	{
+		foreach (string c in commands)
+			run.host.Run(c);
+	}
+
+	[Fact]
+	public void TheStartMenuShowsAfterTheSpawnAndItsTapStartsTheRun()
+	{
+		using (Run run = Level("Level01"))
+		{
+			Assert.Contains("StartText: Tap to start", run.host.Screen());
+			Assert.False(State.gameStarted);
+			Do(run, "tap StartButton", "wait 2");
+			Assert.True(State.gameStarted);
+			Assert.True(Runner.state.running);
+			Assert.InRange(State.playStats.distance, 15f, 25f);
+			Assert.DoesNotContain("Tap to start", run.host.Screen());
+		}
+	}
+
+	[Fact]
+	public void SwipesChangeLaneJumpSlideAndTurnTheCornerAndTheBackKeyPauses()
+	{
+		using (Run run = Level("Level03"))
+		{
+			Do(run, "tap StartButton", "wait 1", "swipe right", "wait 0.5");
+			Assert.Equal(1, Runner.currentLane);
+			Assert.Equal(LevelPrefabs.LaneWidth, Runner.transform.position.x, 2);
+			Do(run, "swipe left", "wait 0.4", "swipe left", "wait 0.4");
+			Assert.Equal(-LevelPrefabs.LaneWidth, Runner.transform.position.x, 2);
+			Do(run, "swipe up");
+			Assert.True(Runner.transform.position.y > 0.3f);
+			Do(run, "wait 1", "swipe down");
+			Assert.True(Runner.state.dodgeDownActive);
+			// The corner of module 2 turns right at z 50: its trigger readies the turn that the swipe makes.
+			Do(run, "wait 0.7", "swipe right", "wait 1");
+			Assert.Equal(Vector3.right, Runner.moveDirection);
+			Assert.Equal(50f + LevelPrefabs.LaneWidth, Runner.transform.position.z, 1);
+			Assert.False(Runner.state.dead);
+			Do(run, "key Escape");
+			Assert.True(State.gamePaused);
+			Assert.Equal(0f, Time.timeScale);
+			Do(run, "key Escape", "wait 2");
+			Assert.False(State.gamePaused);
+			PlayStats s = State.playStats;
+			Assert.Equal(new[] { 2, 2, 1, 1 }, new int[] { s.swipeRight, s.swipeLeft, s.swipeUp, s.swipeDown });
+		}
+	}
+
+	[Fact]
+	public void StarsAndScoreCountOnTheHudAndTheStreakLocksTheStarMeter()
+	{
+		using (Run run = Level("Level01"))
+		{
+			Do(run, "tap StartButton", "wait 11");
+			PlayStats s = State.playStats;
+			Assert.InRange(s.stars, 50, 70);
+			Assert.True(s.score >= s.stars + (int)s.distance - 1);
+			string screen = run.host.Screen();
+			Assert.Contains("Stars: " + s.stars, screen);
+			Assert.Contains("Score: " + s.score, screen);
+			Assert.True(State.starStreakLock >= 0);
+			Assert.True(GameObject.Find("StarMeter").GetComponent<UnityEngine.UI.Button>().interactable);
+		}
+	}
+
+	[Fact]
+	public void PauseShowsTheMenuResumeCountsDownAndQuitBanksTheScoreInTheMenu()
+	{
+		using (Run run = Level("Level01"))
+		{
+			Do(run, "tap StartButton", "wait 2", "tap PauseButton");
+			Assert.Equal(0f, Time.timeScale);
+			Assert.Contains("ObjectiveText: Collect 10 stars", run.host.Screen());
+			Do(run, "tap ResumeButton", "wait 1");
+			Assert.True(State.gamePaused);
+			Do(run, "wait 1");
+			Assert.False(State.gamePaused);
+			Assert.Equal(1f, Time.timeScale);
+			Do(run, "tap PauseButton", "tap QuitButton");
+			int score = State.playStats.score;
+			Assert.True(score > 0);
+			run.WaitForScene("Menu", 5f);
+			Assert.Equal(score, PlayerPrefs.GetInt("score"));
+			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
+		}
+	}
+
+	[Fact]
+	public void DeathOpensTheReviveMenuWhereRevivesOrAWatchedAdRevive()
+	{
+		// The menu sets up the rewarded videos once a level is completed.
+		using (Run run = Level("Level01", () => UnityEngine.Advertisements.Advertisement.Initialize("game", false)))
+		{
+			// The barrier stands in the left lane at z 51.
+			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3");
+			Assert.True(Runner.state.dead);
+			string screen = run.host.Screen();
+			Assert.Contains("RevivesNeeded: 1", screen);
+			Assert.Contains("RevivesHave: 30", screen);
+			Do(run, "tap ReviveButton", "wait 2");
+			Assert.Equal(29, PlayerPrefs.GetInt("playerRevives"));
+			Assert.True(Runner.state.running);
+			// The guard stands in the right lane at z 73; the second revive costs 2, and the ad pays it.
+			while (Runner.transform.position.z < 64f)
+				run.Wait(0.1f);
+			Do(run, "swipe right", "wait 2");
+			Assert.True(Runner.state.dead);
+			Assert.Contains("RevivesNeeded: 2", run.host.Screen());
+			Do(run, "tap WatchAdButton", "wait 2");
+			Assert.Equal(29, PlayerPrefs.GetInt("playerRevives"));
+			Assert.Equal(2, State.playStats.revives);
+			Assert.True(Runner.state.running);
+		}
+	}
+
+	[Fact]
+	public void WithoutRevivesTheBuyIsRefusedAndTheTimerRunsOutToTheReplayMenuWhoseReplayRestarts()
+	{
+		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("playerRevives", 0)))
+		{
+			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3", "tap ReviveButton");
+			Assert.Contains(run.log, l => l.StartsWith("[dialog] No more revives available."));
+			Do(run, "tap OK", "wait 2");
+			Assert.True(Runner.state.dead);
+			Do(run, "wait 4");
+			Assert.Contains("ReplayText: Try again?", run.host.Screen());
+			Assert.False(State.gameStarted);
+			Assert.Equal(0f, Time.timeScale);
+			Do(run, "tap ReplayButton", "wait 3");
+			Assert.Equal("Level01", Application.loadedLevelName);
+			Assert.Equal(1, PlayerPrefs.GetInt("lifetimeReplayCount"));
+			Assert.Equal(1, State.playStats.replays);
+			Assert.Contains("StartText: Tap to start", run.host.Screen());
+		}
+	}
+
+	static int Scalar(string query)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		int value = db.ExecuteScalar(query);
+		db.CloseSqlConnection();
+		return value;
+	}
+
+	[Fact]
+	public void TheEndMarksTheLevelCompletedOpensTheChestShowsTheObjectivesAndGoesOnToTheMenu()
+	{
+		using (Run run = Level("Level01"))
+		{
+			Do(run, "tap StartButton", "wait 25");
+			Assert.Equal(1, Scalar("SELECT LevelCompleted FROM Levels WHERE LevelFile = 'Level01'"));
+			// The chest of the gift picked up on module 4: every star tapped shows the prize.
+			int stars = State.playStats.stars;
+			Do(run, "tap SurpriseStar1", "tap SurpriseStar2", "tap SurpriseStar3", "wait 5");
+			string screen = run.host.Screen();
+			if (screen.Contains("WinDescription: 100 stars!"))
+				Assert.Equal(stars + 100, State.playStats.stars);
+			else if (screen.Contains("WinDescription: A magnet!"))
+				Assert.Equal(1, PlayerPrefs.GetInt("Magnet"));
+			else
+			{
+				Assert.Contains("WinDescription: A shield!", screen);
+				Assert.Equal(1, PlayerPrefs.GetInt("Shield"));
+			}
+			Do(run, "tap SurpriseContinueButton", "wait 5");
+			screen = run.host.Screen();
+			Assert.Contains("ObjectiveText: Collect 10 stars", screen);
+			Assert.Contains("ObjectiveText: Score 500 points", screen);
+			Assert.Contains("StarsCollectedCount: " + State.playStats.stars, screen);
+			Assert.Equal(1, Scalar("SELECT ObjectiveComplete FROM LevelObjectives WHERE ObjectiveID = 1"));
+			Assert.Equal(0, Scalar("SELECT ObjectiveComplete FROM LevelObjectives WHERE ObjectiveID = 2"));
+			Assert.Equal(2000, State.playStats.bonusScore);
+			Assert.Equal(State.playStats.stars, PlayerPrefs.GetInt("stars"));
+			Assert.Equal(State.playStats.score, PlayerPrefs.GetInt("score"));
+			Do(run, "tap ContinueButton");
+			run.WaitForScene("Menu", 5f);
+		}
+	}
+
+	[Fact]
+	public void AnEndlessRunEndsWhenTheReviveTimerRunsOutWithItsResults()
+	{
+		using (Run run = Level("Level03"))
+		{
+			// No turn at the corner of module 2: its wall ends the run.
+			Do(run, "tap StartButton", "wait 7");
+			Assert.True(Runner.state.dead);
+			Do(run, "wait 12");
+			PlayStats s = State.playStats;
+			string screen = run.host.Screen();
+			Assert.Contains("EndlessDistance: " + (int)s.distance, screen);
+			Assert.Contains("EndlessStars: " + s.stars, screen);
+			Assert.Contains("EndlessScore: " + s.score, screen);
+			Assert.Equal(s.stars, PlayerPrefs.GetInt("stars"));
+			Assert.Equal(0, Scalar("SELECT LevelCompleted FROM Levels WHERE LevelFile = 'Level03'"));
+			Do(run, "tap EndlessContinueButton");
+			run.WaitForScene("Menu", 5f);
+		}
+	}
+
+	[Fact]
+	public void EachPowerUpPickedUpOnTheWayWorks()
+	{
+		using (Run run = Level("Level03"))
+		{
+			Do(run, "tap StartButton", "wait 4.4", "swipe right");
+			PowerUpper powers = Runner.powerUpper;
+			foreach (ItemType type in new[] { ItemType.Magnet, ItemType.Multiplier, ItemType.Shield, ItemType.Leap, ItemType.Stomp, ItemType.Flythrough, ItemType.Speed })
+			{
+				Until(run, () => powers.IsPowerActive(type), 15f, type + " power-up");
+				if (type == ItemType.Multiplier)
+					Assert.Equal(2, State.starMultiplier);
+				if (type == ItemType.Leap)
+					Until(run, () => Runner.transform.position.y > 5f, 1f, "leap");
+				if (type == ItemType.Speed)
+					Assert.Equal(2f, Runner.speedMultiplier);
+			}
+			PlayStats s = State.playStats;
+			Assert.Equal(new[] { 1, 1, 1, 1, 1, 1 }, new int[] { s.magnets, s.multipliers, s.shields, s.rocketBoosts, s.stomps, s.starSpeed });
+			Assert.False(Runner.state.dead);
+		}
+	}
+
+	[Fact]
+	public void AtCharacterLevelSixATapShootsAStarThatTakesTheGuardDown()
+	{
+		// Six levels of score multiplier make a character of level 6, who shoots.
+		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
+		{
+			Assert.Equal(6, State.characterLevel);
+			Do(run, "tap StartButton");
+			Until(run, () => Runner.transform.position.z > 60f, 10f, "guard in range");
+			Do(run, "tap Screen", "wait 0.5");
+			Assert.Equal(1, State.playStats.guards);
+			Assert.Equal(1, State.playStats.enemies);
+			Do(run, "swipe right", "wait 2");
+			Assert.False(Runner.state.dead);
+		}
+	}
+
+	[Fact]
+	public void TheHudButtonsUseTheStoredPowerUpsAndTheFullStarMeterGivesABoost()
+	{
+		using (Run run = Level("Level01", () => { PlayerPrefs.SetInt("Shield", 1); PlayerPrefs.SetInt("Speed", 1); }))
+		{
+			Do(run, "tap StartButton", "wait 1");
+			Assert.Contains("ShieldCount: 1", run.host.Screen());
+			Do(run, "tap ShieldButton");
+			Assert.True(Runner.powerUpper.IsPowerActive(ItemType.Shield));
+			Assert.Equal(0, PlayerPrefs.GetInt("Shield"));
+			Assert.DoesNotContain("ShieldCount", run.host.Screen());
+			Until(run, () => State.starStreakLock >= 0, 12f, "star meter lock");
+			Do(run, "tap StarMeter");
+			Assert.True(Runner.powerUpper.IsSpeedActive());
+			Assert.Equal(1, State.playStats.starSpeed);
+			Do(run, "tap SpeedBoostButton");
+			Assert.Equal(0, PlayerPrefs.GetInt("Speed"));
+			Assert.Equal(2, State.playStats.starSpeed);
+		}
+	}
+
+	[Fact]
+	public void TheObjectiveMetersFillDuringTheRunAndOpenThePauseWindowWithTheObjectives()
+	{
+		using (Run run = Level("Level01"))
+		{
+			Do(run, "tap StartButton", "wait 0.5");
+			Transform hud = GameObject.Find("ObjectiveMeters").transform;
+			UIObjectiveMeter stars = hud.GetChild(0).GetComponent<UIObjectiveMeter>();
+			UIObjectiveMeter score = hud.GetChild(1).GetComponent<UIObjectiveMeter>();
+			Assert.False(stars.completeStar.activeSelf);
+			Until(run, () => State.playStats.stars >= 10, 5f, "10 stars");
+			Do(run, "wait 0.1");
+			Assert.True(stars.completeStar.activeSelf);
+			Assert.False(score.completeStar.activeSelf);
+			Do(run, "tap objectivesButton");
+			Assert.True(State.gamePaused);
+			string screen = run.host.Screen();
+			Assert.Contains("ObjectiveText: Collect 10 stars", screen);
+			Assert.Contains("ObjectiveText: Score 500 points", screen);
+		}
+	}
+
+	[Fact]
+	public void TheTutorialsSlowTheGameUntilTheirSwipeAndTheGaugeMeasuresUntilTheStart()
+	{
+		using (Run run = Level("Level02"))
+		{
+			SwipeGesture swipe = UnityEngine.Object.FindObjectOfType<GameInputHandler>().swipeGesture;
+			Assert.True(UnityEngine.Object.FindObjectOfType<SwipeSensitivityGauge>().gauging);
+			Do(run, "tap StartButton");
+			Assert.False(UnityEngine.Object.FindObjectOfType<SwipeSensitivityGauge>().gauging);
+			Assert.Equal(GameParameters.Instance.swipeTime, swipe.SwipeTime);
+			TutorialManager tutorials = State.tutorial;
+			foreach (string input in new[] { "left", "up", "down" })
+			{
+				Until(run, () => tutorials.playing, 12f, "tutorial " + input);
+				Assert.Equal(0.1f, Time.timeScale, 3);
+				Assert.Contains("textObject: Swipe " + input, run.host.Screen());
+				Do(run, "swipe " + input);
+				Assert.False(tutorials.playing);
+				Assert.Equal(1f, Time.timeScale);
+			}
+			Assert.True(tutorials.tutorials.TrueForAll(t => t.completed));
+			Do(run, "wait 3");
+			Assert.False(Runner.state.dead);
+		}
+	}
+
+	[Fact]
+	public void TheSetPiecesOfTheCourseWorkOnTheRunner()
+	{
+		using (Run run = Level("Level02"))
+		{
+			Do(run, "tap StartButton");
+			foreach (string input in new[] { "left", "up", "down" })
+			{
+				Until(run, () => State.tutorial.playing, 12f, "tutorial");
+				Do(run, "swipe " + input);
+			}
+			// Module 6 (z 120): the jump is the fancy one.
+			UntilZ(run, 124f);
+			Do(run, "swipe up");
+			Assert.True(Runner.animator.GetBool(HashIDs.jumpFancy));
+			// 7: a pit from z 149 to 152 to jump; 8: the trigger at z 166 makes the runner slide under the bar.
+			UntilZ(run, 147f);
+			Do(run, "swipe up");
+			UntilZ(run, 166.5f);
+			Assert.True(Runner.state.dodgeDownActive);
+			// 9: the jump in the vault zone carries the runner over the wall at z 190.
+			UntilZ(run, 184f);
+			Do(run, "swipe up");
+			Assert.True(Runner.animator.GetBool(HashIDs.vault));
+			Assert.True(Runner.tweenManager.tweening);
+			// 10: the trigger at z 204 makes the runner jump the hurdle.
+			UntilZ(run, 205f);
+			Assert.True(Runner.transform.position.y > 0.5f);
+			// 11: the camera closes in, a collectable is credited and ten released stars fly to the runner.
+			UntilZ(run, 229f);
+			Assert.Equal(2f, Runner.cameraController.height);
+			Assert.Equal(1, State.playStats.collectableItems);
+			int stars = State.playStats.stars;
+			UntilZ(run, 240f);
+			Assert.True(State.playStats.stars >= stars + 10);
+			// 12: the rail at z 250 hurts who does not jump it; 13: past z 264 the swipes no longer steer.
+			UntilZ(run, 247.5f);
+			Do(run, "swipe up");
+			UntilZ(run, 266f);
+			int lane = Runner.currentLane;
+			Do(run, "swipe right", "wait 0.5");
+			Assert.Equal(lane, Runner.currentLane);
+			Assert.False(Runner.state.dead);
+		}
+	}
+}

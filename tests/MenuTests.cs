@@ -1,0 +1,358 @@
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
+
+/// <summary>The menu's jobs, each from the start of the game: the level map, the daily prize, the characters, the
+/// store, the prompts, the help window's settings, the promo codes, stamina and the resolution check.</summary>
+public class MenuTests
+{
+	/// <summary>The menu settings of GameParameters that these jobs need on.</summary>
+	static void Settings()
+	{
+		GameParameters p = Resources.Load<GameParameters>("GameParameters");
+		foreach (string on in new[] { "m_googlePromoCodeActive", "m_googleMenuStoreActive", "m_googleMenuFriendsActive", "m_googleAdjustResolution", "m_googleUseStamina" })
+			Set(p, on, true);
+		Set(p, "m_rateGameAfterLevel", new[] { 1, 3, 5 });
+	}
+
+	static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	/// <summary>Boots to the menu, with the intro already seen (so the menu's buttons take taps at once) and what
+	/// the player did before (PlayerPrefs, DB) set while the intro plays.</summary>
+	static void Boot(Run run, Action atIntro)
+	{
+		Settings();
+		run.WaitForScene("Intro", 10f);
+		PlayerPrefs.SetBool("introPlayed", true);
+		if (atIntro != null)
+			atIntro();
+		run.WaitForScene("Menu", 20f);
+		run.Wait(1.5f);
+	}
+
+	static Run Menu(Action atIntro = null, bool online = false)
+	{
+		Run run = new Run(online);
+		Boot(run, atIntro);
+		return run;
+	}
+
+	static void Restart(Run run, Action atIntro = null)
+	{
+		run.host.Stop();
+		run.host.Start();
+		Boot(run, atIntro);
+	}
+
+	static void Sql(string statement)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		db.ExecuteNonQuery(statement);
+		db.CloseSqlConnection();
+	}
+
+	static int Scalar(string query)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		int value = db.ExecuteScalar(query);
+		db.CloseSqlConnection();
+		return value;
+	}
+
+	/// <summary>Levels up to this LevelOrder completed, and the character's level-up for them already seen.</summary>
+	static void Completed(int levels)
+	{
+		Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= " + levels);
+		PlayerPrefs.SetInt("lastLevelUpPlayed", levels + 1);
+	}
+
+	static string TextOf(string name)
+	{
+		return GameObject.Find(name).GetComponent<Text>().text;
+	}
+
+	static bool Active(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		return go != null && go.activeInHierarchy;
+	}
+
+	[Fact]
+	public void TappingALevelOnTheMapLoadsItsScene()
+	{
+		using (Run run = Menu())
+		{
+			run.host.Run("tap LevelPoint(Clone)");
+			run.Wait(5f);
+			Assert.Equal("Level01", Application.loadedLevelName);
+			Assert.Equal((int)GameFlowAction.ToLevel, PlayerPrefs.GetInt("lastGameFlowAction"));
+		}
+	}
+
+	[Fact]
+	public void TheMapPansAndUnlocksTheNextConstellation()
+	{
+		using (Run run = Menu(() =>
+		{
+			Completed(2);
+			Sql("UPDATE LevelObjectives SET ObjectiveComplete = 1 WHERE ObjectiveID = 1");
+			PlayerPrefs.SetInt("levelCompleted", 1);
+			PlayerPrefs.SetInt("lastCompletedLevelID", 2);
+		}))
+		{
+			run.Wait(12f);
+			Assert.True(Active("Cassiopeia"));
+			Transform cam = Camera.main.transform;
+			float x = cam.position.x;
+			run.host.Run("swipe right");
+			Assert.True(cam.position.x < x - 0.1f, "the map camera moved " + (cam.position.x - x));
+		}
+	}
+
+	[Fact]
+	public void TheDailyPrizeIsPickedUpOncePerDay()
+	{
+		using (Run run = Menu(() => PlayerPrefs.SetString("dailyPrizeLastPickupDate", DateTime.Now.AddDays(-1).ToShortDateString())))
+		{
+			run.Wait(3f);
+			run.host.Run("tap DailyPrize");
+			// The prize flies in for about 4.3 s, then stars count up over 2 s.
+			run.Wait(8f);
+			Assert.Equal(DateTime.Now.ToShortDateString(), PlayerPrefs.GetString("dailyPrizeLastPickupDate"));
+			Assert.True(PlayerPrefs.GetInt("stars") == 500 ^ PlayerPrefs.GetInt("Shield") == 1);
+		}
+	}
+
+	[Fact]
+	public void ACharacterIsUnlockedWithStarsAndRefusedWhenTheyAreShort()
+	{
+		using (Run run = Menu(() => PlayerPrefs.SetInt("stars", 4000)))
+		{
+			run.host.Run("tap player01HiRes(Clone)");
+			run.Wait(2f);
+			Assert.Equal("Orion", TextOf("CharacterName"));
+			Assert.Equal("5,000", TextOf("CharacterPrice"));
+			run.host.Run("tap BuyCharacterButton");
+			Assert.Equal("Not enough stars.", TextOf("Message"));
+			Assert.Equal(0, Scalar("SELECT CharacterActive FROM Characters WHERE Character = 'player01'"));
+
+			Restart(run, () => PlayerPrefs.SetInt("stars", 6000));
+			run.host.Run("tap player01HiRes(Clone)");
+			run.Wait(2f);
+			run.host.Run("tap BuyCharacterButton");
+			run.Wait(1f);
+			Assert.Equal(1, Scalar("SELECT CharacterActive FROM Characters WHERE Character = 'player01'"));
+			Assert.Equal("player01", PlayerPrefs.GetString("selectedCharacter"));
+			Assert.Equal(1000, PlayerPrefs.GetInt("stars"));
+		}
+	}
+
+	[Fact]
+	public void CompletingALevelLevelsTheCharacterUpInTheMenu()
+	{
+		using (Run run = Menu(() => Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder = 1")))
+		{
+			run.Wait(6f);
+			Assert.Equal(2, PlayerPrefs.GetInt("lastLevelUpPlayed"));
+			Assert.Equal("2", GameObject.Find("CharacterLevel").GetComponent<TextMesh>().text);
+		}
+	}
+
+	[Fact]
+	public void AnUpgradeIsBoughtWithStarsInTheStore()
+	{
+		using (Run run = Menu(() =>
+		{
+			Completed(2);
+			PlayerPrefs.SetInt("stars", 600);
+		}))
+		{
+			run.host.Run("tap ShopButton");
+			run.host.Run("tap BuyUpgradeButton");
+			Assert.Equal(1, Scalar("SELECT Upgraded FROM Upgrades WHERE UpgradeID = 1"));
+			Assert.Equal(100, PlayerPrefs.GetInt("stars"));
+			run.Wait(1f);
+			// The next tier costs 1,000: refused.
+			run.host.Run("tap BuyUpgradeButton");
+			Assert.Equal(0, Scalar("SELECT Upgraded FROM Upgrades WHERE UpgradeID = 2"));
+			Assert.Equal("Not enough stars.", TextOf("Message"));
+		}
+	}
+
+	[Fact]
+	public void PowerUpsAndRevivesAreBoughtWithStarsInTheStore()
+	{
+		using (Run run = Menu(() =>
+		{
+			Completed(2);
+			PlayerPrefs.SetInt("stars", 1000);
+		}))
+		{
+			// The store opens on the first visit; its items are listed from the next one.
+			run.host.Run("tap ShopButton");
+			run.host.Run("tap CloseShopButton");
+			run.host.Run("tap ShopButton");
+			run.host.Run("tap BuyPowerupButton");
+			run.host.Run("tap BuyOtherButton");
+			run.Wait(1f);
+			Assert.Equal(3, PlayerPrefs.GetInt("Shield"));
+			Assert.Equal(33, PlayerPrefs.GetInt("playerRevives"));
+			Assert.Equal(300, PlayerPrefs.GetInt("stars"));
+			run.host.Run("tap CloseShopButton");
+			Assert.Equal("33", TextOf("ReviveCount"));
+		}
+	}
+
+	[Fact]
+	public void TheMenuAsksToRateTheGameOnceTheLevelIsReached()
+	{
+		using (Run run = Menu(() =>
+		{
+			Completed(1);
+			PlayerPrefs.SetInt("ratePopUpLevel", 1);
+		}, online: true))
+		{
+			run.Wait(3f);
+			Assert.Equal("Enjoying the game? Please rate it!", TextOf("Message"));
+			run.host.Run("tap YES");
+			Assert.True(PlayerPrefs.GetBool("ratedGame", false));
+			Assert.Equal(10000, PlayerPrefs.GetInt("ratePopUpLevel"));
+			Assert.StartsWith("market://details?id=", Application.openedUrls[Application.openedUrls.Count - 1]);
+		}
+	}
+
+	[Fact]
+	public void SoundAndMusicStayMutedAcrossARestart()
+	{
+		using (Run run = Menu())
+		{
+			run.host.Run("tap HelpButton");
+			run.host.Run("tap SoundButton");
+			run.host.Run("tap MusicButton");
+			Assert.True(PlayerPrefs.GetBool("soundMuted", false));
+			Assert.True(PlayerPrefs.GetBool("musicMuted", false));
+			Assert.Contains("EventSounds", Sounds.MutedBuses);
+
+			Restart(run);
+			Assert.True(GameState.Instance.soundMuted);
+			Assert.True(GameState.Instance.musicMuted);
+			Assert.Contains("PlayerSounds", Sounds.MutedBuses);
+		}
+	}
+
+	[Fact]
+	public void TheLanguageFollowsTheDeviceAndCanBeChosenInTheHelpWindow()
+	{
+		Application.systemLanguage = SystemLanguage.French;
+		try
+		{
+			using (Run run = Menu())
+			{
+				Assert.Equal("La première coureuse.", TextOf("CharacterDescription"));
+				run.host.Run("tap HelpButton");
+				// The list: the template, then English and French (on, the language in use).
+				UIInput.Click(GameObject.Find("Languages").transform.GetChild(1).gameObject);
+				run.Wait(0.5f);
+				Assert.Equal("Passer en English ?", TextOf("Message"));
+				UIInput.Click(GameObject.Find("YES"));
+				Assert.Equal("en", PlayerPrefs.GetString("systemLanguage"));
+				// The menu is loaded anew in the chosen language.
+				run.Wait(2f);
+				Assert.Equal("The first runner.", TextOf("CharacterDescription"));
+			}
+		}
+		finally
+		{
+			Application.systemLanguage = SystemLanguage.English;
+		}
+	}
+
+	[Fact]
+	public void HelpCreditsAndLinksOpenAndTheBackKeyLeavesTheGame()
+	{
+		using (Run run = Menu())
+		{
+			run.host.Run("tap HelpButton");
+			run.host.Run("tap CreditsButton");
+			Assert.True(Active("CreditsText"));
+			run.host.Run("tap CreditsBackButton");
+			run.host.Run("tap FacebookLinkButton");
+			Assert.Contains("https://www.facebook.example/game", Application.openedUrls);
+			run.host.Run("key Escape");
+			Assert.False(Active("HelpWindow"));
+			run.host.Run("key Escape");
+			Assert.Equal("Leave the game?", TextOf("Message"));
+			run.host.Run("tap OK");
+			Assert.True(Application.quitRequested);
+		}
+	}
+
+	[Fact]
+	public void AGoodPromoCodeUnlocksACharacterAndAWrongOneIsRefused()
+	{
+		using (Run run = Menu())
+		{
+			run.host.Run("tap HelpButton");
+			run.host.Run("tap PromoCodeButton");
+			KeyboardFeed.Type("nosuchcode");
+			run.Wait(0.2f);
+			Assert.Equal("The code NOSUCHCODE is not valid.", TextOf("Message"));
+			run.host.Run("tap OK");
+			run.host.Run("tap PromoCodeButton");
+			KeyboardFeed.Type("orionfree");
+			run.Wait(0.2f);
+			Assert.Equal(1, Scalar("SELECT CharacterActive FROM Characters WHERE Character = 'player01'"));
+			Assert.Equal("You got Orion unlocked!", TextOf("Message"));
+		}
+	}
+
+	[Fact]
+	public void StaminaRechargesOverTimeAndItsButtonLeadsToTheStore()
+	{
+		using (Run run = Menu(() =>
+		{
+			PlayerPrefs.SetInt("stamina", 2);
+			PlayerPrefs.SetLong("staminaChargeStartTime", DateTime.UtcNow.AddMinutes(-45).Ticks);
+		}))
+		{
+			Assert.Equal(3, Count("FullHeart(Clone)"));
+			Assert.Equal(2, Count("EmptyHeart(Clone)"));
+			run.Wait(1.5f);
+			Assert.StartsWith("0:1", TextOf("StaminaTimer"));
+			run.host.Run("tap GetStaminaButton");
+			Assert.Equal("You are out of energy.", TextOf("Message"));
+			run.host.Run("tap YES");
+			Assert.True(Active("ShopWindow"));
+		}
+	}
+
+	static int Count(string name)
+	{
+		int n = 0;
+		foreach (Image image in UnityEngine.Object.FindObjectsOfType<Image>())
+		{
+			if (image.name == name && image.gameObject.activeInHierarchy)
+				n++;
+		}
+		return n;
+	}
+
+	[Fact]
+	public void TheFrameRateMeasuredOnStartingALevelSetsTheResolution()
+	{
+		using (Run run = Menu())
+		{
+			Assert.False(PlayerPrefs.HasKey("screenResMultiplier"));
+			run.host.Run("tap LevelPoint(Clone)");
+			run.Wait(3.5f);
+			Assert.Equal(1f, PlayerPrefs.GetFloat("screenResMultiplier", 0f));
+		}
+	}
+}

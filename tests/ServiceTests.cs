@@ -1,0 +1,248 @@
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.StandIn;
+using Xunit;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
+
+/// <summary>The online jobs: the game servers' stand-in (updates, cloud saves) and the outside services.</summary>
+public class ServiceTests
+{
+	/// <summary>A copy of the host's update folder whose version file names the given app version.</summary>
+	static string UpdatesWithVersion(string version)
+	{
+		string from = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "updates");
+		string to = Path.Combine(Path.GetTempPath(), "game-tests", "updates-" + Guid.NewGuid().ToString("N"));
+		foreach (string file in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+		{
+			string copy = Path.Combine(to, file.Substring(from.Length + 1));
+			Directory.CreateDirectory(Path.GetDirectoryName(copy));
+			File.Copy(file, copy);
+		}
+		File.WriteAllText(Path.Combine(to, "sc", "Android", "versionFile.txt"), version + "\n");
+		return to;
+	}
+
+	/// <summary>Starts the run's game again on a fresh data folder (the game server and its saves stay).</summary>
+	static void Restart(Run run, string updateDir = null)
+	{
+		run.host.Stop();
+		run.host.quit = false;
+		Directory.Delete(run.host.settings.dataDir, true);
+		run.host.settings.dataDir += "-b";
+		if (updateDir != null)
+			run.host.settings.updateDir = updateDir;
+		run.host.Start();
+	}
+
+	/// <summary>Runs to the menu with the intro already seen, so that the menu's buttons take taps at once, and the
+	/// first levels completed before (with the character's level-up for them seen).</summary>
+	static void WaitForMenu(Run run, int levelsCompleted = 0)
+	{
+		run.WaitForScene("Intro", 10f);
+		PlayerPrefs.SetBool("introPlayed", true);
+		if (levelsCompleted > 0)
+		{
+			SQLite db = new SQLite(GameParameters.Instance.dbName);
+			db.ExecuteNonQuery("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= " + levelsCompleted);
+			db.CloseSqlConnection();
+			PlayerPrefs.SetInt("lastLevelUpPlayed", levelsCompleted + 1);
+		}
+		run.WaitForScene("Menu", 20f);
+		run.Wait(1.5f);
+	}
+
+	static void Set(string field, object value)
+	{
+		GameParameters p = Resources.Load<GameParameters>("GameParameters");
+		p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, value);
+	}
+
+	/// <summary>Signs in to the game services from the help window's login button, and closes the dialog that tells it.</summary>
+	static void SignInToGameServices(Run run)
+	{
+		run.host.Run("tap HelpButton");
+		run.host.Run("tap LoginButton");
+		run.Wait(0.5f);
+		run.host.Run("tap OK");
+	}
+
+	static void Do(Run run, params string[] commands)
+	{
+		foreach (string command in commands)
+			run.host.Run(command);
+	}
+
+	/// <summary>From the menu: a run of the first level quit at once (the ad manager comes with the first level and
+	/// sets its ads up from the next scene on), then a run that hits a barrier and lets the revive timer run out, to
+	/// the replay menu; then the replay.</summary>
+	static void DieAndReplay(Run run)
+	{
+		Do(run, "tap LevelPoint(Clone)", "wait 8", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8");
+		Do(run, "tap LevelPoint(Clone)", "wait 8", "tap StartButton", "wait 3", "swipe left", "wait 11");
+		Assert.Contains("ReplayText: Try again?", run.host.Screen());
+		Do(run, "tap ReplayButton", "wait 3");
+	}
+
+	static int Scalar(string query)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		int value = db.ExecuteScalar(query);
+		db.CloseSqlConnection();
+		return value;
+	}
+
+	[Fact]
+	public void Job01_BootOnlineTakesTheDatabaseUpdateFromTheServerThenLoadsTheIntro()
+	{
+		using (Run run = new Run(online: true))
+		{
+			run.WaitForScene("Intro", 10f);
+			Assert.Equal(2, Scalar("PRAGMA user_version"));
+			Assert.Equal(1, Scalar("SELECT COUNT(TipID) FROM Tips WHERE TipID = 3"));
+			Assert.Equal(1, PlayerPrefs.GetInt("dbUpdatesVersion"));
+		}
+	}
+
+	[Fact]
+	public void Job02_ANewerAppVersionOnTheServerAsksToInstallIt_NoGoesOn_YesOpensTheMarketAndQuits()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Restart(run, UpdatesWithVersion("1.1.0"));
+			run.Wait(2);
+			Assert.Equal(GameStrings.Get("DOWNLOADUPDATE"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
+			run.host.Run("tap NO");
+			run.WaitForScene("Intro", 10f);
+
+			Restart(run);
+			run.Wait(2);
+			int opened = Application.openedUrls.Count;
+			run.host.Run("tap YES");
+			run.Wait(1);
+			Assert.StartsWith("market://details?id=", Application.openedUrls[opened]);
+			Assert.True(run.host.quit);
+			Assert.Equal("Boot", Application.loadedLevelName);
+		}
+	}
+
+	[Fact]
+	public void Job35_ProgressSavedToTheCloudIsRestoredOnAFreshDataFolder()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Set("m_googlePromoCodeActive", true);
+			WaitForMenu(run);
+			Singlet<FBFriendScores>.Instance.Init();
+			run.Wait(0.5f);
+			run.host.Run("tap HelpButton");
+			Do(run, "tap PromoCodeButton", "type skiptwo", "tap OK");
+			run.Wait(3);
+			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
+
+			Restart(run);
+			WaitForMenu(run);
+			Assert.Equal(0, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
+			Singlet<FBFriendScores>.Instance.Init();
+			run.Wait(0.5f);
+			run.host.Run("tap HelpButton");
+			run.host.Run("tap RestoreButton");
+			run.host.Run("tap YES");
+			run.Wait(1);
+			Assert.Equal(GameStrings.Get("RESTORESUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
+			run.host.Run("tap OK");
+			run.Wait(3);
+			Assert.Equal("Menu", Application.loadedLevelName);
+			Assert.Equal(2, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
+		}
+	}
+
+	[Fact]
+	public void Job26_ARealMoneyPurchaseIsRefusedUnpaid_APaidOneCreditsTheBundle()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Set("m_googleMenuStoreActive", true);
+			WaitForMenu(run, 2);
+			run.host.Run("tap ShopButton");
+			run.host.Run("tap CloseShopButton");
+			run.host.Run("tap ShopButton");
+			run.host.Run("tap BuyBundleButton");
+			run.Wait(1);
+			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
+			Assert.Equal(30, Singlet<GameState>.Instance.playerRevives);
+			Assert.False(LoadingScreen.Instance.screen.activeSelf);
+
+			Billing.approveNextPurchase = true;
+			run.host.Run("tap BuyBundleButton");
+			run.Wait(1);
+			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
+			Assert.Equal(35, Singlet<GameState>.Instance.playerRevives);
+			Assert.Equal(1, Scalar("SELECT COUNT(TransactionID) FROM Transactions"));
+			run.host.Run("tap CloseShopButton");
+			Assert.Contains("StarCount: 5000", run.host.Screen());
+			Assert.Contains("ReviveCount: 35", run.host.Screen());
+		}
+	}
+
+	[Fact]
+	public void Job34_PlayGamesSignsInAtTheMenuAndGetsTheAchievements_TheHelpWindowSignsOut()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Set("m_googleGameCenterActive", true);
+			WaitForMenu(run, 1);
+			Assert.True(Singlet<GameServices>.Instance.isAuthenticated);
+			Assert.Equal(100.0, SocialAchievements.progress["complete_first_level"]);
+			Assert.Equal(10.0, SocialAchievements.progress["complete_10_levels"]);
+			run.host.Run("tap HelpButton");
+			Assert.Contains("LoginLabel: " + GameStrings.Get("LOGOUT"), run.host.Screen());
+			run.host.Run("tap LoginButton");
+			Assert.False(Singlet<GameServices>.Instance.isAuthenticated);
+			Assert.Equal(GameStrings.Get("LOGGEDOUTOFPLAYSERVICES"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
+			Assert.False(PlayerPrefs.GetBool("initGameServices", true));
+		}
+	}
+
+	[Fact]
+	public void Job40_TheGamesAnalyticsEventsAreKept()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			run.host.Run("tap HelpButton");
+			run.host.Run("tap CloseHelpButton");
+			run.host.Run("tap LevelPoint(Clone)");
+			run.WaitForScene("Level01", 10f);
+			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Enter_Help ended after"));
+			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Main_Menu ended after"));
+			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Level_Started {Level: Level01, Times Level Completed: 0, Character: player00}"));
+		}
+	}
+
+	[Fact]
+	public void Job39_TheReplayMenuShowsABannerAndTheReplayAnInterstitial_NoneAfterAPurchase()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Set("m_googleAdMobActive", true);
+			Set("m_googleMenuStoreActive", true);
+			WaitForMenu(run, 2);
+			int from = run.log.Count;
+			DieAndReplay(run);
+			Assert.Contains("[ads] admob banner shown", run.log.GetRange(from, run.log.Count - from));
+			Assert.Contains(run.log.GetRange(from, run.log.Count - from), l => l.StartsWith("[ads] admob interstitial") && l.EndsWith(" shown"));
+
+			Do(run, "wait 5", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8", "tap ShopButton", "tap CloseShopButton", "tap ShopButton");
+			Billing.approveNextPurchase = true;
+			Do(run, "tap BuyBundleButton", "wait 1");
+			run.host.Stop();
+			run.host.Start();
+			Set("m_googleAdMobActive", true);
+			WaitForMenu(run);
+			from = run.log.Count;
+			DieAndReplay(run);
+			Assert.DoesNotContain(run.log.GetRange(from, run.log.Count - from), l => l.StartsWith("[ads] admob"));
+		}
+	}
+}
