@@ -87,7 +87,7 @@ public class StoreMenu : Singlet<StoreMenu>
 	void Populate(bool forceRepopulate = false)
 	{
 		// Without forceRepopulate this runs only until a successful product load sets populated;
-		// the purchase handlers rely on that and do nothing after the first full load.
+		// the purchase handlers force it, so that the list shows what was bought.
 		if(!populated || forceRepopulate)
 		{
 			if(itemList.Count != 0)
@@ -385,7 +385,7 @@ public class StoreMenu : Singlet<StoreMenu>
 		else
 		{
 			if(Debug.isDebugBuild) Debug.Log("OnItemUpgradeComplete - repopulate");
-			Populate();
+			Populate(true);
 		}
 		
 		MasterAudio.PlaySoundAndForget("fanFare", 1f, null, 0f, "fanFare1");
@@ -393,25 +393,25 @@ public class StoreMenu : Singlet<StoreMenu>
 
 	void OnStarsPurchaseComplete()
 	{
-		Populate();
+		Populate(true);
 		MasterAudio.PlaySoundAndForget("fanFare", 1f, null, 0f, "fanFare1");
 	}
 
 	void OnBundlePurchaseComplete()
 	{
-		Populate();
+		Populate(true);
 		MasterAudio.PlaySoundAndForget("fanFare", 1f, null, 0f, "fanFare1");
 	}
 
 	void OnRevivesPurchaseComplete()
 	{
-		Populate();
+		Populate(true);
 		MasterAudio.PlaySoundAndForget("fanFare", 1f, null, 0f, "fanFare1");
 	}
 	
 	void OnDoublerPurchaseComplete()
 	{
-		Populate();
+		Populate(true);
 		MasterAudio.PlaySoundAndForget("fanFare", 1f, null, 0f, "fanFare1");
 	}
 	

@@ -10,9 +10,9 @@ public class LevelTests
 {
 	/// <summary>Boots to the intro, lets the caller set what the player did before, then loads the level and waits
 	/// until the runner has spawned and the start menu shows.</summary>
-	static Run Level(string level, Action before = null)
+	static Run Level(string level, Action before = null, bool online = false)
 	{
-		Run run = new Run();
+		Run run = new Run(online);
 		run.WaitForScene("Intro", 10f);
 		if (before != null)
 			before();
@@ -166,10 +166,13 @@ public class LevelTests
 	[Fact]
 	public void WithoutRevivesTheBuyIsRefusedAndTheTimerRunsOutToTheReplayMenuWhoseReplayRestarts()
 	{
-		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("playerRevives", 0)))
+		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("playerRevives", 0), true))
 		{
 			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3", "tap ReviveButton");
-			Assert.Contains(run.log, l => l.StartsWith("[dialog] No more revives available."));
+			Assert.Contains(run.log, l => l.StartsWith("[dialog] You have 0 revives. Use 3 Revives of them to continue? $0.49"));
+			Do(run, "tap YES");
+			Assert.Contains(run.log, l => l.StartsWith("[dialog] Not enough stars."));
+			Assert.Equal(0, PlayerPrefs.GetInt("playerRevives"));
 			Do(run, "tap OK", "wait 2");
 			Assert.True(Runner.state.dead);
 			Do(run, "wait 4");
@@ -392,10 +395,23 @@ public class LevelTests
 			int stars = State.playStats.stars;
 			UntilZ(run, 240f);
 			Assert.True(State.playStats.stars >= stars + 10);
-			// 12: the rail at z 250 hurts who does not jump it; 13: past z 264 the swipes no longer steer.
-			UntilZ(run, 247.5f);
-			Do(run, "swipe up");
-			UntilZ(run, 266f);
+			// 12: a head wind slows the runner into a struggle that taps win, with a boost.
+			UntilZ(run, 244f);
+			Assert.True(Runner.state.strugglingWind);
+			for (int i = 0; i < 10; i++)
+				Do(run, "tap Screen");
+			Assert.False(Runner.state.strugglingWind);
+			Assert.Equal(1, State.playStats.starSpeed);
+			// 13: the rail at z 270 (passed boosted); 14: the sinkhole at z 286 holds the runner until taps win.
+			UntilZ(run, 285.5f);
+			Do(run, "wait 0.5");
+			Assert.True(Runner.state.sinking);
+			for (int i = 0; i < 12; i++)
+				Do(run, "tap Screen");
+			Assert.False(Runner.state.sinking);
+			Assert.Equal(2, State.playStats.starSpeed);
+			// 15: past z 304 the swipes no longer steer.
+			UntilZ(run, 306f);
 			int lane = Runner.currentLane;
 			Do(run, "swipe right", "wait 0.5");
 			Assert.Equal(lane, Runner.currentLane);

@@ -203,6 +203,7 @@ public class MenuTests
 			run.host.Run("tap BuyOtherButton");
 			run.Wait(1f);
 			Assert.Equal(3, PlayerPrefs.GetInt("Shield"));
+			Assert.Equal("3", TextOf("HaveCount"));
 			Assert.Equal(33, PlayerPrefs.GetInt("playerRevives"));
 			Assert.Equal(300, PlayerPrefs.GetInt("stars"));
 			run.host.Run("tap CloseShopButton");

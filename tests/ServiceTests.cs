@@ -58,15 +58,6 @@ public class ServiceTests
 		p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, value);
 	}
 
-	/// <summary>Signs in to the game services from the help window's login button, and closes the dialog that tells it.</summary>
-	static void SignInToGameServices(Run run)
-	{
-		run.host.Run("tap HelpButton");
-		run.host.Run("tap LoginButton");
-		run.Wait(0.5f);
-		run.host.Run("tap OK");
-	}
-
 	static void Do(Run run, params string[] commands)
 	{
 		foreach (string command in commands)
@@ -107,9 +98,10 @@ public class ServiceTests
 	[Fact]
 	public void Job02_ANewerAppVersionOnTheServerAsksToInstallIt_NoGoesOn_YesOpensTheMarketAndQuits()
 	{
+		string updates = UpdatesWithVersion("1.1.0");
 		using (Run run = new Run(online: true))
 		{
-			Restart(run, UpdatesWithVersion("1.1.0"));
+			Restart(run, updates);
 			run.Wait(2);
 			Assert.Equal(GameStrings.Get("DOWNLOADUPDATE"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
 			run.host.Run("tap NO");
@@ -124,6 +116,7 @@ public class ServiceTests
 			Assert.True(run.host.quit);
 			Assert.Equal("Boot", Application.loadedLevelName);
 		}
+		Directory.Delete(updates, true);
 	}
 
 	[Fact]
@@ -133,25 +126,19 @@ public class ServiceTests
 		{
 			Set("m_googlePromoCodeActive", true);
 			WaitForMenu(run);
+			// What the friends window's join button does (FBHighScores.FBInit); then levels 1-2 from a promo code,
+			// whose menu reload saves to the cloud.
 			Singlet<FBFriendScores>.Instance.Init();
-			run.Wait(0.5f);
-			run.host.Run("tap HelpButton");
-			Do(run, "tap PromoCodeButton", "type skiptwo", "tap OK");
-			run.Wait(3);
+			Do(run, "wait 0.5", "tap HelpButton", "tap PromoCodeButton", "type skiptwo", "tap OK", "wait 3");
 			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
 
 			Restart(run);
 			WaitForMenu(run);
 			Assert.Equal(0, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
 			Singlet<FBFriendScores>.Instance.Init();
-			run.Wait(0.5f);
-			run.host.Run("tap HelpButton");
-			run.host.Run("tap RestoreButton");
-			run.host.Run("tap YES");
-			run.Wait(1);
+			Do(run, "wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 1");
 			Assert.Equal(GameStrings.Get("RESTORESUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
-			run.host.Run("tap OK");
-			run.Wait(3);
+			Do(run, "tap OK", "wait 3");
 			Assert.Equal("Menu", Application.loadedLevelName);
 			Assert.Equal(2, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
 		}
@@ -164,18 +151,14 @@ public class ServiceTests
 		{
 			Set("m_googleMenuStoreActive", true);
 			WaitForMenu(run, 2);
-			run.host.Run("tap ShopButton");
-			run.host.Run("tap CloseShopButton");
-			run.host.Run("tap ShopButton");
-			run.host.Run("tap BuyBundleButton");
-			run.Wait(1);
+			// The store opens on the first visit; its items are listed from the next one.
+			Do(run, "tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "wait 1");
 			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(30, Singlet<GameState>.Instance.playerRevives);
 			Assert.False(LoadingScreen.Instance.screen.activeSelf);
 
 			Billing.approveNextPurchase = true;
-			run.host.Run("tap BuyBundleButton");
-			run.Wait(1);
+			Do(run, "tap BuyBundleButton", "wait 1");
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(35, Singlet<GameState>.Instance.playerRevives);
 			Assert.Equal(1, Scalar("SELECT COUNT(TransactionID) FROM Transactions"));
@@ -210,9 +193,7 @@ public class ServiceTests
 		using (Run run = new Run(online: true))
 		{
 			WaitForMenu(run, 1);
-			run.host.Run("tap HelpButton");
-			run.host.Run("tap CloseHelpButton");
-			run.host.Run("tap LevelPoint(Clone)");
+			Do(run, "tap HelpButton", "tap CloseHelpButton", "tap LevelPoint(Clone)");
 			run.WaitForScene("Level01", 10f);
 			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Enter_Help ended after"));
 			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Main_Menu ended after"));
@@ -243,6 +224,32 @@ public class ServiceTests
 			from = run.log.Count;
 			DieAndReplay(run);
 			Assert.DoesNotContain(run.log.GetRange(from, run.log.Count - from), l => l.StartsWith("[ads] admob"));
+		}
+	}
+
+	[Fact]
+	public void Job31_FacebookLoginGivesTheStarGiftOnceAndLoadsTheFriendsScores()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run);
+			SocialSettings.AddFriend("f1", "Alice", 1200);
+			SocialSettings.AddFriend("f2", "Bob", 300);
+			// What the friends window's join button does (FBHighScores.FBInit).
+			Singlet<FBFriendScores>.Instance.Init();
+			run.Wait(0.5f);
+			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
+			Assert.True(PlayerPrefs.GetBool("useFacebook"));
+			Assert.True(Singlet<FBFriendScores>.Instance.isScoreLoaded);
+			Assert.Equal(3, SPFacebook.instance.appScores.Count);
+			Assert.Equal(1200, SPFacebook.instance.GetScoreByUserId("f1"));
+
+			Do(run, "tap HelpButton", "tap FacebookLoginButton");
+			Assert.Equal(GameStrings.Get("FBLOGOUTSUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
+			Assert.False(FB.IsLoggedIn);
+			Do(run, "tap OK", "tap FacebookLoginButton", "wait 0.5");
+			Assert.True(FB.IsLoggedIn);
+			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
 		}
 	}
 }

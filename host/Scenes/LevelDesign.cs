@@ -3,7 +3,8 @@ using System.Collections.Generic;
 /// <summary>What each level scene holds, as its inspector would: the number of modules (0: endless), the set-piece
 /// modules at fixed places, the items placed at fixed points, the game events and the tutorials.
 /// Level01: a short level with stars, a power-up, an obstacle, an enemy, a surprise gift and the end.
-/// Level02: the tutorials, then a course of the set pieces. Level03: endless, with each power-up and the set pieces.</summary>
+/// Level02: the tutorials, then a course of the set pieces. Level03: endless, with a corner, each power-up and a game
+/// event that speeds the runner up.</summary>
 public class LevelDesign
 {
 	public class Placement
@@ -35,8 +36,8 @@ public class LevelDesign
 				Place(d.pickups, 4, Lane.Center, 3, "surpriseGift");
 				break;
 			case "Level02":
-				d.totalModules = 15;
-				string[] course = { "jumpFancy", "pit", "dodgeDown", "vault", "pushOut", "showcase", "gapRail", "suspendSwipe" };
+				d.totalModules = 17;
+				string[] course = { "jumpFancy", "pit", "dodgeDown", "vault", "pushOut", "showcase", "windTunnel", "gapRail", "sinkHole", "suspendSwipe" };
 				for (int i = 0; i < course.Length; i++)
 					d.modules.Add(new KeyValuePair<int, string>(6 + i, course[i]));
 				d.tutorials = new List<Tutorial>();
@@ -52,6 +53,14 @@ public class LevelDesign
 				string[] items = { "magnetPowerUp", "multiplierPowerUp", "shieldPowerUp", "leapPowerUp", "stompPowerUp", "flythroughPowerUp", "speedPowerUp" };
 				for (int i = 0; i < items.Length; i++)
 					Place(d.powerUps, 1 + 4 * i, Lane.Center, 5, items[i]);
+				GameEventTrigger faster = new GameEventTrigger();
+				faster.trigger = GameTriggerType.Distance;
+				faster.value = "300";
+				GameEvent speedUp = new GameEvent();
+				speedUp.type = GameEventType.IncreaseCharacterSpeed;
+				speedUp.inputValue = "1";
+				faster.gameEvents = new GameEvent[] { speedUp };
+				d.events.Add(faster);
 				break;
 		}
 		return d;

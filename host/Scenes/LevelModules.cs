@@ -66,10 +66,37 @@ public static class LevelModules
 			release.numberOfItems = 10;
 			release.originOffset = new Vector3(0f, 2f, 4f);
 		});
+		// A head wind that slows the runner into a struggle that taps win (a short boost) and that fails after 6 s.
+		LevelPrefabs.Module("Modules/windTunnel", go =>
+		{
+			GameObject wind = LevelPrefabs.LaneTrigger(go, "wind", 10f, 14f);
+			Struggle(wind, 6f, null);
+			wind.AddComponent<Wind>();
+		});
+		// A sinkhole that pulls the runner down (and drains stars) until taps win, or swallows them.
+		LevelPrefabs.Module("Modules/sinkHole", go =>
+		{
+			GameObject sink = LevelPrefabs.LaneTrigger(go, "sink", 6f, 2f);
+			Struggle(sink, 0f, LevelPrefabs.Child(go, "sinkBottom", new Vector3(0f, -1.5f, 6f)).transform);
+			sink.AddComponent<SinkTrigger>();
+		});
 		// A rail over a gap that hurts who does not jump it.
 		LevelPrefabs.Module("Modules/gapRail", go => LevelPrefabs.LaneTrigger(go, "gapRail", 10f, 2f, 1f).AddComponent<GapRailTrigger>());
 		// Past this trigger the swipes no longer steer.
 		LevelPrefabs.Module("Modules/suspendSwipe", go => LevelPrefabs.LaneTrigger(go, "suspendSwipe", 4f).AddComponent<SuspendSwipeTrigger>());
+	}
+
+	/// <summary>The tap-to-win struggle of a hazard (with the obstacle it counts as): fails after failTime, or at the
+	/// bottom it pulls the runner to; stops the run while it lasts when it pulls.</summary>
+	static void Struggle(GameObject go, float failTime, Transform bottom)
+	{
+		StruggleMiniGame struggle = go.AddComponent<StruggleMiniGame>();
+		struggle.failTime = failTime;
+		struggle.destinationPoint = bottom;
+		struggle.failAtDestinationPoint = bottom != null;
+		struggle.disableRun = struggle.disableJump = struggle.disableLaneChange = bottom != null;
+		Obstacle obstacle = go.AddComponent<Obstacle>();
+		obstacle.allowedRotationIncrement = 0;
 	}
 
 	/// <summary>A tutorial module: the trigger that plays the tutorial and the hazard it teaches to pass.</summary>

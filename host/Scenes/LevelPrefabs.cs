@@ -132,8 +132,8 @@ public static class LevelPrefabs
 		return c;
 	}
 
-	/// <summary>The player's power-ups (PowerUpper instantiates one of each): their trigger spheres, effects and
-	/// progress bars as PowerUp and its kinds look them up.</summary>
+	/// <summary>The player's power-ups (PowerUpper instantiates one of each): their durations, trigger spheres and
+	/// effects as PowerUp and its kinds look them up.</summary>
 	static PowerUp[] PowerUps()
 	{
 		List<PowerUp> list = new List<PowerUp>();
@@ -201,7 +201,6 @@ public static class LevelPrefabs
 			});
 		}
 		Obstacle("Obstacles/barrier", new Vector3(1f, 1f, 1f), null);
-		Obstacle("Obstacles/wall", new Vector3(1f, 3f, 1f), null);
 		Obstacle("Obstacles/guard", new Vector3(1f, 2f, 1f), go =>
 		{
 			BreakableObstacle enemy = go.AddComponent<BreakableObstacle>();
@@ -233,13 +232,11 @@ public static class LevelPrefabs
 
 	// ---- shapes ----
 
-	/// <summary>A prefab, loadable as a GameObject and as its Transform (Resources.Load&lt;Transform&gt;, as the game
-	/// loads modules and items).</summary>
+	/// <summary>A prefab; a world item's own references (its inspector fills them, and the placing code reads them on
+	/// the prefab) point at it.</summary>
 	public static GameObject Prefab(string path, Action<GameObject> build)
 	{
 		GameObject go = Assets.Prefab(path, build);
-		Assets.Register(path, go.transform);
-		// A world item's own references, which its inspector fills and the placing code reads on the prefab.
 		WorldItem item = go.GetComponent<WorldItem>();
 		if (item != null)
 		{

@@ -471,8 +471,12 @@ namespace UnityEngine.StandIn
 				if (!now.ContainsKey(pair.key) && Live(pair.a) && Live(pair.b))
 					Tell(pair, "OnTriggerExit");
 			}
-			foreach (TriggerPair pair in nowOrder)
-				Tell(pair, before.ContainsKey(pair.key) ? "OnTriggerStay" : "OnTriggerEnter");
+			// A handler may switch a collider off and so drop pairs: the loop runs over a copy and skips them.
+			foreach (TriggerPair pair in nowOrder.ToArray())
+			{
+				if (touching.ContainsKey(pair.key))
+					Tell(pair, before.ContainsKey(pair.key) ? "OnTriggerStay" : "OnTriggerEnter");
+			}
 		}
 
 		static void TryPair(List<Shape> shapes, Rigidbody[] body, int i, int j, Dictionary<long, TriggerPair> now, List<TriggerPair> nowOrder)

@@ -108,6 +108,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>3D text. Its size: a line is characterSize * fontSize / 10 world units high (font size 0: 13), a character half that wide; the anchor places the box.</summary>
+	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
 	{
 		public string text = "";
