@@ -72,6 +72,10 @@ public class GameHost
 		Set(p, "m_internetCheckHost", "localhost");
 		Set(p, "m_updateListUrlRoot", "https://" + HostSettings.gameServerHost + "/sc/");
 		Set(p, "m_googleLocalizationActive", true);
+		foreach (string on in new[] { "m_googleMenuStoreActive", "m_googleMenuFriendsActive", "m_googlePromoCodeActive", "m_googleAdjustResolution",
+			"m_googleUseStamina", "m_googleAdMobActive", "m_googleKochavaActive", "m_googleShowFriendProgress" })
+			Set(p, on, true);
+		Set(p, "m_rateGameAfterLevel", new[] { 1, 3, 5 });
 		foreach (KeyValuePair<string, string> param in settings.parameters)
 		{
 			FieldInfo f = typeof(GameParameters).GetField(param.Key, BindingFlags.Instance | BindingFlags.NonPublic);

@@ -169,11 +169,10 @@ public class LevelTests
 		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("playerRevives", 0), true))
 		{
 			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3", "tap ReviveButton");
-			Assert.Contains(run.log, l => l.StartsWith("[dialog] You have 0 revives. Use 3 Revives of them to continue? $0.49"));
-			Do(run, "tap YES");
-			Assert.Contains(run.log, l => l.StartsWith("[dialog] Not enough stars."));
+			Assert.Contains(run.log, l => l.StartsWith("[dialog] You have 0 revives. Use 3 Revives of them to continue? $0.99"));
+			Do(run, "tap YES", "wait 2");
 			Assert.Equal(0, PlayerPrefs.GetInt("playerRevives"));
-			Do(run, "tap OK", "wait 2");
+			Assert.False(LoadingScreen.Instance.screen.activeSelf);
 			Assert.True(Runner.state.dead);
 			Do(run, "wait 4");
 			Assert.Contains("ReplayText: Try again?", run.host.Screen());

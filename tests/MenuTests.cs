@@ -204,10 +204,10 @@ public class MenuTests
 			run.Wait(1f);
 			Assert.Equal(3, PlayerPrefs.GetInt("Shield"));
 			Assert.Equal("3", TextOf("HaveCount"));
-			Assert.Equal(33, PlayerPrefs.GetInt("playerRevives"));
+			Assert.Equal(35, PlayerPrefs.GetInt("playerRevives"));
 			Assert.Equal(300, PlayerPrefs.GetInt("stars"));
 			run.host.Run("tap CloseShopButton");
-			Assert.Equal("33", TextOf("ReviveCount"));
+			Assert.Equal("35", TextOf("ReviveCount"));
 		}
 	}
 

@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>The "Intro" scene: IntroController and the references it uses (the intro character, its animators,
 /// the camera fade, the UI canvas with the tap-to-skip text, the voice-over, the camera transition, the fonts to
-/// cache), the cameras and MasterAudio with the prologue music.</summary>
+/// cache), the cameras, MasterAudio with the prologue music, and the rewarded-video listener.</summary>
 public static class IntroScene
 {
 	public static void Build()
@@ -16,6 +16,8 @@ public static class IntroScene
 		fade.fadePlane.enabled = false;
 
 		MenuParts.Audio("IntroPlaylist", "SGPrologue");
+		// The rewarded-video listener keeps itself across scenes; it reads the settings, which boot has set by now.
+		Scenes.Add<AdsEventListener>("AdsEventListener");
 
 		GameObject character = Scenes.Add("IntroCharacter");
 		Animator animator = character.AddComponent<Animator>();

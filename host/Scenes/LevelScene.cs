@@ -158,7 +158,5 @@ public static class LevelScene
 	{
 		LevelPrefabs.Register();
 		LevelUI.RegisterPrefabs();
-		// The store's list holds the revive pack that the revive menu offers to buy.
-		Billing.AddProduct("revive_pack_small", "$0.49", "3 Revives");
 	}
 }

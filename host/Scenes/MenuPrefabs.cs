@@ -41,12 +41,6 @@ public static class MenuPrefabs
 		Assets.Prefab("Items/dailyStars", go => go.AddComponent<Animator>());
 		Assets.Prefab("Items/dailyShield", go => go.AddComponent<Animator>());
 
-		// The app store's listing of the game's real-money products (Products rows with PaymentTypeID 2): the store
-		// (Store.Init) opens only when the listing has some of them, and then shows the star-priced items too.
-		UnityEngine.StandIn.Billing.AddProduct("stars_10000", "$1.99", "10000 Stars");
-		UnityEngine.StandIn.Billing.AddProduct("revive_pack_big", "$0.99", "10 Revives");
-		UnityEngine.StandIn.Billing.AddProduct("starter_bundle", "$2.99", "Starter bundle");
-
 		StoreItem<UIUpgradeItem>("UI/UpgradeItem", "BuyUpgradeButton", (item, t) =>
 		{
 			item.description = MenuParts.Text("Description", t);

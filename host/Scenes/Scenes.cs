@@ -19,24 +19,39 @@ public static class Scenes
 		}
 		MenuScene.RegisterPrefabs();
 		LevelScene.RegisterPrefabs();
+		ListProducts();
+	}
+
+	/// <summary>The app store's listing of the game's real-money products (Products rows with PaymentTypeID 2), with
+	/// their prices and titles: the store (Store.Init) opens only when the listing has some of them.</summary>
+	static void ListProducts()
+	{
+		Read("SELECT ProductID, ItemPrice, ItemName FROM Products WHERE PaymentTypeID = 2", reader =>
+			Billing.AddProduct(reader.GetString(0), reader.GetFloat(1).ToString("$0.00", System.Globalization.CultureInfo.InvariantCulture), reader.GetString(2)));
 	}
 
 	/// <summary>The level scenes: Levels.LevelFile of the content DB in StreamingAssets.</summary>
 	static List<string> LevelFiles()
 	{
 		List<string> files = new List<string>();
+		Read("SELECT LevelFile FROM Levels ORDER BY LevelOrder", reader => files.Add(reader.GetString(0)));
+		return files;
+	}
+
+	/// <summary>Reads each row of a query of the content DB in StreamingAssets.</summary>
+	static void Read(string query, System.Action<SqliteDataReader> row)
+	{
 		string path = System.IO.Path.Combine(Application.streamingAssetsPath, "data.dat");
 		using (SqliteConnection connection = new SqliteConnection("URI=file:" + path))
 		{
 			connection.Open();
-			using (SqliteCommand command = new SqliteCommand("SELECT LevelFile FROM Levels ORDER BY LevelOrder", connection))
+			using (SqliteCommand command = new SqliteCommand(query, connection))
 			using (SqliteDataReader reader = command.ExecuteReader())
 			{
 				while (reader.Read())
-					files.Add(reader.GetString(0));
+					row(reader);
 			}
 		}
-		return files;
 	}
 
 	/// <summary>A new object in the scene, under a parent if one is given.</summary>

@@ -104,9 +104,9 @@ INSERT INTO Upgrades VALUES (3, 'Magnet', 'Magnet lasts 8 seconds', 'Aimant de 8
 
 CREATE TABLE Products (ItemID INTEGER PRIMARY KEY, ProductID TEXT NOT NULL, AltProductID1 TEXT, ItemName TEXT NOT NULL, ItemName_fr TEXT NOT NULL, ItemDescription TEXT, ItemDescription_fr TEXT, ItemSpecialText TEXT, ItemSpecialText_fr TEXT, ItemImage TEXT, ItemPrice REAL NOT NULL, ItemValue INTEGER NOT NULL, ItemOnSale INTEGER NOT NULL DEFAULT 0, ItemSalePrice REAL, PaymentTypeID INTEGER NOT NULL, ItemActive INTEGER NOT NULL DEFAULT 1, ItemOrder INTEGER NOT NULL, ItemPrefab TEXT NOT NULL, ItemLimitedCount INTEGER NOT NULL DEFAULT 0);
 INSERT INTO Products VALUES (1, 'shield_pack', NULL, 'Shield pack', 'Lot de boucliers', 'Shield', 'Shield', NULL, NULL, 'Shield', 300, 3, 0, NULL, 1, 1, 1, 'PowerupItem', 0);
-INSERT INTO Products VALUES (2, 'revive_pack_small', NULL, '3 Revives', '3 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 400, 3, 0, NULL, 1, 1, 2, 'OtherItem', 0);
+INSERT INTO Products VALUES (2, 'revive_pack_stars', NULL, '5 Revives', '5 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 400, 5, 0, NULL, 1, 1, 2, 'OtherItem', 0);
 INSERT INTO Products VALUES (3, 'stars_10000', NULL, '10000 Stars', '10000 étoiles', 'Stars', 'Étoiles', 'Best value', 'Meilleur prix', 'Stars', 1.99, 10000, 0, NULL, 2, 1, 3, 'OtherItem', 0);
-INSERT INTO Products VALUES (4, 'revive_pack_big', NULL, '10 Revives', '10 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 0.99, 10, 0, NULL, 2, 1, 4, 'OtherItem', 0);
+INSERT INTO Products VALUES (4, 'revive_pack_small', NULL, '3 Revives', '3 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 0.99, 3, 0, NULL, 2, 1, 4, 'OtherItem', 0);
 INSERT INTO Products VALUES (5, 'starter_bundle', NULL, 'Starter bundle', 'Lot de départ', 'Starter bundle', 'Lot de départ', NULL, NULL, 'Bundle', 2.99, 1, 0, NULL, 2, 1, 5, 'BundleItem', 1);
 
 CREATE TABLE Bundles (BundleID INTEGER PRIMARY KEY, ProductItemID INTEGER NOT NULL, ItemIncluded INTEGER NOT NULL DEFAULT 1, CharacterLevel INTEGER NOT NULL DEFAULT 1, IncludedCount INTEGER NOT NULL, ItemImage TEXT NOT NULL);
