@@ -135,6 +135,9 @@ public class GameHost
 			case "swipe":
 				Swipe(arg);
 				break;
+			case "pinch":
+				Pinch(arg);
+				break;
 			case "key":
 				InputFeed.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				Wait(Time.frameLength * 2);
@@ -151,7 +154,7 @@ public class GameHost
 				quit = true;
 				break;
 			default:
-				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, key NAME, type TEXT, screen, quit)");
+				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, pinch in|out, key NAME, type TEXT, screen, quit)");
 		}
 	}
 
@@ -195,6 +198,17 @@ public class GameHost
 		}
 		InputFeed.Swipe(centre, centre + d * 200f, 3);
 		Wait(Time.frameLength * 6);
+	}
+
+	/// <summary>Two fingers spreading apart (out: zoom in on the content) or closing in, about the screen's centre.</summary>
+	public void Pinch(string direction)
+	{
+		if (direction != "in" && direction != "out")
+			throw new ArgumentException("pinch in|out");
+		Vector2 centre = new Vector2(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f);
+		bool spread = direction == "out";
+		InputFeed.Pinch(centre, spread ? 200f : 500f, spread ? 500f : 200f, 6);
+		Wait(Time.frameLength * 9);
 	}
 
 	/// <summary>The loaded scene and the text of every active Text and TextMesh.</summary>

@@ -113,6 +113,9 @@ public class MenuTests
 			float x = cam.position.x;
 			run.host.Run("swipe right");
 			Assert.True(cam.position.x < x - 0.1f, "the map camera moved " + (cam.position.x - x));
+			float size = Camera.main.orthographicSize;
+			run.host.Run("pinch out");
+			Assert.True(Camera.main.orthographicSize < size, "the map zoomed to " + Camera.main.orthographicSize);
 		}
 	}
 

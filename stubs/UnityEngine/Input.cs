@@ -172,7 +172,7 @@ namespace UnityEngine.StandIn
 	{
 		class Gesture
 		{
-			public Vector2[] points;
+			public Vector2[][] fingers;
 			public int step;
 		}
 
@@ -204,6 +204,20 @@ namespace UnityEngine.StandIn
 			Queue(points);
 		}
 
+		/// <summary>Two fingers about the centre, moving from one distance apart to the other over the number of frames.</summary>
+		public static void Pinch(Vector2 centre, float fromDistance, float toDistance, int frames)
+		{
+			frames = Mathf.Max(frames, 1);
+			Vector2[][] fingers = { new Vector2[frames + 1], new Vector2[frames + 1] };
+			for (int i = 0; i <= frames; i++)
+			{
+				float half = Mathf.Lerp(fromDistance, toDistance, (float)i / frames) / 2f;
+				fingers[0][i] = centre - new Vector2(half, 0f);
+				fingers[1][i] = centre + new Vector2(half, 0f);
+			}
+			Queue(fingers);
+		}
+
 		/// <summary>A key pressed in the next frame and released in the one after (the back key is KeyCode.Escape).</summary>
 		public static void Key(KeyCode key)
 		{
@@ -228,10 +242,10 @@ namespace UnityEngine.StandIn
 			Input.mouseDelta = Vector2.zero;
 		}
 
-		static void Queue(Vector2[] points)
+		static void Queue(params Vector2[][] fingers)
 		{
 			Gesture g = new Gesture();
-			g.points = points;
+			g.fingers = fingers;
 			gestures.Enqueue(g);
 			FrameHooks.Ensure(Apply);
 		}
@@ -258,23 +272,28 @@ namespace UnityEngine.StandIn
 			}
 			Gesture g = gestures.Peek();
 			int i = g.step;
-			Vector2 position = g.points[i];
-			Touch t = new Touch();
-			t.m_fingerId = 0;
-			t.m_position = position;
-			t.m_deltaPosition = i == 0 ? Vector2.zero : position - g.points[i - 1];
-			if (i == 0)
-				t.m_phase = TouchPhase.Began;
-			else if (i == g.points.Length - 1)
-				t.m_phase = TouchPhase.Ended;
-			else
-				t.m_phase = t.m_deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
-			Input.current = new Touch[] { t };
-			Input.mouseDelta = t.m_deltaPosition;
-			Input.mouseDown = t.m_phase == TouchPhase.Began;
-			Input.mouseHeld = t.m_phase != TouchPhase.Ended;
+			Touch[] touches = new Touch[g.fingers.Length];
+			for (int f = 0; f < touches.Length; f++)
+			{
+				Vector2[] points = g.fingers[f];
+				Touch t = new Touch();
+				t.m_fingerId = f;
+				t.m_position = points[i];
+				t.m_deltaPosition = i == 0 ? Vector2.zero : points[i] - points[i - 1];
+				if (i == 0)
+					t.m_phase = TouchPhase.Began;
+				else if (i == points.Length - 1)
+					t.m_phase = TouchPhase.Ended;
+				else
+					t.m_phase = t.m_deltaPosition == Vector2.zero ? TouchPhase.Stationary : TouchPhase.Moved;
+				touches[f] = t;
+			}
+			Input.current = touches;
+			Input.mouseDelta = touches[0].m_deltaPosition;
+			Input.mouseDown = touches[0].m_phase == TouchPhase.Began;
+			Input.mouseHeld = touches[0].m_phase != TouchPhase.Ended;
 			g.step++;
-			if (g.step >= g.points.Length)
+			if (g.step >= g.fingers[0].Length)
 				gestures.Dequeue();
 		}
 	}
