@@ -39,11 +39,8 @@ public class GameHost
 		Application.internetReachability = settings.online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
 		SocialSettings.Reset();
 		SocialSettings.online = settings.online;
-		if (settings.playerId != null)
-		{
-			SocialSettings.playerId = settings.playerId;
-			SocialSettings.playerName = settings.playerName;
-		}
+		SocialSettings.playerId = settings.playerId;
+		SocialSettings.playerName = settings.playerName;
 		foreach (HostSettings.Friend friend in settings.friends)
 			SocialSettings.AddFriend(friend.id, friend.name, friend.score);
 		Analytics.lines.Clear();

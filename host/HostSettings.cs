@@ -21,9 +21,9 @@ public class HostSettings
 	/// would hold them; arrays comma-separated.</summary>
 	public readonly List<KeyValuePair<string, string>> parameters = new List<KeyValuePair<string, string>>();
 
-	/// <summary>The local player that the social stand-ins sign in (id and name); null keeps the stand-ins' own.</summary>
-	public string playerId;
-	public string playerName;
+	/// <summary>The local player that the social stand-ins sign in (id and name).</summary>
+	public string playerId = "local-player";
+	public string playerName = "Player";
 
 	/// <summary>The local player's friends.</summary>
 	public readonly List<Friend> friends = new List<Friend>();

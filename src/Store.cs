@@ -578,8 +578,7 @@ public class Store : Singlet<Store>, IStoreListener
 		{
 			if (Debug.isDebugBuild) Debug.Log("Store: " + price + " stars needed, " + stats.stars + " banked.");
 
-			string message = GameStrings.Get("NOTENOUGHSTARS");
-			DialogWindowManager.Open(string.IsNullOrEmpty(message) ? "Not enough stars." : message);
+			DialogWindowManager.Open(GameStrings.Get("NOTENOUGHSTARS"));
 			Cancel();
 			return false;
 		}

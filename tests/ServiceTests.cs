@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -228,28 +229,91 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void Job31_FacebookLoginGivesTheStarGiftOnceAndLoadsTheFriendsScores()
+	public void Job31_TheFriendsWindowLogsInAndListsTheScores_SharesInvitesForARevive_TheStarGiftComesOnce()
 	{
 		using (Run run = new Run(online: true))
 		{
-			WaitForMenu(run);
-			SocialSettings.AddFriend("f1", "Alice", 1200);
-			SocialSettings.AddFriend("f2", "Bob", 300);
-			// What the friends window's join button does (FBHighScores.FBInit).
-			Singlet<FBFriendScores>.Instance.Init();
-			run.Wait(0.5f);
+			WaitForMenu(run, 1);
+			SocialSettings.AddFriend("f1", "Ann", 1200);
+			Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5");
+			string screen = run.host.Screen();
+			Assert.Contains("UserName: Ann\n  UserScore: 1200\n  UserRank: 2\n  UserName: " + SocialSettings.playerName + "\n  UserScore: 0", screen);
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
-			Assert.True(PlayerPrefs.GetBool("useFacebook"));
-			Assert.True(Singlet<FBFriendScores>.Instance.isScoreLoaded);
-			Assert.Equal(3, SPFacebook.instance.appScores.Count);
-			Assert.Equal(1200, SPFacebook.instance.GetScoreByUserId("f1"));
 
-			Do(run, "tap HelpButton", "tap FacebookLoginButton");
-			Assert.Equal(GameStrings.Get("FBLOGOUTSUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
-			Assert.False(FB.IsLoggedIn);
-			Do(run, "tap OK", "tap FacebookLoginButton", "wait 0.5");
+			Do(run, "tap ShareButton", "tap InviteButton", "wait 0.5");
+			Assert.Contains(SocialRecord.posts, p => p.StartsWith("[social] facebook feed"));
+			Assert.Equal(31, Singlet<GameState>.Instance.playerRevives);
+
+			// Logged out and in again from the help window: no second gift.
+			Do(run, "tap CloseFriendsButton", "tap HelpButton", "tap FacebookLoginButton", "tap OK", "tap FacebookLoginButton", "wait 0.5");
 			Assert.True(FB.IsLoggedIn);
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
+		}
+	}
+
+	/// <summary>Starts again as that Facebook user with the first levels completed, joins from the friends window,
+	/// and starts once more: the menu signs in by itself and saves the progress to the cloud.</summary>
+	static void JoinAndSave(Run run, string id, string name, int levelsCompleted)
+	{
+		run.host.settings.playerId = id;
+		run.host.settings.playerName = name;
+		Restart(run);
+		WaitForMenu(run, levelsCompleted);
+		Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5");
+		run.host.Stop();
+		run.host.Start();
+		WaitForMenu(run);
+	}
+
+	[Fact]
+	public void Job32_AFriendWithACloudSaveHasABubbleAtTheirNextLevelOnTheMap()
+	{
+		using (Run run = new Run(online: true))
+		{
+			JoinAndSave(run, "f1", "Ann", 2);
+			HostSettings.Friend ann = new HostSettings.Friend();
+			ann.id = "f1";
+			ann.name = "Ann";
+			ann.score = 1200;
+			run.host.settings.friends.Add(ann);
+			JoinAndSave(run, "p1", "Pat", 1);
+			FBFriendProgress progress = Singlet<FBFriendProgress>.Instance;
+			Assert.Single(progress.friendInfo);
+			Transform bubble = progress.friendInfo[0].transform;
+			LevelMap map = Singlet<LevelMap>.Instance;
+			Assert.Equal((Vector2)(map.levelMapPoints[map.GetLevelMapPointIndex(3)].point.position + progress.placementOffset), (Vector2)bubble.position);
+			Assert.True(bubble.gameObject.activeInHierarchy);
+		}
+	}
+
+	[Fact]
+	public void Job33_TheFriendsWindowSharesOnTwitter()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5", "tap TwitterButton", "wait 0.5");
+			Assert.Contains(SocialRecord.posts, p => p.StartsWith("[social] share intent (twi)") && p.Contains(BundleVersionInfo.BundleId));
+		}
+	}
+
+	[Fact]
+	public void Job38_PushRegistersOnResume_AGrantGivesFiftyRevives_ARateRequestOpensThePrompt()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			Assert.False(Push.registered);
+			Engine.Broadcast("OnApplicationPause", true);
+			Engine.Broadcast("OnApplicationPause", false);
+			run.Wait(0.5f);
+			Assert.True(Push.registered);
+
+			Push.Deliver("Free revives", new Dictionary<string, object> { { "grantRevives", 1 } });
+			Assert.Equal(80, Singlet<GameState>.Instance.playerRevives);
+			Push.Deliver("Rate us", new Dictionary<string, object> { { "rateTheGame", 1 } });
+			run.Wait(0.5f);
+			Assert.Equal(GameStrings.Get("RATETEXT"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
 		}
 	}
 }

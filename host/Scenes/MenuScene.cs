@@ -2,6 +2,7 @@ using TouchScript.Gestures;
 using TouchScript.Gestures.Simple;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.StandIn;
 using UnityEngine.UI;
 
 /// <summary>The "Menu" scene: GameState in its menu role, MenuUIManager and its windows, the level map, the
@@ -38,6 +39,7 @@ public static class MenuScene
 		MenuCharacterManager characters = BuildCharacters();
 		BuildMenu(mask, characters, promo);
 		BuildLevelMap(main, swipe);
+		BuildFriendProgress();
 	}
 
 	/// <summary>The level map with the templates it copies (points, numbers, lines, stars, lock), the two
@@ -151,8 +153,7 @@ public static class MenuScene
 
 		ui.shopWindow = BuildShop(canvas);
 		ui.helpWindow = BuildHelp(canvas, promo);
-		ui.friendsWindow = Scenes.Add("FriendsWindow", canvas);
-		ui.friendsWindow.SetActive(false);
+		ui.friendsWindow = BuildFriends(canvas);
 		ui.characterLevelWindow = Scenes.Add("CharacterLevelWindow", canvas);
 		MenuParts.Button("CloseCharacterLevelButton", ui.characterLevelWindow.transform, ui, "CloseCharacterLevelWindow");
 		ui.characterLevelWindow.SetActive(false);
@@ -242,6 +243,55 @@ public static class MenuScene
 		MenuParts.UI<Image>("Flag", languages.template);
 		MenuParts.Text("LanguageLabel", languages.template);
 		return window;
+	}
+
+	/// <summary>The friends window (FBHighScores): the join panel (join and login buttons), the high-score panel with
+	/// the list that rows of the score item prefab fill and the share, invite and Twitter buttons, the no-connection
+	/// panel and the close button.</summary>
+	static GameObject BuildFriends(Transform canvas)
+	{
+		GameObject window = Scenes.Add("FriendsWindow", canvas);
+		window.SetActive(false);
+		FBHighScores scores = window.AddComponent<FBHighScores>();
+		scores.joinScreen = Scenes.Add("JoinScreen", window.transform);
+		scores.joinButton = MenuParts.Button("JoinButton", scores.joinScreen.transform, scores, "FBInit").gameObject;
+		MenuParts.Text("JoinLabel", scores.joinButton.transform, "Join with Facebook: +5000 stars");
+		scores.loginButton = MenuParts.Button("FriendsLoginButton", scores.joinScreen.transform, scores, "FBInit").gameObject;
+		MenuParts.Text("FriendsLoginLabel", scores.loginButton.transform, "Log in with Facebook");
+		Transform page = (scores.highScoreScreen = Scenes.Add("HighScoreScreen", window.transform)).transform;
+		scores.parent = Scenes.Add<RectTransform>("ScoreList", page);
+		scores.trophy = MenuParts.UI<Image>("Trophy", page).transform;
+		MenuParts.Button("ShareButton", page, scores, "OnFacebookButtonClicked");
+		MenuParts.Button("InviteButton", page, scores, "InviteFriend");
+		MenuParts.Button("TwitterButton", page, scores, "PostOnTwitter");
+		scores.noConnection = Scenes.Add("NoConnection", window.transform);
+		MenuParts.Text("NoConnectionText", scores.noConnection.transform, "No connection to Facebook");
+		MenuParts.Button("CloseFriendsButton", window.transform, scores, "CloseWindow");
+		scores.itemPrefab = Assets.Prefab("UI/FBScoreItem", go =>
+		{
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Image>();
+			FBScoreItem item = go.AddComponent<FBScoreItem>();
+			item.userRank = MenuParts.Text("UserRank", go.transform);
+			item.userName = MenuParts.Text("UserName", go.transform);
+			item.userScore = MenuParts.Text("UserScore", go.transform);
+			item.userImage = MenuParts.UI<RawImage>("UserImage", go.transform);
+		}).transform;
+		return window;
+	}
+
+	/// <summary>The friends' progress on the level map (FBFriendProgress) with its bubble template: child 0 the
+	/// bubble, whose child 0 shows the friend's picture and child 1 is the pointer.</summary>
+	static void BuildFriendProgress()
+	{
+		FBFriendProgress progress = Scenes.Add<FBFriendProgress>("FriendProgress");
+		progress.friendGameObjectTemplate = Assets.Prefab("UI/FriendBubble", go =>
+		{
+			go.SetActive(false);
+			Transform bubble = Scenes.Add("Bubble", go.transform).transform;
+			Scenes.Add<SpriteRenderer>("Picture", bubble);
+			Scenes.Add<SpriteRenderer>("Pointer", bubble);
+		}).transform;
 	}
 
 	/// <summary>The daily prize (UIDailyButton, tapped through TouchScript) with its prizes: stars banked in the

@@ -35,6 +35,7 @@ INSERT INTO Strings VALUES ('NOMOREREVIVES', 'No more revives available.', 'Plus
 INSERT INTO Strings VALUES ('NOREVIVESNOW', 'No revives right now.', 'Pas de vies pour le moment.');
 INSERT INTO Strings VALUES ('NOSTAMINA', 'You are out of energy.', 'Vous n''avez plus d''énergie.');
 INSERT INTO Strings VALUES ('NOTHANKS', 'No thanks', 'Non merci');
+INSERT INTO Strings VALUES ('NOTENOUGHSTARS', 'Not enough stars.', 'Pas assez d''étoiles.');
 INSERT INTO Strings VALUES ('OFFEREXPIRED', 'This offer has expired.', 'Cette offre a expiré.');
 INSERT INTO Strings VALUES ('OK', 'OK', 'OK');
 INSERT INTO Strings VALUES ('PROMOCODEUSED', 'This code has already been used.', 'Ce code a déjà été utilisé.');
@@ -70,6 +71,7 @@ CREATE TABLE Levels (LevelID INTEGER PRIMARY KEY, LevelFile TEXT NOT NULL UNIQUE
 INSERT INTO Levels VALUES (1, 'Level01', 1, 1, 0);
 INSERT INTO Levels VALUES (2, 'Level02', 2, 1, 0);
 INSERT INTO Levels VALUES (3, 'Level03', 3, 1, 0);
+INSERT INTO Levels VALUES (4, 'Level04', 4, 0, 0);
 
 CREATE TABLE LevelObjectives (ObjectiveID INTEGER PRIMARY KEY, LevelID INTEGER NOT NULL, Objective TEXT NOT NULL, Objective_fr TEXT NOT NULL, ObjectiveComplete INTEGER NOT NULL DEFAULT 0, LevelCompleted INTEGER NOT NULL DEFAULT 0);
 INSERT INTO LevelObjectives VALUES (1, 1, 'Collect 10 stars', 'Ramasser 10 étoiles', 0, 0);
