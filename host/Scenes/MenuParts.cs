@@ -50,7 +50,7 @@ public static class MenuParts
 	/// music code reads).</summary>
 	public static AudioClip Clip(string name, float length)
 	{
-		return (AudioClip)System.Activator.CreateInstance(typeof(AudioClip), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { name, length }, null);
+		return AudioClip.Create(name, Mathf.RoundToInt(length * 44100), 1, 44100, false);
 	}
 
 	/// <summary>The camera tagged "UICamera" whose child 0 is the mask transition (UICameraMask) with its cover and

@@ -79,7 +79,7 @@ public static class MenuPrefabs
 	/// buy button, whose onClick calls the item's OnClick as the prefab wires it.</summary>
 	static void StoreItem<T>(string path, string buttonName, System.Action<T, Transform> fill) where T : UIStoreItem
 	{
-		GameObject prefab = Assets.Prefab(path, go =>
+		Assets.Prefab(path, go =>
 		{
 			go.AddComponent<RectTransform>();
 			T item = go.AddComponent<T>();
@@ -88,6 +88,5 @@ public static class MenuPrefabs
 			item.button = MenuParts.Button(buttonName, go.transform, item, "OnClick");
 			item.button.gameObject.AddComponent<Image>();
 		});
-		Assets.Register(path, prefab.GetComponent<RectTransform>());
 	}
 }

@@ -18,6 +18,14 @@ namespace UnityEngine
 			m_length = length;
 		}
 
+		/// <summary>A blank clip of that many samples at that rate: its length is lengthSamples / frequency seconds.</summary>
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
+		{
+			AudioClip clip = new AudioClip(name, (float)lengthSamples / frequency);
+			clip.m_frequency = frequency;
+			return clip;
+		}
+
 		public float length
 		{
 			get { return m_length; }
