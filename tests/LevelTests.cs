@@ -417,4 +417,120 @@ public class LevelTests
 			Assert.False(Runner.state.dead);
 		}
 	}
+
+	static GameObject Find(string name)
+	{
+		foreach (GameObject root in Engine.RootObjects())
+			foreach (Transform t in root.GetComponentsInChildren<Transform>(true))
+				if (t.name == name)
+					return t.gameObject;
+		return null;
+	}
+
+	[Fact]
+	public void TheSetPiecesOfTheSecondCourseWorkOnTheRunner()
+	{
+		// A runner of level 6 (six score-multiplier levels), who can ride flyers.
+		using (Run run = Level("Level04", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
+		{
+			PlayStats s = State.playStats;
+			Do(run, "tap StartButton");
+			// Module 2 (z 40): from the left lane, the jump in the zone carries the runner onto the wall, and along it.
+			UntilZ(run, 36f);
+			Do(run, "swipe left");
+			UntilZ(run, 45f);
+			Do(run, "swipe up");
+			UntilZ(run, 54f);
+			Assert.True(Runner.state.wallRunActive && Runner.animator.GetBool(HashIDs.wallRunLeft));
+			Assert.Equal(1.5f, Runner.transform.position.y, 1);
+			// 3: the jump in the zone at z 62 swings the runner up onto the bar at z 70; the trigger at z 72 lands them.
+			UntilZ(run, 61f);
+			Do(run, "swipe right");
+			Until(run, () => Runner.state.barJumpActive, 1f, "bar ahead");
+			Do(run, "swipe up");
+			UntilZ(run, 68f);
+			Assert.Equal("barJump", Runner.tweenManager.GetTween(0).tweenName);
+			Assert.True(Runner.transform.position.y > 1f);
+			UntilZ(run, 74f);
+			Assert.False(Runner.state.barJumpActive);
+			Assert.Equal("landFromBar", Runner.tweenManager.GetTween(0).tweenName);
+			// 4: the jump before the wall at z 90 rolls the runner through under it; 5: a slide under the laser beam
+			// (5.8 long, across the lanes) at z 112.
+			UntilZ(run, 86f);
+			Do(run, "swipe up");
+			Assert.True(Runner.animator.GetBool(HashIDs.roll));
+			UntilZ(run, 108f);
+			Do(run, "swipe down");
+			UntilZ(run, 115f);
+			Assert.Equal(5.8f, Find("origin").transform.localScale.x, 1);
+			Assert.False(Runner.state.dead);
+			// 6: the laser gun at z 121 turns to the runner's lane and fires along it; a revive goes on.
+			Until(run, () => Runner.state.dead, 3f, "laser shot");
+			Assert.Equal(1, s.failByLaser);
+			Do(run, "wait 1.5", "tap ReviveButton", "wait 2");
+			// 7: lightning shows behind the runner (who looks back), then strikes along the lane: swerve. The strike
+			// of the module fells a chimney into the left lane.
+			UntilZ(run, 146f);
+			Assert.True(Find("lightningGroup").activeSelf);
+			Assert.True(Runner.animator.GetBool(HashIDs.lookbackLeft) || Runner.animator.GetBool(HashIDs.lookbackRight));
+			Do(run, "swipe right");
+			UntilZ(run, 152f);
+			Assert.True(Find("chimneyFallen").activeSelf);
+			// 8: a moment past the trigger at z 164, still in the right lane, the runner is told to swipe over.
+			Until(run, () => State.tutorial.playing, 3f, "multi-lane tutorial");
+			Assert.Contains("textObject: Swipe to change lane", run.host.Screen());
+			Do(run, "swipe left");
+			// 9: the museum: its security doors at z 192 shut, the console at z 189 that the runner smashes opens them;
+			// the exit window at z 198 shatters from the right lane, for 100 points.
+			Collider door = Find("door").GetComponent<Collider>();
+			Until(run, () => door.enabled, 10f, "doors shut");
+			UntilZ(run, 191f);
+			Assert.False(door.enabled);
+			Do(run, "swipe right");
+			int score = s.score;
+			UntilZ(run, 204f);
+			Assert.Contains("[audio] play windowShatterSmall", run.log);
+			Assert.True(s.score >= score + 100);
+			// 10: crystals fall ahead in the runner's lane (swerve), and one into the left lane.
+			UntilZ(run, 206f);
+			Do(run, "swipe left");
+			UntilZ(run, 216f);
+			Assert.True(Find("crystalSmall").activeSelf);
+			Assert.False(Runner.state.dead);
+			// 11: a stinging star (z 224), a look back (z 228), and a jump through the trigger at z 233 drops the runner
+			// into a slide.
+			UntilZ(run, 229f);
+			Assert.Equal(1, s.stung);
+			Assert.Contains("lookBack - lookbackRight : true on enter", run.log);
+			Do(run, "swipe up");
+			// (The first jump after a tutorial passed makes a flyer that the runner touches a ride.)
+			Assert.True(Runner.forceSyncStartOnContact);
+			UntilZ(run, 235f);
+			Assert.True(Runner.state.dodgeDownActive);
+			// 12: the barriers placed at z 251 are removed, by rays in the centre lane and a trigger in the right one;
+			// 13: the shield picked up at z 263 passes the barrier at z 275 and ends.
+			UntilZ(run, 266f);
+			Assert.Contains(run.log, l => l.StartsWith("Removing: barrier(Clone)"));
+			Assert.True(Runner.powerUpper.IsPowerActive(ItemType.Shield));
+			UntilZ(run, 281f);
+			Assert.False(Runner.powerUpper.IsPowerActive(ItemType.Shield));
+			// 14: the trigger at z 284 sends a flyer swooping in under the runner, who rides it on.
+			Until(run, () => Runner.state.syncMoveActive, 3f, "flyer ride");
+			Assert.Equal(1, s.flyerRides);
+			Assert.False(Runner.forceSyncStartOnContact);
+			// 18: the light tunnel (z 366) ends the ride; the runner hovers in it until they swerve into its wall.
+			Until(run, () => Runner.state.runningInPlace, 10f, "light tunnel");
+			Assert.False(Runner.state.syncMoveActive);
+			Assert.Equal(1, s.portal);
+			Do(run, "wait 0.5", "swipe right");
+			Until(run, () => Runner.state.running, 6f, "run after the tunnel");
+			Assert.True(s.portalTime > 0f, "portal time " + s.portalTime);
+			// 21 to 24: the look-back stretch mirrors the swipes.
+			Until(run, () => State.mirrorControls, 15f, "look-back stretch");
+			Do(run, "swipe left", "wait 0.5");
+			Assert.Equal(1, Runner.currentLane);
+			Until(run, () => !State.mirrorControls, 15f, "end of the look-back stretch");
+			Assert.False(Runner.state.dead);
+		}
+	}
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 /// modules at fixed places, the items placed at fixed points, the game events and the tutorials.
 /// Level01: a short level with stars, a power-up, an obstacle, an enemy, a surprise gift and the end.
 /// Level02: the tutorials, then a course of the set pieces. Level03: endless, with a corner, each power-up and a game
-/// event that speeds the runner up.</summary>
+/// event that speeds the runner up. Level04: the other set pieces and hazards, then a look-back stretch.</summary>
 public class LevelDesign
 {
 	public class Placement
@@ -22,6 +22,7 @@ public class LevelDesign
 	public readonly List<Placement> powerUps = new List<Placement>();
 	public List<GameEventTrigger> events = new List<GameEventTrigger>();
 	public List<Tutorial> tutorials;
+	public LookBackGameplay[] lookBacks;
 
 	public static LevelDesign For(string levelFile)
 	{
@@ -45,6 +46,30 @@ public class LevelDesign
 				Teach(d, 3, "tutorialJump", 2, TutorialType.SwipeUp, "Swipe up to jump");
 				Teach(d, 4, "tutorialSlide", 3, TutorialType.SwipeDown, "Swipe down to slide");
 				break;
+			case "Level04":
+				// From module 2 a set piece each, the light tunnel at 18 and the look-back stretch from 21 to 24; the items
+				// that set pieces are made of, placed by the managers.
+				d.totalModules = 27;
+				string[] pieces = { "wallRun", "barJump", "roll", "laserBeam", "laserGun", "lightning", "multiLaneTutorial", "museum", "crystals", "hazards", "obstacleRemovers", "passThrough", "flyerRide" };
+				for (int i = 0; i < pieces.Length; i++)
+					d.modules.Add(new KeyValuePair<int, string>(2 + i, pieces[i]));
+				d.modules.Add(new KeyValuePair<int, string>(18, "lightTunnel"));
+				Place(d.obstacles, 6, Lane.Center, 0, "laserGun");
+				Place(d.obstacles, 7, Lane.Center, 0, "lightning");
+				Place(d.obstacles, 7, Lane.Right, 2, "lightningStrike");
+				Place(d.obstacles, 10, Lane.Center, 2, "crystalChain");
+				Place(d.obstacles, 12, Lane.Center, 5, "barrier");
+				Place(d.obstacles, 12, Lane.Right, 5, "barrier");
+				Place(d.obstacles, 13, Lane.Center, 7, "barrier");
+				Place(d.powerUps, 13, Lane.Center, 1, "shieldPowerUp");
+				// The tutorial that the multi-lane trigger plays: a swipe back towards the centre.
+				d.tutorials = new List<Tutorial>();
+				Lesson(d, 999, TutorialType.SwipeLeft, "Swipe to change lane");
+				LookBackGameplay lookBack = new LookBackGameplay();
+				lookBack.startModuleNumber = 21;
+				lookBack.endModuleNumber = 24;
+				d.lookBacks = new LookBackGameplay[] { lookBack };
+				break;
 			default:
 				d.totalModules = 0;
 				d.modules.Add(new KeyValuePair<int, string>(2, "cornerRight"));
@@ -66,11 +91,16 @@ public class LevelDesign
 		return d;
 	}
 
-	/// <summary>A tutorial module at a place in the level and the tutorial its trigger plays: the game slowed down
-	/// with the message, until the input it asks for.</summary>
+	/// <summary>A tutorial module at a place in the level and the tutorial its trigger plays.</summary>
 	static void Teach(LevelDesign d, int module, string name, int id, TutorialType type, string text)
 	{
 		d.modules.Add(new KeyValuePair<int, string>(module, name));
+		Lesson(d, id, type, text);
+	}
+
+	/// <summary>A tutorial: the game slowed down with the message, until the input it asks for.</summary>
+	static void Lesson(LevelDesign d, int id, TutorialType type, string text)
+	{
 		Tutorial t = new Tutorial();
 		t.tutorialID = id;
 		t.type = type;

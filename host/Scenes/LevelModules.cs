@@ -12,6 +12,7 @@ public static class LevelModules
 		LevelPrefabs.Module("Modules/end", End, false, false);
 		LevelPrefabs.Module("Modules/cornerRight", CornerRight, false, false, 4);
 		SetPieces();
+		MoreSetPieces();
 		Tutorial("tutorialLeft", 1, new Vector3(0.8f, 0f, 12f), new Vector3(2f * LevelPrefabs.LaneWidth, 3f, 1f));
 		Tutorial("tutorialJump", 2, new Vector3(0f, 0f, 7f), new Vector3(3f * LevelPrefabs.LaneWidth + 1f, 0.6f, 0.6f));
 		Tutorial("tutorialSlide", 3, new Vector3(0f, 1.2f, 7f), new Vector3(3f * LevelPrefabs.LaneWidth + 1f, 2f, 0.6f));
@@ -86,6 +87,262 @@ public static class LevelModules
 		LevelPrefabs.Module("Modules/suspendSwipe", go => LevelPrefabs.LaneTrigger(go, "suspendSwipe", 4f).AddComponent<SuspendSwipeTrigger>());
 	}
 
+	/// <summary>The set pieces of Level04, one module each (and the items that the obstacle manager places on them).</summary>
+	static void MoreSetPieces()
+	{
+		const float w = 3f * LevelPrefabs.LaneWidth + 1f;
+		// A wall beside the left lane: from that lane, the jump in the zone carries the runner onto the wall and along it.
+		LevelPrefabs.Module("Modules/wallRun", go =>
+		{
+			go.AddComponent<WallRunModule>();
+			WallRunTrigger wall = LevelPrefabs.LaneTrigger(go, "wallRunEnter", 5f, 6f).AddComponent<WallRunTrigger>();
+			wall.lane = Lane.Left;
+			wall.targetPoints = new Transform[] { Point(go, "wallStart", -1, 1.5f, 12f), Point(go, "wallEnd", -1, 1.5f, 19f) };
+		});
+		// A bar overhead: the jump in the zone swings the runner up onto it; the trigger past it lands them.
+		LevelPrefabs.Module("Modules/barJump", go =>
+		{
+			BarJumpTrigger up = LevelPrefabs.LaneTrigger(go, "jumpToBar", 4f, 4f).AddComponent<BarJumpTrigger>();
+			up.jumpToBar = true;
+			up.targetPoint = LanePoints(go, "bar", 2.5f, 10f);
+			GameObject land = LevelPrefabs.LaneTrigger(go, "landFromBar", 12f, 2f);
+			land.transform.localPosition = new Vector3(0f, 3f, 12f);
+			land.GetComponent<BoxCollider>().center = new Vector3(0f, -1.5f, 0f);
+			BarJumpTrigger down = land.AddComponent<BarJumpTrigger>();
+			down.landFromBar = true;
+			down.targetPoint = LanePoints(go, "landing", 0f, 18f);
+		});
+		// A wall with a gap under it: the jump in the zone before it rolls the runner through.
+		LevelPrefabs.Module("Modules/roll", go =>
+		{
+			RollTrigger roll = LevelPrefabs.LaneTrigger(go, "roll", 6f, 4f).AddComponent<RollTrigger>();
+			roll.target = LanePoints(go, "rollTarget", 0f, 14f);
+			roll.theWallCollider = LevelPrefabs.Hazard(go, "wall", new Vector3(0f, 0f, 10f), new Vector3(w, 3f, 1f)).GetComponent<Collider>();
+		});
+		// A laser beam across the lanes at head height, its length and turn computed from its ends: slide under it.
+		LevelPrefabs.Module("Modules/laserBeam", go =>
+		{
+			GameObject beam = LevelPrefabs.Child(go, "laserBeam", new Vector3(0f, 1.3f, 12f));
+			LaserBeam laser = beam.AddComponent<LaserBeam>();
+			laser.origin = LevelPrefabs.Hazard(beam, "origin", Vector3.zero, new Vector3(1f, 0.2f, 0.2f)).transform;
+			laser.origin.GetComponent<BoxCollider>().center = new Vector3(0.5f, 0f, 0f);
+			laser.target = LevelPrefabs.Child(beam, "target", Vector3.zero).transform;
+			laser.moveOriginTo = new Vector3(-w / 2f, 0f, 0f);
+			laser.moveTargetTo = new Vector3(w / 2f, 0f, 0f);
+			AimConstraint aim = beam.GetComponent<AimConstraint>();
+			aim.constrainedObject = laser.origin;
+			aim.targets = new MayaConstraint.Target[] { new MayaConstraint.Target() };
+			aim.targets[0].target = laser.target;
+		});
+		Assets.Prefab("FX/laserHitFlashFX", go => { });
+		// The module that the obstacle manager places the laser gun on.
+		LevelPrefabs.Module("Modules/laserGun", null);
+		// A laser gun that the runner passes: it turns to the runner's lane and fires along it for 3 s.
+		Placed("Obstacles/laserGun", go =>
+		{
+			GameObject group = LevelPrefabs.Child(go, "laserGroup", Vector3.zero);
+			RaycastEveryFrame ray = go.AddComponent<RaycastEveryFrame>();
+			ray.layers = 1 << LevelPrefabs.PlayerLayer;
+			ray.positionOffset = Vector3.up;
+			go.AddComponent<Animator>();
+			LaserGunTrigger gun = go.AddComponent<LaserGunTrigger>();
+			gun.laserGroup = group.transform;
+			gun.laserGlow = LevelPrefabs.Child(group, "glow", Vector3.up);
+			gun.laserBeam = LevelPrefabs.Child(group, "beam", Vector3.up);
+			gun.laserBeam.AddComponent<MeshFilter>();
+			gun.laserBeam.AddComponent<LaserBeamBuilder>();
+		});
+		// Lightning that shows in the runner's lane behind them, then strikes forward along it.
+		Placed("Obstacles/lightning", go =>
+		{
+			GameObject bolt = LevelPrefabs.Child(go, "lightningGroup", Vector3.zero);
+			LevelPrefabs.Trigger<BoxCollider>(bolt).size = new Vector3(1f, 3f, 1f);
+			bolt.GetComponent<BoxCollider>().center = new Vector3(0f, 1.5f, 0.5f);
+			bolt.tag = "DeathCollider";
+			go.AddComponent<LightningTrigger>().lightningGroup = bolt;
+		});
+		// The trigger of the module's lightning strike, which fells a chimney into the left lane.
+		Placed("Obstacles/lightningStrike", go => go.AddComponent<LightningStrikeTrigger>());
+		LevelPrefabs.Module("Modules/lightning", go =>
+		{
+			LightningStrike strike = go.AddComponent<LightningStrike>();
+			strike.objsToHide = new GameObject[] { LevelPrefabs.Child(go, "chimney", new Vector3(-w, 0f, 16f)) };
+			strike.objsToShow = new GameObject[] { LevelPrefabs.Hazard(go, "chimneyFallen", new Vector3(-LevelPrefabs.LaneWidth, 0f, 16f), new Vector3(1f, 1f, 3f)) };
+			strike.pointsToCheck = strike.pointsToCheckWhenReversed = new Point[0];
+		});
+		// A trigger that, a moment after the runner enters it, tells them to swipe over to another lane (unless they
+		// already did).
+		LevelPrefabs.Module("Modules/multiLaneTutorial", go => LevelPrefabs.LaneTrigger(go, "multiLaneTutorial", 4f).AddComponent<MultiLaneTutorialTrigger>().triggerDelay = 0.3f);
+		// The museum: the window of its entrance (shattered by a run through it when closed, with the break-through
+		// move), security doors that close over the centre lane unless the runner smashes their console, and the
+		// windows of the exit, shattered from a side lane.
+		Assets.Prefab("FX/shatteredWindow", go => { });
+		LevelPrefabs.Module("Modules/museum", go =>
+		{
+			MuseumEnterTrigger enter = Windows(go, "museumEnter", 3f, 1);
+			LevelPrefabs.LaneTrigger(go, "windowBreak", 1f).AddComponent<WindowBreakAnimTrigger>().museumEnterTrigger = enter;
+			GameObject doorway = LevelPrefabs.Child(go, "securityDoors", new Vector3(0f, 0f, 12f));
+			MuseumSecurityDoors doors = doorway.AddComponent<MuseumSecurityDoors>();
+			doors.obstacle = doorway.AddComponent<Obstacle>();
+			doors.distanceTrigger = doorway.GetComponent<PlayerDistanceTrigger>();
+			doors.distanceTrigger.triggerSecondsEarlier = 1.5f;
+			doors.closingDuration = 0.6f;
+			doors.leftDoors = new Transform[] { Door(doorway, -1) };
+			doors.rightDoors = new Transform[] { Door(doorway, 1) };
+			doors.console = LevelPrefabs.Child(doorway, "console", new Vector3(0f, 0f, -3f));
+			doors.activeConsole = LevelPrefabs.Child(doorway, "activeConsole", new Vector3(0f, 0f, -3f));
+			GameObject console = LevelPrefabs.LaneTrigger(doorway, "consoleTrigger", -3f);
+			console.GetComponent<BoxCollider>().size = new Vector3(LevelPrefabs.LaneWidth, 3f, 1f);
+			console.AddComponent<MuseumSecurityDoorConsole>().securityDoors = doors;
+			Windows(go, "museumExit", 18f, 2).exitTrigger = true;
+		});
+		// A chain of crystals falling ahead in the runner's lane, and a crystal that falls into the left lane.
+		Assets.Prefab("FX/crystal", go => { });
+		Transform set = Assets.Prefab("FX/fallingCrystalSet", go =>
+		{
+			go.layer = LevelPrefabs.TriggerLayer;
+			FallingCrystalSet crystals = go.AddComponent<FallingCrystalSet>();
+			crystals.theCollider = LevelPrefabs.Trigger<BoxCollider>(go);
+			crystals.theCollider.GetComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+			crystals.fx = LevelPrefabs.Child(go, "fx", Vector3.zero);
+			crystals.crystals = new GameObject[] { Resources.Load<GameObject>("FX/crystal") };
+		}).transform;
+		Placed("Obstacles/crystalChain", go =>
+		{
+			CrystalChainTrigger chain = go.AddComponent<CrystalChainTrigger>();
+			chain.crystalSet = set.GetComponent<FallingCrystalSet>();
+			chain.startOffset = 8f;
+		});
+		LevelPrefabs.Module("Modules/crystals", go =>
+		{
+			GameObject fall = LevelPrefabs.Child(go, "crystalFall", new Vector3(-LevelPrefabs.LaneWidth, 0f, 14f));
+			fall.AddComponent<Obstacle>().variations.Add(LevelPrefabs.Hazard(fall, "crystalSmall", Vector3.zero, new Vector3(1f, 2f, 1f)));
+			CrystalFallTrigger falling = fall.AddComponent<CrystalFallTrigger>();
+			falling.GetComponent<PlayerDistanceTrigger>().triggerSecondsEarlier = 1f;
+			falling.fx = LevelPrefabs.Child(fall, "fx", Vector3.zero);
+			falling.turnOnCrystalTime = 0.3f;
+		});
+		// A stinging star, a trigger that turns the runner to look back, and one that makes a runner in the air drop
+		// and slide.
+		LevelPrefabs.Module("Modules/hazards", go =>
+		{
+			GameObject sting = LevelPrefabs.LaneTrigger(go, "damageStar", 4f);
+			sting.AddComponent<BreakableObstacle>();
+			AnimationSetup.AddClip(sting.AddComponent<Animation>(), AnimationSetup.Clip("damageStarIdle", 1f, WrapMode.Loop), true);
+			sting.AddComponent<DamageItem>();
+			AnimTrigger look = LevelPrefabs.LaneTrigger(go, "lookBack", 8f).AddComponent<AnimTrigger>();
+			look.onEnterInactive = look.onStayActive = look.onStayInactive = look.onExitActive = "";
+			look.onEnterActive = "lookbackRight";
+			look.onExitInactive = "lookbackRight";
+			GameObject land = LevelPrefabs.LaneTrigger(go, "landPlayer", 13f, 2f);
+			land.transform.localPosition = new Vector3(0f, 1.5f, 13f);
+			land.AddComponent<LandPlayerTrigger>();
+		});
+		// Two removers of the obstacles placed on this module: rays back along the centre lane, and a trigger over the
+		// right lane.
+		LevelPrefabs.Module("Modules/obstacleRemovers", go =>
+		{
+			ObstacleRemoverRaycast rays = LevelPrefabs.Child(go, "removerRays", new Vector3(0f, 0f, 19f)).AddComponent<ObstacleRemoverRaycast>();
+			rays.lanes = new Lane[] { Lane.Center };
+			rays.distance = 18f;
+			rays.delay = 0.5f;
+			GameObject remover = LevelPrefabs.LaneTrigger(go, "remover", 11f, 4f);
+			remover.GetComponent<BoxCollider>().size = new Vector3(1f, 3f, 4f);
+			remover.transform.localPosition = new Vector3(LevelPrefabs.LaneWidth, 0f, 11f);
+			LevelPrefabs.Kinematic(remover);
+			remover.AddComponent<ObstacleRemover>();
+		});
+		// The module of a shield to pick up and a barrier that the shield passes (the pass-through on the shield's effect).
+		LevelPrefabs.Module("Modules/passThrough", null);
+		// The flyer ride: the trigger sends a flyer swooping in under the runner, who rides it on.
+		LevelPrefabs.Prefab("Obstacles/Flyer", go =>
+		{
+			go.tag = "DeathCollider";
+			go.layer = LevelPrefabs.ObstacleLayer;
+			go.AddComponent<BoxCollider>().size = new Vector3(1f, 0.6f, 1.5f);
+			go.AddComponent<Rigidbody>();
+			go.AddComponent<Animator>();
+			Obstacle obstacle = go.AddComponent<Obstacle>();
+			obstacle.allowedRotationIncrement = 0;
+			go.AddComponent<SyncMove>();
+			FlyerAnimator flyer = go.AddComponent<FlyerAnimator>();
+			flyer.targetMark = LevelPrefabs.Child(go, "targetMark", Vector3.zero).transform;
+			flyer.screamSoundName = flyer.rocketSoundName = "";
+			obstacle.breakableObstacle = flyer;
+		});
+		// The end of the flyer's swoop (an animation event) starts the ride.
+		AnimationEvents.Register("syncFlyerEnterSwoop", "StartSyncMove", 0.5f);
+		LevelPrefabs.Module("Modules/flyerRide", go => LevelPrefabs.LaneTrigger(go, "flyerSyncMove", 4f).AddComponent<FlyerSyncMoveTrigger>().flyer = Resources.Load<Transform>("Obstacles/Flyer"));
+		// The light tunnel: the runner hovers in it until they swerve into its right wall, then runs on.
+		GameObject tunnel = Assets.Prefab("FX/lightTunnel", go =>
+		{
+			LightTunnel light = go.AddComponent<LightTunnel>();
+			light.playerStartPoint = LevelPrefabs.Child(go, "playerStart", Vector3.zero).transform;
+			light.camController = LevelPrefabs.Child(go, "tunnelCam", new Vector3(0f, 2f, -5f)).AddComponent<CameraController>();
+			LevelPrefabs.Child(light.camController.gameObject, "camera", Vector3.zero).AddComponent<Camera>();
+			LevelPrefabs.Hazard(go, "rightWall", new Vector3(4.8f, 0f, 0f), new Vector3(1f, 3f, 3f));
+		});
+		LevelPrefabs.Module("Modules/lightTunnel", go =>
+		{
+			GameObject entrance = LevelPrefabs.LaneTrigger(go, "lightTunnel", 6f);
+			entrance.AddComponent<WorldItem>().parentModule = go.transform;
+			LightTunnelTrigger light = entrance.AddComponent<LightTunnelTrigger>();
+			light.lightTunnel = tunnel;
+			light.localPosition = new Vector3(0f, -200f, 0f);
+			light.replacement = Resources.Load<Transform>("Items/magnetPowerUp");
+		});
+	}
+
+	/// <summary>A point at a lane of a module, raised.</summary>
+	static Transform Point(GameObject module, string name, int lane, float y, float z)
+	{
+		return LevelPrefabs.Child(module, name + lane, new Vector3(lane * LevelPrefabs.LaneWidth, y, z)).transform;
+	}
+
+	/// <summary>A target in each lane, left to right, as a tween picks it by the runner's lane.</summary>
+	static Transform[] LanePoints(GameObject module, string name, float y, float z)
+	{
+		return new Transform[] { Point(module, name, -1, y, z), Point(module, name, 0, y, z), Point(module, name, 1, y, z) };
+	}
+
+	/// <summary>An item the obstacle manager places on a lane point: its Obstacle (turned with the module) and a trigger
+	/// across the three lanes that the runner meets.</summary>
+	static void Placed(string path, System.Action<GameObject> build)
+	{
+		LevelPrefabs.Prefab(path, go =>
+		{
+			go.layer = LevelPrefabs.TriggerLayer;
+			BoxCollider box = LevelPrefabs.Trigger<BoxCollider>(go);
+			box.size = new Vector3(3f * LevelPrefabs.LaneWidth + 1f, 3f, 1f);
+			box.center = new Vector3(0f, 1.5f, 0f);
+			Obstacle obstacle = go.AddComponent<Obstacle>();
+			obstacle.itemType = ItemType.Obstacle;
+			obstacle.allowedRotationIncrement = 0;
+			build(go);
+		});
+	}
+
+	/// <summary>The trigger of a museum window line: a window (and its shattered copy) for each of count lanes.</summary>
+	static MuseumEnterTrigger Windows(GameObject module, string name, float z, int count)
+	{
+		MuseumEnterTrigger windows = LevelPrefabs.LaneTrigger(module, name, z).AddComponent<MuseumEnterTrigger>();
+		windows.windows = new Transform[count];
+		windows.shatteredWindows = new Transform[count];
+		for (int i = 0; i < count; i++)
+		{
+			windows.windows[i] = LevelPrefabs.Child(windows.gameObject, "window" + i, Vector3.zero).transform;
+			windows.shatteredWindows[i] = Resources.Load<Transform>("FX/shatteredWindow");
+		}
+		return windows;
+	}
+
+	/// <summary>A security door on one side of the centre lane, open (at x 0 of its frame) until it slides 1.1 in.</summary>
+	static Transform Door(GameObject doorway, int side)
+	{
+		GameObject frame = LevelPrefabs.Child(doorway, side < 0 ? "leftFrame" : "rightFrame", new Vector3(side * 1.9f, 0f, 0f));
+		return LevelPrefabs.Hazard(frame, "door", Vector3.zero, new Vector3(1.6f, 3f, 0.5f)).transform;
+	}
+
 	/// <summary>The tap-to-win struggle of a hazard (with the obstacle it counts as): fails after failTime, or at the
 	/// bottom it pulls the runner to; stops the run while it lasts when it pulls.</summary>
 	static void Struggle(GameObject go, float failTime, Transform bottom)
@@ -122,9 +379,11 @@ public static class LevelModules
 		hook.localRotation = Quaternion.Euler(0f, 90f, 0f);
 	}
 
-	/// <summary>The last module: the trigger that ends the level, then the one that lifts the runner away.</summary>
+	/// <summary>The last module: the trigger that moves the level on past its last module (the fall limit far below),
+	/// the trigger that ends the level, then the one that lifts the runner away.</summary>
 	static void End(GameObject go)
 	{
+		LevelPrefabs.LaneTrigger(go, "endOfLevelModule", 1f).AddComponent<EndOfLevelModuleTrigger>();
 		LevelPrefabs.LaneTrigger(go, "completeLevel", 4f).AddComponent<CompleteLevelTrigger>();
 		ElevatePlayerTrigger elevate = LevelPrefabs.LaneTrigger(go, "elevatePlayer", 12f).AddComponent<ElevatePlayerTrigger>();
 		elevate.elevateFX = LevelPrefabs.Child(go, "elevateFX", new Vector3(0f, 0f, 12f));

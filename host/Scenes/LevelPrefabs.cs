@@ -113,6 +113,7 @@ public static class LevelPrefabs
 		AnimatorSetup.AddState(c, "roll", 0.6f);
 		AnimatorSetup.AddState(c, "jumpBig", 1f);
 		AnimatorSetup.AddState(c, "jumpFancy", 0.8f);
+		AnimatorSetup.AddState(c, "landFromBar", 0.5f);
 		AnimatorSetup.AddTransition(c, null, "runnerSpawn", 0f, -1f, "spawn");
 		AnimatorSetup.AddTransition(c, null, "die", 0.1f, -1f, "fail");
 		AnimatorSetup.AddTransition(c, "runnerSpawn", "navRun", 0.1f, -1f, "running");
@@ -126,6 +127,8 @@ public static class LevelPrefabs
 			AnimatorSetup.AddTransition(c, null, move, 0.1f, -1f, move);
 			AnimatorSetup.AddTransition(c, move, "navRun", 0.1f, -1f, "!" + move);
 		}
+		AnimatorSetup.AddTransition(c, null, "landFromBar", 0.1f, -1f, "landFromBar");
+		AnimatorSetup.AddTransition(c, "landFromBar", "navRun", 0.1f, 1f);
 		AnimatorSetup.AddTransition(c, null, "jumpBig", 0.1f, -1f, "jumpingBig");
 		AnimatorSetup.AddTransition(c, "jumpBig", "navRun", 0.1f, -1f, "!jumpingBig");
 		AnimatorSetup.AddTransition(c, "navHover", "navRun", 0.2f, -1f, "!hover");
@@ -139,7 +142,15 @@ public static class LevelPrefabs
 		List<PowerUp> list = new List<PowerUp>();
 		list.Add(PowerUpPrefab<PowerUpMagnet>(ItemType.Magnet, 8f, null));
 		list.Add(PowerUpPrefab<PowerUpMultiplier>(ItemType.Multiplier, 8f, null));
-		list.Add(PowerUpPrefab<PowerUpShield>(ItemType.Shield, 8f, go => Trigger<SphereCollider>(go).radius = 1.2f));
+		// The shield, and on its effect (shown while it lasts) the trigger that lets it pass a death collider once.
+		list.Add(PowerUpPrefab<PowerUpShield>(ItemType.Shield, 8f, go =>
+		{
+			Trigger<SphereCollider>(go).radius = 1.2f;
+			GameObject fx = go.GetComponent<PowerUp>().fx;
+			Trigger<SphereCollider>(fx).radius = 0.6f;
+			Kinematic(fx);
+			fx.AddComponent<PassThroughTrigger>();
+		}));
 		list.Add(PowerUpPrefab<PowerUpSpeed>(ItemType.Speed, 5f, go => Trigger<SphereCollider>(go).radius = 1.2f));
 		list.Add(PowerUpPrefab<PowerUpLeap>(ItemType.Leap, 2.5f, null));
 		list.Add(PowerUpPrefab<PowerUpStomp>(ItemType.Stomp, 1f, go =>

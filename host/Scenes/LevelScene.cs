@@ -21,6 +21,11 @@ public static class LevelScene
 		rig.gameObject.AddComponent<TweenManager>();
 		rig.distance = 6f;
 		rig.height = 3f;
+		// The sky and fog of the level (one setting, its sky box blank), which the light tunnel puts back.
+		SkyAndFogManager sky = rig.gameObject.AddComponent<SkyAndFogManager>();
+		sky.skyAndFog.Add(new SkyAndFog());
+		sky.skyAndFog[0].skyBox = Resources.Load<Transform>("FX/blank");
+		sky.selectedIndex = 0;
 		Camera main = Scenes.Add<Camera>("Main Camera", rig.transform);
 		main.tag = "MainCamera";
 		main.gameObject.AddComponent<CameraShake>();
@@ -43,6 +48,8 @@ public static class LevelScene
 			TutorialManager tutorials = Scenes.Add<TutorialManager>("TutorialManager");
 			tutorials.tag = "TutorialManager";
 			tutorials.tutorials = design.tutorials;
+			// After the first tutorial passed, the next jump makes a flyer that the runner touches a ride.
+			Scenes.Add<ForceSyncMove>("ForceSyncMove");
 		}
 
 		GameState state = Scenes.Add<GameState>("GameState");
@@ -77,6 +84,8 @@ public static class LevelScene
 		GameManager game = Scenes.Add<GameManager>("GameManager");
 		game.tag = "ProgressManager";
 		game.gameEventTriggers = design.events;
+		if (design.lookBacks != null)
+			Scenes.Add<LookBackGameManager>("LookBackGameManager").lookBackGameplays = design.lookBacks;
 
 		ObjectPreloader preloader = Scenes.Add<ObjectPreloader>("ObjectPreloader");
 		preloader.screenCover = Scenes.Add("ScreenCover", preloader.transform).transform;

@@ -73,7 +73,7 @@ namespace UnityEngine.StandIn
 			else if (value != null && !parameters[0].ParameterType.IsInstanceOfType(value))
 				args = new object[] { System.Convert.ChangeType(value, parameters[0].ParameterType) };
 			else
-				args = new object[] { value ?? (parameters[0].ParameterType.IsValueType ? Activator.CreateInstance(parameters[0].ParameterType) : null) };
+				args = new object[] { value ?? DefaultArgument(parameters[0].ParameterType) };
 			object result;
 			try
 			{
@@ -104,6 +104,15 @@ namespace UnityEngine.StandIn
 			{
 				Debug.LogException(e.InnerException ?? e);
 			}
+		}
+
+		/// <summary>What a method's parameter gets when the message carries no value: its type's default, and for a
+		/// string the empty string, as an animation event gives.</summary>
+		static object DefaultArgument(Type type)
+		{
+			if (type == typeof(string))
+				return "";
+			return type.IsValueType ? Activator.CreateInstance(type) : null;
 		}
 
 		/// <summary>SendMessage: every script of the object that has the method receives it.</summary>
