@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Run;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 /// <summary>The jobs of a level scene, each from the start of the game with the level loaded by name (as the menu's
@@ -46,11 +47,6 @@ public class LevelTests
 		Until(run, () => Runner.transform.position.z >= z, 10f, "z " + z);
 	}
 
-	static void Do(Run run, params string[] commands)
-	{
-		foreach (string c in commands)
-			run.host.Run(c);
-	}
 
 	[Fact]
 	public void TheStartMenuShowsAfterTheSpawnAndItsTapStartsTheRun()
@@ -59,7 +55,7 @@ public class LevelTests
 		{
 			Assert.Contains("StartText: Tap to start", run.host.Screen());
 			Assert.False(State.gameStarted);
-			Do(run, "tap StartButton", "wait 2");
+			run.Do("tap StartButton", "wait 2");
 			Assert.True(State.gameStarted);
 			Assert.True(Runner.state.running);
 			Assert.InRange(State.playStats.distance, 15f, 25f);
@@ -72,24 +68,24 @@ public class LevelTests
 	{
 		using (Run run = Level("Level03"))
 		{
-			Do(run, "tap StartButton", "wait 1", "swipe right", "wait 0.5");
+			run.Do("tap StartButton", "wait 1", "swipe right", "wait 0.5");
 			Assert.Equal(1, Runner.currentLane);
 			Assert.Equal(LevelPrefabs.LaneWidth, Runner.transform.position.x, 2);
-			Do(run, "swipe left", "wait 0.4", "swipe left", "wait 0.4");
+			run.Do("swipe left", "wait 0.4", "swipe left", "wait 0.4");
 			Assert.Equal(-LevelPrefabs.LaneWidth, Runner.transform.position.x, 2);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			Assert.True(Runner.transform.position.y > 0.3f);
-			Do(run, "wait 1", "swipe down");
+			run.Do("wait 1", "swipe down");
 			Assert.True(Runner.state.dodgeDownActive);
 			// The corner of module 2 turns right at z 50: its trigger readies the turn that the swipe makes.
-			Do(run, "wait 0.7", "swipe right", "wait 1");
+			run.Do("wait 0.7", "swipe right", "wait 1");
 			Assert.Equal(Vector3.right, Runner.moveDirection);
 			Assert.Equal(50f + LevelPrefabs.LaneWidth, Runner.transform.position.z, 1);
 			Assert.False(Runner.state.dead);
-			Do(run, "key Escape");
+			run.Do("key Escape");
 			Assert.True(State.gamePaused);
 			Assert.Equal(0f, Time.timeScale);
-			Do(run, "key Escape", "wait 2");
+			run.Do("key Escape", "wait 2");
 			Assert.False(State.gamePaused);
 			PlayStats s = State.playStats;
 			Assert.Equal(new[] { 2, 2, 1, 1 }, new int[] { s.swipeRight, s.swipeLeft, s.swipeUp, s.swipeDown });
@@ -101,7 +97,7 @@ public class LevelTests
 	{
 		using (Run run = Level("Level01"))
 		{
-			Do(run, "tap StartButton", "wait 11");
+			run.Do("tap StartButton", "wait 11");
 			PlayStats s = State.playStats;
 			Assert.InRange(s.stars, 50, 70);
 			Assert.True(s.score >= s.stars + (int)s.distance - 1);
@@ -118,15 +114,15 @@ public class LevelTests
 	{
 		using (Run run = Level("Level01"))
 		{
-			Do(run, "tap StartButton", "wait 2", "tap PauseButton");
+			run.Do("tap StartButton", "wait 2", "tap PauseButton");
 			Assert.Equal(0f, Time.timeScale);
 			Assert.Contains("ObjectiveText: Collect 10 stars", run.host.Screen());
-			Do(run, "tap ResumeButton", "wait 1");
+			run.Do("tap ResumeButton", "wait 1");
 			Assert.True(State.gamePaused);
-			Do(run, "wait 1");
+			run.Do("wait 1");
 			Assert.False(State.gamePaused);
 			Assert.Equal(1f, Time.timeScale);
-			Do(run, "tap PauseButton", "tap QuitButton");
+			run.Do("tap PauseButton", "tap QuitButton");
 			int score = State.playStats.score;
 			Assert.True(score > 0);
 			run.WaitForScene("Menu", 5f);
@@ -142,21 +138,21 @@ public class LevelTests
 		using (Run run = Level("Level01", () => UnityEngine.Advertisements.Advertisement.Initialize("game", false)))
 		{
 			// The barrier stands in the left lane at z 51.
-			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3");
+			run.Do("tap StartButton", "wait 3", "swipe left", "wait 3");
 			Assert.True(Runner.state.dead);
 			string screen = run.host.Screen();
 			Assert.Contains("RevivesNeeded: 1", screen);
 			Assert.Contains("RevivesHave: 30", screen);
-			Do(run, "tap ReviveButton", "wait 2");
+			run.Do("tap ReviveButton", "wait 2");
 			Assert.Equal(29, PlayerPrefs.GetInt("playerRevives"));
 			Assert.True(Runner.state.running);
 			// The guard stands in the right lane at z 73; the second revive costs 2, and the ad pays it.
 			while (Runner.transform.position.z < 64f)
 				run.Wait(0.1f);
-			Do(run, "swipe right", "wait 2");
+			run.Do("swipe right", "wait 2");
 			Assert.True(Runner.state.dead);
 			Assert.Contains("RevivesNeeded: 2", run.host.Screen());
-			Do(run, "tap WatchAdButton", "wait 2");
+			run.Do("tap WatchAdButton", "wait 2");
 			Assert.Equal(29, PlayerPrefs.GetInt("playerRevives"));
 			Assert.Equal(2, State.playStats.revives);
 			Assert.True(Runner.state.running);
@@ -168,17 +164,17 @@ public class LevelTests
 	{
 		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("playerRevives", 0), true))
 		{
-			Do(run, "tap StartButton", "wait 3", "swipe left", "wait 3", "tap ReviveButton");
+			run.Do("tap StartButton", "wait 3", "swipe left", "wait 3", "tap ReviveButton");
 			Assert.Contains(run.log, l => l.StartsWith("[dialog] You have 0 revives. Use 3 Revives of them to continue? $0.99"));
-			Do(run, "tap YES", "wait 2");
+			run.Do("tap YES", "wait 2");
 			Assert.Equal(0, PlayerPrefs.GetInt("playerRevives"));
 			Assert.False(LoadingScreen.Instance.screen.activeSelf);
 			Assert.True(Runner.state.dead);
-			Do(run, "wait 4");
+			run.Do("wait 4");
 			Assert.Contains("ReplayText: Try again?", run.host.Screen());
 			Assert.False(State.gameStarted);
 			Assert.Equal(0f, Time.timeScale);
-			Do(run, "tap ReplayButton", "wait 3");
+			run.Do("tap ReplayButton", "wait 3");
 			Assert.Equal("Level01", Application.loadedLevelName);
 			Assert.Equal(1, PlayerPrefs.GetInt("lifetimeReplayCount"));
 			Assert.Equal(1, State.playStats.replays);
@@ -186,24 +182,17 @@ public class LevelTests
 		}
 	}
 
-	static int Scalar(string query)
-	{
-		SQLite db = new SQLite(GameParameters.Instance.dbName);
-		int value = db.ExecuteScalar(query);
-		db.CloseSqlConnection();
-		return value;
-	}
 
 	[Fact]
 	public void TheEndMarksTheLevelCompletedOpensTheChestShowsTheObjectivesAndGoesOnToTheMenu()
 	{
 		using (Run run = Level("Level01"))
 		{
-			Do(run, "tap StartButton", "wait 25");
+			run.Do("tap StartButton", "wait 25");
 			Assert.Equal(1, Scalar("SELECT LevelCompleted FROM Levels WHERE LevelFile = 'Level01'"));
 			// The chest of the gift picked up on module 4: every star tapped shows the prize.
 			int stars = State.playStats.stars;
-			Do(run, "tap SurpriseStar1", "tap SurpriseStar2", "tap SurpriseStar3", "wait 5");
+			run.Do("tap SurpriseStar1", "tap SurpriseStar2", "tap SurpriseStar3", "wait 5");
 			string screen = run.host.Screen();
 			if (screen.Contains("WinDescription: 100 stars!"))
 				Assert.Equal(stars + 100, State.playStats.stars);
@@ -214,7 +203,7 @@ public class LevelTests
 				Assert.Contains("WinDescription: A shield!", screen);
 				Assert.Equal(1, PlayerPrefs.GetInt("Shield"));
 			}
-			Do(run, "tap SurpriseContinueButton", "wait 5");
+			run.Do("tap SurpriseContinueButton", "wait 5");
 			screen = run.host.Screen();
 			Assert.Contains("ObjectiveText: Collect 10 stars", screen);
 			Assert.Contains("ObjectiveText: Score 500 points", screen);
@@ -224,7 +213,7 @@ public class LevelTests
 			Assert.Equal(2000, State.playStats.bonusScore);
 			Assert.Equal(State.playStats.stars, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(State.playStats.score, PlayerPrefs.GetInt("score"));
-			Do(run, "tap ContinueButton");
+			run.Do("tap ContinueButton");
 			run.WaitForScene("Menu", 5f);
 		}
 	}
@@ -235,9 +224,9 @@ public class LevelTests
 		using (Run run = Level("Level03"))
 		{
 			// No turn at the corner of module 2: its wall ends the run.
-			Do(run, "tap StartButton", "wait 7");
+			run.Do("tap StartButton", "wait 7");
 			Assert.True(Runner.state.dead);
-			Do(run, "wait 12");
+			run.Do("wait 12");
 			PlayStats s = State.playStats;
 			string screen = run.host.Screen();
 			Assert.Contains("EndlessDistance: " + (int)s.distance, screen);
@@ -245,7 +234,7 @@ public class LevelTests
 			Assert.Contains("EndlessScore: " + s.score, screen);
 			Assert.Equal(s.stars, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(0, Scalar("SELECT LevelCompleted FROM Levels WHERE LevelFile = 'Level03'"));
-			Do(run, "tap EndlessContinueButton");
+			run.Do("tap EndlessContinueButton");
 			run.WaitForScene("Menu", 5f);
 		}
 	}
@@ -255,7 +244,7 @@ public class LevelTests
 	{
 		using (Run run = Level("Level03"))
 		{
-			Do(run, "tap StartButton", "wait 4.4", "swipe right");
+			run.Do("tap StartButton", "wait 4.4", "swipe right");
 			PowerUpper powers = Runner.powerUpper;
 			foreach (ItemType type in new[] { ItemType.Magnet, ItemType.Multiplier, ItemType.Shield, ItemType.Leap, ItemType.Stomp, ItemType.Flythrough, ItemType.Speed })
 			{
@@ -280,12 +269,12 @@ public class LevelTests
 		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
 		{
 			Assert.Equal(6, State.characterLevel);
-			Do(run, "tap StartButton");
+			run.Do("tap StartButton");
 			Until(run, () => Runner.transform.position.z > 60f, 10f, "guard in range");
-			Do(run, "tap Screen", "wait 0.5");
+			run.Do("tap Screen", "wait 0.5");
 			Assert.Equal(1, State.playStats.guards);
 			Assert.Equal(1, State.playStats.enemies);
-			Do(run, "swipe right", "wait 2");
+			run.Do("swipe right", "wait 2");
 			Assert.False(Runner.state.dead);
 		}
 	}
@@ -295,17 +284,17 @@ public class LevelTests
 	{
 		using (Run run = Level("Level01", () => { PlayerPrefs.SetInt("Shield", 1); PlayerPrefs.SetInt("Speed", 1); }))
 		{
-			Do(run, "tap StartButton", "wait 1");
+			run.Do("tap StartButton", "wait 1");
 			Assert.Contains("ShieldCount: 1", run.host.Screen());
-			Do(run, "tap ShieldButton");
+			run.Do("tap ShieldButton");
 			Assert.True(Runner.powerUpper.IsPowerActive(ItemType.Shield));
 			Assert.Equal(0, PlayerPrefs.GetInt("Shield"));
 			Assert.DoesNotContain("ShieldCount", run.host.Screen());
 			Until(run, () => State.starStreakLock >= 0, 12f, "star meter lock");
-			Do(run, "tap StarMeter");
+			run.Do("tap StarMeter");
 			Assert.True(Runner.powerUpper.IsSpeedActive());
 			Assert.Equal(1, State.playStats.starSpeed);
-			Do(run, "tap SpeedBoostButton");
+			run.Do("tap SpeedBoostButton");
 			Assert.Equal(0, PlayerPrefs.GetInt("Speed"));
 			Assert.Equal(2, State.playStats.starSpeed);
 		}
@@ -316,16 +305,16 @@ public class LevelTests
 	{
 		using (Run run = Level("Level01"))
 		{
-			Do(run, "tap StartButton", "wait 0.5");
+			run.Do("tap StartButton", "wait 0.5");
 			Transform hud = GameObject.Find("ObjectiveMeters").transform;
 			UIObjectiveMeter stars = hud.GetChild(0).GetComponent<UIObjectiveMeter>();
 			UIObjectiveMeter score = hud.GetChild(1).GetComponent<UIObjectiveMeter>();
 			Assert.False(stars.completeStar.activeSelf);
 			Until(run, () => State.playStats.stars >= 10, 5f, "10 stars");
-			Do(run, "wait 0.1");
+			run.Do("wait 0.1");
 			Assert.True(stars.completeStar.activeSelf);
 			Assert.False(score.completeStar.activeSelf);
-			Do(run, "tap objectivesButton");
+			run.Do("tap objectivesButton");
 			Assert.True(State.gamePaused);
 			string screen = run.host.Screen();
 			Assert.Contains("ObjectiveText: Collect 10 stars", screen);
@@ -340,7 +329,7 @@ public class LevelTests
 		{
 			SwipeGesture swipe = UnityEngine.Object.FindObjectOfType<GameInputHandler>().swipeGesture;
 			Assert.True(UnityEngine.Object.FindObjectOfType<SwipeSensitivityGauge>().gauging);
-			Do(run, "tap StartButton");
+			run.Do("tap StartButton");
 			Assert.False(UnityEngine.Object.FindObjectOfType<SwipeSensitivityGauge>().gauging);
 			Assert.Equal(GameParameters.Instance.swipeTime, swipe.SwipeTime);
 			TutorialManager tutorials = State.tutorial;
@@ -349,12 +338,12 @@ public class LevelTests
 				Until(run, () => tutorials.playing, 12f, "tutorial " + input);
 				Assert.Equal(0.1f, Time.timeScale, 3);
 				Assert.Contains("textObject: Swipe " + input, run.host.Screen());
-				Do(run, "swipe " + input);
+				run.Do("swipe " + input);
 				Assert.False(tutorials.playing);
 				Assert.Equal(1f, Time.timeScale);
 			}
 			Assert.True(tutorials.tutorials.TrueForAll(t => t.completed));
-			Do(run, "wait 3");
+			run.Do("wait 3");
 			Assert.False(Runner.state.dead);
 		}
 	}
@@ -364,24 +353,24 @@ public class LevelTests
 	{
 		using (Run run = Level("Level02"))
 		{
-			Do(run, "tap StartButton");
+			run.Do("tap StartButton");
 			foreach (string input in new[] { "left", "up", "down" })
 			{
 				Until(run, () => State.tutorial.playing, 12f, "tutorial");
-				Do(run, "swipe " + input);
+				run.Do("swipe " + input);
 			}
 			// Module 6 (z 120): the jump is the fancy one.
 			UntilZ(run, 124f);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			Assert.True(Runner.animator.GetBool(HashIDs.jumpFancy));
 			// 7: a pit from z 149 to 152 to jump; 8: the trigger at z 166 makes the runner slide under the bar.
 			UntilZ(run, 147f);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			UntilZ(run, 166.5f);
 			Assert.True(Runner.state.dodgeDownActive);
 			// 9: the jump in the vault zone carries the runner over the wall at z 190.
 			UntilZ(run, 184f);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			Assert.True(Runner.animator.GetBool(HashIDs.vault));
 			Assert.True(Runner.tweenManager.tweening);
 			// 10: the trigger at z 204 makes the runner jump the hurdle.
@@ -398,21 +387,21 @@ public class LevelTests
 			UntilZ(run, 244f);
 			Assert.True(Runner.state.strugglingWind);
 			for (int i = 0; i < 10; i++)
-				Do(run, "tap Screen");
+				run.Do("tap Screen");
 			Assert.False(Runner.state.strugglingWind);
 			Assert.Equal(1, State.playStats.starSpeed);
 			// 13: the rail at z 270 (passed boosted); 14: the sinkhole at z 286 holds the runner until taps win.
 			UntilZ(run, 285.5f);
-			Do(run, "wait 0.5");
+			run.Do("wait 0.5");
 			Assert.True(Runner.state.sinking);
 			for (int i = 0; i < 12; i++)
-				Do(run, "tap Screen");
+				run.Do("tap Screen");
 			Assert.False(Runner.state.sinking);
 			Assert.Equal(2, State.playStats.starSpeed);
 			// 15: past z 304 the swipes no longer steer.
 			UntilZ(run, 306f);
 			int lane = Runner.currentLane;
-			Do(run, "swipe right", "wait 0.5");
+			run.Do("swipe right", "wait 0.5");
 			Assert.Equal(lane, Runner.currentLane);
 			Assert.False(Runner.state.dead);
 		}
@@ -434,20 +423,20 @@ public class LevelTests
 		using (Run run = Level("Level04", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
 		{
 			PlayStats s = State.playStats;
-			Do(run, "tap StartButton");
+			run.Do("tap StartButton");
 			// Module 2 (z 40): from the left lane, the jump in the zone carries the runner onto the wall, and along it.
 			UntilZ(run, 36f);
-			Do(run, "swipe left");
+			run.Do("swipe left");
 			UntilZ(run, 45f);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			UntilZ(run, 54f);
 			Assert.True(Runner.state.wallRunActive && Runner.animator.GetBool(HashIDs.wallRunLeft));
 			Assert.Equal(1.5f, Runner.transform.position.y, 1);
 			// 3: the jump in the zone at z 62 swings the runner up onto the bar at z 70; the trigger at z 72 lands them.
 			UntilZ(run, 61f);
-			Do(run, "swipe right");
+			run.Do("swipe right");
 			Until(run, () => Runner.state.barJumpActive, 1f, "bar ahead");
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			UntilZ(run, 68f);
 			Assert.Equal("barJump", Runner.tweenManager.GetTween(0).tweenName);
 			Assert.True(Runner.transform.position.y > 1f);
@@ -457,43 +446,43 @@ public class LevelTests
 			// 4: the jump before the wall at z 90 rolls the runner through under it; 5: a slide under the laser beam
 			// (5.8 long, across the lanes) at z 112.
 			UntilZ(run, 86f);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			Assert.True(Runner.animator.GetBool(HashIDs.roll));
 			UntilZ(run, 108f);
-			Do(run, "swipe down");
+			run.Do("swipe down");
 			UntilZ(run, 115f);
 			Assert.Equal(5.8f, Find("origin").transform.localScale.x, 1);
 			Assert.False(Runner.state.dead);
 			// 6: the laser gun at z 121 turns to the runner's lane and fires along it; a revive goes on.
 			Until(run, () => Runner.state.dead, 3f, "laser shot");
 			Assert.Equal(1, s.failByLaser);
-			Do(run, "wait 1.5", "tap ReviveButton", "wait 2");
+			run.Do("wait 1.5", "tap ReviveButton", "wait 2");
 			// 7: lightning shows behind the runner (who looks back), then strikes along the lane: swerve. The strike
 			// of the module fells a chimney into the left lane.
 			UntilZ(run, 146f);
 			Assert.True(Find("lightningGroup").activeSelf);
 			Assert.True(Runner.animator.GetBool(HashIDs.lookbackLeft) || Runner.animator.GetBool(HashIDs.lookbackRight));
-			Do(run, "swipe right");
+			run.Do("swipe right");
 			UntilZ(run, 152f);
 			Assert.True(Find("chimneyFallen").activeSelf);
 			// 8: a moment past the trigger at z 164, still in the right lane, the runner is told to swipe over.
 			Until(run, () => State.tutorial.playing, 3f, "multi-lane tutorial");
 			Assert.Contains("textObject: Swipe to change lane", run.host.Screen());
-			Do(run, "swipe left");
+			run.Do("swipe left");
 			// 9: the museum: its security doors at z 192 shut, the console at z 189 that the runner smashes opens them;
 			// the exit window at z 198 shatters from the right lane, for 100 points.
 			Collider door = Find("door").GetComponent<Collider>();
 			Until(run, () => door.enabled, 10f, "doors shut");
 			UntilZ(run, 191f);
 			Assert.False(door.enabled);
-			Do(run, "swipe right");
+			run.Do("swipe right");
 			int score = s.score;
 			UntilZ(run, 204f);
 			Assert.Contains("[audio] play windowShatterSmall", run.log);
 			Assert.True(s.score >= score + 100);
 			// 10: crystals fall ahead in the runner's lane (swerve), and one into the left lane.
 			UntilZ(run, 206f);
-			Do(run, "swipe left");
+			run.Do("swipe left");
 			UntilZ(run, 216f);
 			Assert.True(Find("crystalSmall").activeSelf);
 			Assert.False(Runner.state.dead);
@@ -502,7 +491,7 @@ public class LevelTests
 			UntilZ(run, 229f);
 			Assert.Equal(1, s.stung);
 			Assert.Contains("lookBack - lookbackRight : true on enter", run.log);
-			Do(run, "swipe up");
+			run.Do("swipe up");
 			// (The first jump after a tutorial passed makes a flyer that the runner touches a ride.)
 			Assert.True(Runner.forceSyncStartOnContact);
 			UntilZ(run, 235f);
@@ -522,12 +511,12 @@ public class LevelTests
 			Until(run, () => Runner.state.runningInPlace, 10f, "light tunnel");
 			Assert.False(Runner.state.syncMoveActive);
 			Assert.Equal(1, s.portal);
-			Do(run, "wait 0.5", "swipe right");
+			run.Do("wait 0.5", "swipe right");
 			Until(run, () => Runner.state.running, 6f, "run after the tunnel");
 			Assert.True(s.portalTime > 0f, "portal time " + s.portalTime);
 			// 21 to 24: the look-back stretch mirrors the swipes.
 			Until(run, () => State.mirrorControls, 15f, "look-back stretch");
-			Do(run, "swipe left", "wait 0.5");
+			run.Do("swipe left", "wait 0.5");
 			Assert.Equal(1, Runner.currentLane);
 			Until(run, () => !State.mirrorControls, 15f, "end of the look-back stretch");
 			Assert.False(Runner.state.dead);

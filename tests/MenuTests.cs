@@ -4,31 +4,17 @@ using UnityEngine;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
+using static Run;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 /// <summary>The menu's jobs, each from the start of the game: the level map, the daily prize, the characters, the
 /// store, the prompts, the help window's settings, the promo codes, stamina and the resolution check.</summary>
 public class MenuTests
 {
-	/// <summary>The menu settings of GameParameters that these jobs need on.</summary>
-	static void Settings()
-	{
-		GameParameters p = Resources.Load<GameParameters>("GameParameters");
-		foreach (string on in new[] { "m_googlePromoCodeActive", "m_googleMenuStoreActive", "m_googleMenuFriendsActive", "m_googleAdjustResolution", "m_googleUseStamina" })
-			Set(p, on, true);
-		Set(p, "m_rateGameAfterLevel", new[] { 1, 3, 5 });
-	}
-
-	static void Set(object target, string field, object value)
-	{
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-	}
-
 	/// <summary>Boots to the menu, with the intro already seen (so the menu's buttons take taps at once) and what
 	/// the player did before (PlayerPrefs, DB) set while the intro plays.</summary>
 	static void Boot(Run run, Action atIntro)
 	{
-		Settings();
 		run.WaitForScene("Intro", 10f);
 		PlayerPrefs.SetBool("introPlayed", true);
 		if (atIntro != null)
@@ -51,20 +37,7 @@ public class MenuTests
 		Boot(run, atIntro);
 	}
 
-	static void Sql(string statement)
-	{
-		SQLite db = new SQLite(GameParameters.Instance.dbName);
-		db.ExecuteNonQuery(statement);
-		db.CloseSqlConnection();
-	}
 
-	static int Scalar(string query)
-	{
-		SQLite db = new SQLite(GameParameters.Instance.dbName);
-		int value = db.ExecuteScalar(query);
-		db.CloseSqlConnection();
-		return value;
-	}
 
 	/// <summary>Levels up to this LevelOrder completed, and the character's level-up for them already seen.</summary>
 	static void Completed(int levels)

@@ -37,6 +37,37 @@ public sealed class Run : IDisposable
 		Assert.Equal(name, Application.loadedLevelName);
 	}
 
+	/// <summary>Runs the host's commands one after another.</summary>
+	public void Do(params string[] commands)
+	{
+		foreach (string command in commands)
+			host.Run(command);
+	}
+
+	/// <summary>A value read from the game's DB through the game's own SQLite class.</summary>
+	public static int Scalar(string query)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		int value = db.ExecuteScalar(query);
+		db.CloseSqlConnection();
+		return value;
+	}
+
+	/// <summary>A statement run on the game's DB through the game's own SQLite class (its checksum is kept).</summary>
+	public static void Sql(string statement)
+	{
+		SQLite db = new SQLite(GameParameters.Instance.dbName);
+		db.ExecuteNonQuery(statement);
+		db.CloseSqlConnection();
+	}
+
+	/// <summary>Sets a field of the GameParameters asset that the host registered.</summary>
+	public static void Param(string field, object value)
+	{
+		GameParameters p = Resources.Load<GameParameters>("GameParameters");
+		p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, value);
+	}
+
 	public void Dispose()
 	{
 		Debug.logged -= listener;

@@ -4,6 +4,7 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.StandIn;
 using Xunit;
+using static Run;
 using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 /// <summary>The online jobs: the game servers' stand-in (updates, cloud saves) and the outside services.</summary>
@@ -53,36 +54,18 @@ public class ServiceTests
 		run.Wait(1.5f);
 	}
 
-	static void Set(string field, object value)
-	{
-		GameParameters p = Resources.Load<GameParameters>("GameParameters");
-		p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(p, value);
-	}
-
-	static void Do(Run run, params string[] commands)
-	{
-		foreach (string command in commands)
-			run.host.Run(command);
-	}
 
 	/// <summary>From the menu: a run of the first level quit at once (the ad manager comes with the first level and
 	/// sets its ads up from the next scene on), then a run that hits a barrier and lets the revive timer run out, to
 	/// the replay menu; then the replay.</summary>
 	static void DieAndReplay(Run run)
 	{
-		Do(run, "tap LevelPoint(Clone)", "wait 8", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8");
-		Do(run, "tap LevelPoint(Clone)", "wait 8", "tap StartButton", "wait 3", "swipe left", "wait 11");
+		run.Do("tap LevelPoint(Clone)", "wait 8", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8");
+		run.Do("tap LevelPoint(Clone)", "wait 8", "tap StartButton", "wait 3", "swipe left", "wait 11");
 		Assert.Contains("ReplayText: Try again?", run.host.Screen());
-		Do(run, "tap ReplayButton", "wait 3");
+		run.Do("tap ReplayButton", "wait 3");
 	}
 
-	static int Scalar(string query)
-	{
-		SQLite db = new SQLite(GameParameters.Instance.dbName);
-		int value = db.ExecuteScalar(query);
-		db.CloseSqlConnection();
-		return value;
-	}
 
 	[Fact]
 	public void Job01_BootOnlineTakesTheDatabaseUpdateFromTheServerThenLoadsTheIntro()
@@ -125,21 +108,20 @@ public class ServiceTests
 	{
 		using (Run run = new Run(online: true))
 		{
-			Set("m_googlePromoCodeActive", true);
 			WaitForMenu(run);
 			// What the friends window's join button does (FBHighScores.FBInit); then levels 1-2 from a promo code,
 			// whose menu reload saves to the cloud.
 			Singlet<FBFriendScores>.Instance.Init();
-			Do(run, "wait 0.5", "tap HelpButton", "tap PromoCodeButton", "type skiptwo", "tap OK", "wait 3");
+			run.Do("wait 0.5", "tap HelpButton", "tap PromoCodeButton", "type skiptwo", "tap OK", "wait 3");
 			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
 
 			Restart(run);
 			WaitForMenu(run);
 			Assert.Equal(0, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
 			Singlet<FBFriendScores>.Instance.Init();
-			Do(run, "wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 1");
+			run.Do("wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 1");
 			Assert.Equal(GameStrings.Get("RESTORESUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
-			Do(run, "tap OK", "wait 3");
+			run.Do("tap OK", "wait 3");
 			Assert.Equal("Menu", Application.loadedLevelName);
 			Assert.Equal(2, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
 		}
@@ -150,16 +132,15 @@ public class ServiceTests
 	{
 		using (Run run = new Run(online: true))
 		{
-			Set("m_googleMenuStoreActive", true);
 			WaitForMenu(run, 2);
 			// The store opens on the first visit; its items are listed from the next one.
-			Do(run, "tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "wait 1");
+			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "wait 1");
 			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(30, Singlet<GameState>.Instance.playerRevives);
 			Assert.False(LoadingScreen.Instance.screen.activeSelf);
 
 			Billing.approveNextPurchase = true;
-			Do(run, "tap BuyBundleButton", "wait 1");
+			run.Do("tap BuyBundleButton", "wait 1");
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(35, Singlet<GameState>.Instance.playerRevives);
 			Assert.Equal(1, Scalar("SELECT COUNT(TransactionID) FROM Transactions"));
@@ -174,7 +155,7 @@ public class ServiceTests
 	{
 		using (Run run = new Run(online: true))
 		{
-			Set("m_googleGameCenterActive", true);
+			Param("m_googleGameCenterActive", true);
 			WaitForMenu(run, 1);
 			Assert.True(Singlet<GameServices>.Instance.isAuthenticated);
 			Assert.Equal(100.0, SocialAchievements.progress["complete_first_level"]);
@@ -194,7 +175,7 @@ public class ServiceTests
 		using (Run run = new Run(online: true))
 		{
 			WaitForMenu(run, 1);
-			Do(run, "tap HelpButton", "tap CloseHelpButton", "tap LevelPoint(Clone)");
+			run.Do("tap HelpButton", "tap CloseHelpButton", "tap LevelPoint(Clone)");
 			run.WaitForScene("Level01", 10f);
 			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Enter_Help ended after"));
 			Assert.Contains(Analytics.lines, l => l.StartsWith("[analytics] Main_Menu ended after"));
@@ -207,20 +188,17 @@ public class ServiceTests
 	{
 		using (Run run = new Run(online: true))
 		{
-			Set("m_googleAdMobActive", true);
-			Set("m_googleMenuStoreActive", true);
 			WaitForMenu(run, 2);
 			int from = run.log.Count;
 			DieAndReplay(run);
 			Assert.Contains("[ads] admob banner shown", run.log.GetRange(from, run.log.Count - from));
 			Assert.Contains(run.log.GetRange(from, run.log.Count - from), l => l.StartsWith("[ads] admob interstitial") && l.EndsWith(" shown"));
 
-			Do(run, "wait 5", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8", "tap ShopButton", "tap CloseShopButton", "tap ShopButton");
+			run.Do("wait 5", "tap StartButton", "tap PauseButton", "tap QuitButton", "wait 8", "tap ShopButton", "tap CloseShopButton", "tap ShopButton");
 			Billing.approveNextPurchase = true;
-			Do(run, "tap BuyBundleButton", "wait 1");
+			run.Do("tap BuyBundleButton", "wait 1");
 			run.host.Stop();
 			run.host.Start();
-			Set("m_googleAdMobActive", true);
 			WaitForMenu(run);
 			from = run.log.Count;
 			DieAndReplay(run);
@@ -235,17 +213,17 @@ public class ServiceTests
 		{
 			WaitForMenu(run, 1);
 			SocialSettings.AddFriend("f1", "Ann", 1200);
-			Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5");
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5");
 			string screen = run.host.Screen();
 			Assert.Contains("UserName: Ann\n  UserScore: 1200\n  UserRank: 2\n  UserName: " + SocialSettings.playerName + "\n  UserScore: 0", screen);
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
 
-			Do(run, "tap ShareButton", "tap InviteButton", "wait 0.5");
+			run.Do("tap ShareButton", "tap InviteButton", "wait 0.5");
 			Assert.Contains(SocialRecord.posts, p => p.StartsWith("[social] facebook feed"));
 			Assert.Equal(31, Singlet<GameState>.Instance.playerRevives);
 
 			// Logged out and in again from the help window: no second gift.
-			Do(run, "tap CloseFriendsButton", "tap HelpButton", "tap FacebookLoginButton", "tap OK", "tap FacebookLoginButton", "wait 0.5");
+			run.Do("tap CloseFriendsButton", "tap HelpButton", "tap FacebookLoginButton", "tap OK", "tap FacebookLoginButton", "wait 0.5");
 			Assert.True(FB.IsLoggedIn);
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
 		}
@@ -259,7 +237,7 @@ public class ServiceTests
 		run.host.settings.playerName = name;
 		Restart(run);
 		WaitForMenu(run, levelsCompleted);
-		Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5");
+		run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5");
 		run.host.Stop();
 		run.host.Start();
 		WaitForMenu(run);
@@ -292,7 +270,7 @@ public class ServiceTests
 		using (Run run = new Run(online: true))
 		{
 			WaitForMenu(run, 1);
-			Do(run, "tap FriendsButton", "tap JoinButton", "wait 0.5", "tap TwitterButton", "wait 0.5");
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap TwitterButton", "wait 0.5");
 			Assert.Contains(SocialRecord.posts, p => p.StartsWith("[social] share intent (twi)") && p.Contains(BundleVersionInfo.BundleId));
 		}
 	}
