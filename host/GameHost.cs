@@ -132,6 +132,12 @@ public class GameHost
 			case "swipe":
 				Swipe(arg);
 				break;
+			case "level":
+				if (!Engine.HasScene(arg))
+					throw new ArgumentException("no scene " + arg);
+				Application.LoadLevel(arg);
+				Wait(Time.frameLength);
+				break;
 			case "pinch":
 				Pinch(arg);
 				break;
@@ -151,7 +157,7 @@ public class GameHost
 				quit = true;
 				break;
 			default:
-				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, pinch in|out, key NAME, type TEXT, screen, quit)");
+				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, pinch in|out, key NAME, type TEXT, level NAME, screen, quit)");
 		}
 	}
 

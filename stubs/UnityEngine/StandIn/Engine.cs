@@ -516,7 +516,7 @@ namespace UnityEngine.StandIn
 			return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
 		}
 
-		internal static bool HasScene(string name)
+		public static bool HasScene(string name)
 		{
 			return sceneBuilders.ContainsKey(name);
 		}
