@@ -298,6 +298,12 @@ public class GameServices : Singlet<GameServices>
 		bool betterSave = success && savedGames.dataExistsOnServer &&
 			savedGames.info.score > Singlet<GameState>.Instance.gameStats.score;
 
+		// With no saved game yet, this one becomes the first.
+		if (success && !savedGames.dataExistsOnServer)
+		{
+			savedGames.SaveGameData(true);
+		}
+
 		if (OnCheckForPastSaves != null)
 		{
 			OnCheckForPastSaves(betterSave);
