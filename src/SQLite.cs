@@ -216,31 +216,12 @@ public class SQLite
 
     /// <summary>
     /// Returns a reader that stays open on the connection and is stored in the field; it is
-    /// disposed only by CloseSqlConnection.
-    /// </summary>
-    public SqliteDataReader ExecuteQuery(string sqlQuery)
-    {
-        // Unlike the other helpers this checks only the connection, not dbExists.
-        if (dbConnection == null)
-		{
-			return null;
-		}
-		
-        dbCommand = dbConnection.CreateCommand();
-        dbCommand.CommandText = sqlQuery;
-        reader = dbCommand.ExecuteReader();
-		dbCommand.Dispose();
-        dbCommand = null;
-		
-        return reader;
-    }
-
-    /// <summary>
-    /// Like ExecuteQuery, with values[i] bound to the parameter @pi of the text, e.g.
-    /// ExecuteQuery("SELECT ItemID FROM Products WHERE ProductID = @p0", productID).
+    /// disposed only by CloseSqlConnection. Values, if given, are bound to the parameters @p0,
+    /// @p1, ... of the text.
     /// </summary>
     public SqliteDataReader ExecuteQuery(string sqlQuery, params object[] values)
     {
+        // Unlike the other helpers this checks only the connection, not dbExists.
         if (dbConnection == null)
 		{
 			return null;
@@ -256,8 +237,17 @@ public class SQLite
         return reader;
     }
 
+    static void AddParameters(SqliteCommand command, object[] values)
+    {
+        for (int i = 0; i < values.Length; i++)
+        {
+            command.Parameters.Add(new SqliteParameter("@p" + i, values[i]));
+        }
+    }
+
     /// <summary>
-    /// Like ExecuteNonQuery, with values[i] bound to the parameter @pi of the text.
+    /// Returns -1 when not connected; on a SQL error it returns 0 and still sets rehash. Values, if
+    /// given, are bound to the parameters @p0, @p1, ... of the text.
     /// </summary>
     public int ExecuteNonQuery(string sqlQuery, params object[] values)
     {
@@ -275,54 +265,6 @@ public class SQLite
             dbCommand = dbConnection.CreateCommand();
             dbCommand.CommandText = sqlQuery;
             AddParameters(dbCommand, values);
-            result = dbCommand.ExecuteNonQuery();
-        }
-        catch (SqliteException e)
-        {
-			if (Debug.isDebugBuild)
-            {
-                Debug.LogError("Could not execute SQL string: " + sqlQuery);
-                Debug.LogError("SQL error: " + e.ToString());
-            }
-        } 
-        finally
-        {
-			dbCommand.Dispose();
-            dbCommand = null;
-        }
-
-        //Set rehash flag
-        rehash = true;
-
-        return result;
-    }
-
-    static void AddParameters(SqliteCommand command, object[] values)
-    {
-        for (int i = 0; i < values.Length; i++)
-        {
-            command.Parameters.Add(new SqliteParameter("@p" + i, values[i]));
-        }
-    }
-
-    /// <summary>
-    /// Returns -1 when not connected; on a SQL error it returns 0 and still sets rehash.
-    /// </summary>
-    public int ExecuteNonQuery(string sqlQuery)
-    {
-		if(dbExists == false || dbConnection == null)
-		{
-			if (Debug.isDebugBuild) {Debug.LogError("Database Not Connected");}
-			return -1;
-		}
-
-        if (Debug.isDebugBuild) {Debug.Log("ExecuteNonQuery: " + sqlQuery);}
-        int result = 0;
-
-        try
-        {
-            dbCommand = dbConnection.CreateCommand();
-            dbCommand.CommandText = sqlQuery;
             result = dbCommand.ExecuteNonQuery();
         }
         catch (SqliteException e)
