@@ -6,7 +6,7 @@ using System;
 public static class BundleVersionInfo
 {
 	public static readonly string BundleVersion = "1.0.0";
-	public static readonly string BundleId = "com.talnolix.starchasers";
+	public static readonly string BundleId = "com.example.runner";
 
 	/// <summary>
 	/// Compares other with BundleVersion part by part as numbers ("1.10" is newer than "1.9", a
