@@ -173,13 +173,11 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			invocations.Add(new Invocation(methodName, Time.time + time, -1f));
-			Engine.Track(this);
 		}
 
 		public void InvokeRepeating(string methodName, float time, float repeatRate)
 		{
 			invocations.Add(new Invocation(methodName, Time.time + time, repeatRate));
-			Engine.Track(this);
 		}
 
 		public void CancelInvoke()

@@ -98,9 +98,6 @@ namespace UnityEngine.StandIn
 			WaitForSeconds seconds = instruction as WaitForSeconds;
 			if (seconds != null)
 				c.until = Time.time + seconds.seconds;
-			WaitForSecondsRealtime realtime = instruction as WaitForSecondsRealtime;
-			if (realtime != null)
-				c.until = Time.realtimeSinceStartup + realtime.waitTime;
 		}
 
 		static bool Ready(Coroutine c, Phase phase)
@@ -116,8 +113,6 @@ namespace UnityEngine.StandIn
 				return false;
 			if (w is WaitForSeconds)
 				return Time.time >= c.until;
-			if (w is WaitForSecondsRealtime)
-				return Time.realtimeSinceStartup >= c.until;
 			Coroutine other = w as Coroutine;
 			if (other != null)
 				return other.done;

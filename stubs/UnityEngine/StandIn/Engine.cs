@@ -314,10 +314,6 @@ namespace UnityEngine.StandIn
 			}
 		}
 
-		internal static void Track(MonoBehaviour mb)
-		{
-		}
-
 		// ---- destroy ----
 
 		internal static void Destroy(Object obj, float delay)
