@@ -42,7 +42,7 @@ public class PowerUpSpeed : PowerUp {
 	/// <param name="fromInventory">If set to <c>true</c> one is taken from the player's inventory.</param>
 	public override void Activate(float duration, bool fromInventory = false) {
 		// player may have cancelled his own game by moving forward and in this case we don't want to activate a powerup.
-		if (playerMotor.state.dead || playerMotor.state.miniGameActive) {
+		if (playerMotor.state.dead || playerMotor.state.miniGameActive || (fromInventory && !ActivateFromInventory())) {
 			return;
 		}
 
@@ -99,7 +99,7 @@ public class PowerUpSpeed : PowerUp {
 			pullActive = false;
 		}
 
-		base.Activate(duration, fromInventory);
+		base.Activate(duration);
 		if (Debug.isDebugBuild) {
 			Debug.Log("Star Speed Now Active");
 		}

@@ -490,8 +490,8 @@ public class Store : Singlet<Store>, IStoreListener
 
 		db = Singlet<GameState>.Instance.OpenDB();
 		db.ExecuteNonQuery("UPDATE Upgrades SET Upgraded = 1 WHERE UpgradeID = @p0", itemId);
-		// Closing stores the new checksum, so the next open accepts the changed file.
-		db.CloseSqlConnection();
+		// The new checksum is stored, so the next open accepts the changed file; the shared connection stays open for its holder.
+		db.SaveDBHash();
 
 		Hashtable data = new Hashtable();
 		data.Add("itemId", itemId);
@@ -550,7 +550,7 @@ public class Store : Singlet<Store>, IStoreListener
 	{
 		SQLite db = Singlet<GameState>.Instance.OpenDB();
 		int rows = db.ExecuteNonQuery("UPDATE Characters SET CharacterActive = 1 WHERE Character = @p0", characterKey);
-		db.CloseSqlConnection();
+		db.SaveDBHash();
 
 		if (rows <= 0)
 		{
@@ -678,8 +678,8 @@ public class Store : Singlet<Store>, IStoreListener
 	{
 		SQLite db = Singlet<GameState>.Instance.OpenDB();
 		db.ExecuteNonQuery("INSERT INTO Transactions (ItemTypeID, ItemID) VALUES (@p0, @p1)", itemType, itemId);
-		// Closing stores the new checksum, so the next open accepts the changed file.
-		db.CloseSqlConnection();
+		// The new checksum is stored, so the next open accepts the changed file; the shared connection stays open for its holder.
+		db.SaveDBHash();
 	}
 	#endregion
 }

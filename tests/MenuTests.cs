@@ -287,6 +287,10 @@ public class MenuTests
 			run.Wait(0.2f);
 			Assert.Equal(1, Scalar("SELECT CharacterActive FROM Characters WHERE Character = 'player01'"));
 			Assert.Equal("You got Orion unlocked!", TextOf("Message"));
+			run.host.Run("tap OK");
+			Restart(run);
+			run.Do("tap HelpButton", "tap PromoCodeButton", "type orionfree");
+			Assert.Equal("This code has already been used.", TextOf("Message"));
 		}
 	}
 
