@@ -16,10 +16,24 @@ public enum GameTriggerType {
 	Time
 }
 /// <summary>
-/// GameManager runs an event by sending its name as a message, so each name is a GameManager
-/// handler.
+/// GameManager runs an event by sending its name as a message; the names after LightSource are
+/// GameManager handlers.
 /// </summary>
 public enum GameEventType {
+	Time,
+	Message,
+	SetSpeed,
+	StartSyncMove,
+	NotificationCenter,
+	DisableFallingStars,
+	EnableFallingStars,
+	PlaySfx,
+	ModuleIndex,
+	AmbientIntensity,
+	FlashloLight,
+	PointOfInterest,
+	Instruction,
+	LightSource,
 	IncreaseObstacleToRoadRatio,
 	IncreaseCharacterSpeed,
 	IncreaseModuleObstacleCount,
