@@ -36,7 +36,7 @@ public static class BundleVersionInfo
 	static int PartValue(string part)
 	{
 		int value = 0;
-		for (int i = 0; i < part.Length && char.IsDigit(part[i]) && value < 100000000; i++)
+		for (int i = 0; i < part.Length && char.IsDigit(part[i]); i++)
 		{
 			value = value * 10 + (part[i] - '0');
 		}

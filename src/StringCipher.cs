@@ -17,11 +17,6 @@ public static class StringCipher
 
 	public static string Encrypt(string plainText, string passPhrase)
 	{
-		if (plainText == null)
-		{
-			throw new ArgumentNullException("plainText");
-		}
-
 		using (Aes aes = CreateAes(passPhrase))
 		using (ICryptoTransform encryptor = aes.CreateEncryptor())
 		{
@@ -37,11 +32,6 @@ public static class StringCipher
 	/// </summary>
 	public static string Decrypt(string cipherText, string passPhrase)
 	{
-		if (cipherText == null)
-		{
-			throw new ArgumentNullException("cipherText");
-		}
-
 		byte[] cipherBytes = Convert.FromBase64String(cipherText);
 
 		using (Aes aes = CreateAes(passPhrase))
@@ -54,11 +44,6 @@ public static class StringCipher
 
 	static Aes CreateAes(string passPhrase)
 	{
-		if (string.IsNullOrEmpty(passPhrase))
-		{
-			throw new ArgumentException("A pass phrase is needed.", "passPhrase");
-		}
-
 		Aes aes = Aes.Create();
 		aes.Mode = CipherMode.CBC;
 		aes.Padding = PaddingMode.PKCS7;
