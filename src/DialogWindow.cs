@@ -6,26 +6,18 @@ using System.Collections.Generic;
 /// <summary>
 /// One open modal dialog: a message, an optional picture and one button per result. Pressing a
 /// button closes the window and hands its result to OnDialogClose and to the callback given to
-/// DialogWindowManager. Made by DialogWindowManager, from the "UI/DialogWindow" prefab when there is
-/// one, else built in code.
+/// DialogWindowManager. Built in code by DialogWindowManager.
 /// </summary>
 public class DialogWindow : MonoBehaviour
 {
 	public Text messageText;
 	public Image image;
-	/// <summary>
-	/// Copied once per result; the copy is named after the result and its Text child shows the
-	/// label. When null, plain buttons are built in code.
-	/// </summary>
-	public Button buttonTemplate;
 	public RectTransform buttonContainer;
 
 	public event Action<DialogWindowResult> OnDialogClose;
 
 	[HideInInspector]
 	public string message;
-	[HideInInspector]
-	public bool unique;
 
 	internal Action<DialogWindowResult> callback;
 	private bool closed;
@@ -52,24 +44,14 @@ public class DialogWindow : MonoBehaviour
 			image.gameObject.SetActive(sprite != null);
 		}
 
-		if (buttonTemplate != null)
-		{
-			buttonTemplate.gameObject.SetActive(false);
-		}
-
 		float totalWidth = buttons.Count * buttonWidth + (buttons.Count - 1) * buttonSpacing;
 		float x = -totalWidth * 0.5f + buttonWidth * 0.5f;
 
 		for (int i = 0; i < buttons.Count; i++)
 		{
 			Button button = CreateButton(buttons[i].Key, buttons[i].Value);
-
-			// A template from a prefab keeps its own place when a layout group arranges the row.
-			if (buttonTemplate == null)
-			{
-				RectTransform rt = (RectTransform)button.transform;
-				rt.anchoredPosition = new Vector2(x, 0f);
-			}
+			RectTransform rt = (RectTransform)button.transform;
+			rt.anchoredPosition = new Vector2(x, 0f);
 
 			x += buttonWidth + buttonSpacing;
 		}
@@ -77,46 +59,27 @@ public class DialogWindow : MonoBehaviour
 
 	Button CreateButton(DialogWindowResult result, string label)
 	{
-		Button button;
-		Text labelText;
+		GameObject buttonGo = new GameObject(result.ToString(), typeof(RectTransform));
+		RectTransform rt = (RectTransform)buttonGo.transform;
+		rt.SetParent(buttonContainer != null ? buttonContainer : (RectTransform)transform, false);
+		rt.sizeDelta = new Vector2(buttonWidth, buttonHeight);
 
-		if (buttonTemplate != null)
-		{
-			button = (Button)Instantiate(buttonTemplate);
-			button.transform.SetParent(buttonTemplate.transform.parent, false);
-			button.gameObject.SetActive(true);
-			labelText = button.GetComponentInChildren<Text>();
-		}
-		else
-		{
-			GameObject buttonGo = new GameObject(result.ToString(), typeof(RectTransform));
-			RectTransform rt = (RectTransform)buttonGo.transform;
-			rt.SetParent(buttonContainer != null ? buttonContainer : (RectTransform)transform, false);
-			rt.sizeDelta = new Vector2(buttonWidth, buttonHeight);
+		buttonGo.AddComponent<Image>();
+		Button button = buttonGo.AddComponent<Button>();
 
-			buttonGo.AddComponent<Image>();
-			button = buttonGo.AddComponent<Button>();
+		GameObject labelGo = new GameObject("Text", typeof(RectTransform));
+		RectTransform labelRect = (RectTransform)labelGo.transform;
+		labelRect.SetParent(rt, false);
+		labelRect.anchorMin = Vector2.zero;
+		labelRect.anchorMax = Vector2.one;
+		labelRect.sizeDelta = Vector2.zero;
 
-			GameObject labelGo = new GameObject("Text", typeof(RectTransform));
-			RectTransform labelRect = (RectTransform)labelGo.transform;
-			labelRect.SetParent(rt, false);
-			labelRect.anchorMin = Vector2.zero;
-			labelRect.anchorMax = Vector2.one;
-			labelRect.sizeDelta = Vector2.zero;
-
-			labelText = labelGo.AddComponent<Text>();
-			labelText.font = DialogWindowManager.font;
-			labelText.fontSize = 32;
-			labelText.alignment = TextAnchor.MiddleCenter;
-			labelText.color = Color.black;
-		}
-
-		button.gameObject.name = result.ToString();
-
-		if (labelText != null)
-		{
-			labelText.text = label;
-		}
+		Text labelText = labelGo.AddComponent<Text>();
+		labelText.font = DialogWindowManager.font;
+		labelText.fontSize = 32;
+		labelText.alignment = TextAnchor.MiddleCenter;
+		labelText.color = Color.black;
+		labelText.text = label;
 
 		button.onClick.AddListener(() => Close(result));
 

@@ -13,7 +13,6 @@ using System.Text;
 /// </summary>
 public static class DialogWindowManager
 {
-	private const string prefabPath = "UI/DialogWindow";
 	private const int baseSortingOrder = 1000;
 
 	private static readonly List<DialogWindow> openWindows = new List<DialogWindow>();
@@ -174,8 +173,7 @@ public static class DialogWindowManager
 			}
 		}
 
-		DialogWindow window = Create();
-		window.unique = unique;
+		DialogWindow window = Build();
 		window.callback = onClose;
 		window.Setup(message, buttons, sprite);
 
@@ -199,36 +197,13 @@ public static class DialogWindowManager
 			buttonList.Append(buttons[i].Value);
 			buttonList.Append("\"");
 		}
-		Debug.Log("[dialog] " + message + " [" + buttonList + "]");
+		if (Debug.isDebugBuild) Debug.Log("[dialog] " + message + " [" + buttonList + "]");
 
 		return window;
 	}
 
-	static DialogWindow Create()
-	{
-		GameObject prefab = Resources.Load(prefabPath) as GameObject;
-
-		if (prefab != null)
-		{
-			GameObject go = (GameObject)UnityEngine.Object.Instantiate(prefab);
-			go.name = "DialogWindow";
-			DialogWindow fromPrefab = go.GetComponent<DialogWindow>();
-			if (fromPrefab == null)
-			{
-				fromPrefab = go.AddComponent<DialogWindow>();
-			}
-			if (fromPrefab.messageText == null)
-			{
-				fromPrefab.messageText = go.GetComponentInChildren<Text>();
-			}
-			return fromPrefab;
-		}
-
-		return Build();
-	}
-
 	/// <summary>
-	/// The window without a prefab: a screen-space canvas, a dimmed background, a panel with the
+	/// The window: a screen-space canvas, a dimmed background, a panel with the
 	/// message and picture, and a row for the buttons.
 	/// </summary>
 	static DialogWindow Build()

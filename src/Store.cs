@@ -21,8 +21,8 @@ public class Store : Singlet<Store>, IStoreListener
 	/// Transactions.ItemTypeID of a product (the shop counts these against ItemLimitedCount) and of
 	/// a character bought with real money. Any row turns the ads off at the next start.
 	/// </summary>
-	public const int productItemType = 1;
-	public const int characterItemType = 2;
+	private const int productItemType = 1;
+	private const int characterItemType = 2;
 
 	private bool inited;
 	private bool initializing;

@@ -6,20 +6,10 @@ using UnityEngine;
 /// </summary>
 public class WallRunModule : MonoBehaviour
 {
-	public LevelModule levelModule;
 	public GameObject smallGate;
 	public GameObject largeGate;
 
 	public GateType gateActive;
-
-	private void Awake()
-	{
-		// These wont be null if they are assigned to the prefab
-		if (levelModule == null)
-		{
-			levelModule = GetComponent<LevelModule>();
-		}
-	}
 
 	private void OnEnable()
 	{
