@@ -30,11 +30,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return obscured.value;
 		}
 
-		public static ObscuredInt operator ++(ObscuredInt input)
-		{
-			return new ObscuredInt((int)(input.value + 1));
-		}
-
 		public static ObscuredInt operator --(ObscuredInt input)
 		{
 			return new ObscuredInt((int)(input.value - 1));
@@ -87,16 +82,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return obscured.value;
 		}
 
-		public static ObscuredUInt operator ++(ObscuredUInt input)
-		{
-			return new ObscuredUInt((uint)(input.value + 1));
-		}
-
-		public static ObscuredUInt operator --(ObscuredUInt input)
-		{
-			return new ObscuredUInt((uint)(input.value - 1));
-		}
-
 		public bool Equals(ObscuredUInt other)
 		{
 			return value.Equals(other.value);
@@ -142,16 +127,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator short(ObscuredShort obscured)
 		{
 			return obscured.value;
-		}
-
-		public static ObscuredShort operator ++(ObscuredShort input)
-		{
-			return new ObscuredShort((short)(input.value + 1));
-		}
-
-		public static ObscuredShort operator --(ObscuredShort input)
-		{
-			return new ObscuredShort((short)(input.value - 1));
 		}
 
 		public bool Equals(ObscuredShort other)
@@ -201,16 +176,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return obscured.value;
 		}
 
-		public static ObscuredUShort operator ++(ObscuredUShort input)
-		{
-			return new ObscuredUShort((ushort)(input.value + 1));
-		}
-
-		public static ObscuredUShort operator --(ObscuredUShort input)
-		{
-			return new ObscuredUShort((ushort)(input.value - 1));
-		}
-
 		public bool Equals(ObscuredUShort other)
 		{
 			return value.Equals(other.value);
@@ -256,16 +221,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator long(ObscuredLong obscured)
 		{
 			return obscured.value;
-		}
-
-		public static ObscuredLong operator ++(ObscuredLong input)
-		{
-			return new ObscuredLong((long)(input.value + 1));
-		}
-
-		public static ObscuredLong operator --(ObscuredLong input)
-		{
-			return new ObscuredLong((long)(input.value - 1));
 		}
 
 		public bool Equals(ObscuredLong other)
@@ -315,16 +270,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return obscured.value;
 		}
 
-		public static ObscuredByte operator ++(ObscuredByte input)
-		{
-			return new ObscuredByte((byte)(input.value + 1));
-		}
-
-		public static ObscuredByte operator --(ObscuredByte input)
-		{
-			return new ObscuredByte((byte)(input.value - 1));
-		}
-
 		public bool Equals(ObscuredByte other)
 		{
 			return value.Equals(other.value);
@@ -370,16 +315,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static implicit operator float(ObscuredFloat obscured)
 		{
 			return obscured.value;
-		}
-
-		public static ObscuredFloat operator ++(ObscuredFloat input)
-		{
-			return new ObscuredFloat((float)(input.value + 1));
-		}
-
-		public static ObscuredFloat operator --(ObscuredFloat input)
-		{
-			return new ObscuredFloat((float)(input.value - 1));
 		}
 
 		public bool Equals(ObscuredFloat other)

@@ -1,6 +1,5 @@
-// Stand-in for the Kochava SDK (Kochava attribution): keeps and prints the attribution callback; a test hands it attribution data through UnityEngine.StandIn.Attribution.
+// Stand-in for the Kochava SDK (Kochava attribution): keeps and prints the attribution callback.
 using UnityEngine;
-using UnityEngine.StandIn;
 
 public static class Kochava
 {
@@ -12,21 +11,5 @@ public static class Kochava
 	{
 		Kochava.callback = callback;
 		Debug.Log("[attribution] callback set");
-	}
-}
-
-namespace UnityEngine.StandIn
-{
-	public static class Attribution
-	{
-		/// <summary>Hands attribution data to the game's callback; false when the game set none.</summary>
-		public static bool Deliver(string data)
-		{
-			Debug.Log("[attribution] data " + data + (Kochava.callback == null ? " dropped: no callback" : ""));
-			if (Kochava.callback == null)
-				return false;
-			Kochava.callback(data);
-			return true;
-		}
 	}
 }

@@ -108,11 +108,6 @@ namespace TouchScript.Gestures.Simple
 			get { return worldDelta; }
 		}
 
-		public Vector3 LocalDeltaPosition
-		{
-			get { return localDelta; }
-		}
-
 		protected override void touchesBegan(IList<ITouch> touches)
 		{
 			if (NumTouches == touches.Count)

@@ -95,7 +95,6 @@ namespace UnityEngine
 		{
 			get { return m_length; }
 		}
-
 	}
 
 	/// <summary>An animator controller: here the parameters, states and transitions that the host declared (UnityEngine.StandIn.AnimatorSetup).</summary>
@@ -584,31 +583,6 @@ namespace UnityEngine.StandIn
 			RuntimeAnimatorController c = new RuntimeAnimatorController();
 			c.name = name;
 			return c;
-		}
-
-		public static AnimatorOverrideController Override(string name, RuntimeAnimatorController baseController)
-		{
-			AnimatorOverrideController c = new AnimatorOverrideController();
-			c.name = name;
-			c.baseController = baseController;
-			return c;
-		}
-
-		public static void SetLayerName(RuntimeAnimatorController c, string layerName)
-		{
-			c.layerName = layerName;
-		}
-
-		public static void AddParameter(RuntimeAnimatorController c, string name, AnimatorControllerParameterType type, float defaultValue = 0f)
-		{
-			AnimatorControllerParameter p = new AnimatorControllerParameter();
-			p.m_name = name;
-			p.m_type = type;
-			p.m_defaultFloat = defaultValue;
-			p.m_defaultInt = (int)defaultValue;
-			p.m_defaultBool = defaultValue != 0f && type == AnimatorControllerParameterType.Bool;
-			Animator.StringToHash(name);
-			c.parameters.Add(p);
 		}
 
 		/// <summary>Declares a state (a sub-state-machine state as "Machine.state"); the first declared, or the one marked, is the default.</summary>

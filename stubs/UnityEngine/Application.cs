@@ -17,10 +17,6 @@ namespace UnityEngine
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static int targetFrameRate { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
-		public static bool runInBackground { get; set; }
-		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return true; } }
 
 		/// <summary>Set by Quit; the host stops when it sees it.</summary>
 		public static bool quitRequested;
@@ -36,16 +32,6 @@ namespace UnityEngine
 		public static string loadedLevelName
 		{
 			get { return Engine.loadedSceneName; }
-		}
-
-		public static int levelCount
-		{
-			get { return Engine.SceneCount; }
-		}
-
-		public static bool isLoadingLevel
-		{
-			get { return Engine.PendingScene != null; }
 		}
 
 		public static void LoadLevel(string name)
@@ -66,11 +52,6 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(int index)
 		{
 			return Engine.RequestLoad(Engine.SceneName(index));
-		}
-
-		public static bool CanStreamedLevelBeLoaded(string name)
-		{
-			return Engine.HasScene(name);
 		}
 
 		public static void OpenURL(string url)

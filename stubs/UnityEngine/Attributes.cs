@@ -42,11 +42,6 @@ namespace UnityEngine
 		}
 	}
 
-	[AttributeUsage(AttributeTargets.Class)]
-	public sealed class DisallowMultipleComponent : Attribute
-	{
-	}
-
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public abstract class PropertyAttribute : Attribute
 	{
@@ -60,38 +55,5 @@ namespace UnityEngine
 		{
 			this.header = header;
 		}
-	}
-
-	public sealed class TooltipAttribute : PropertyAttribute
-	{
-		public TooltipAttribute(string tooltip)
-		{
-		}
-	}
-
-	public sealed class RangeAttribute : PropertyAttribute
-	{
-		public RangeAttribute(float min, float max)
-		{
-		}
-	}
-
-	public sealed class SpaceAttribute : PropertyAttribute
-	{
-		public SpaceAttribute()
-		{
-		}
-
-		public SpaceAttribute(float height)
-		{
-		}
-	}
-
-	public sealed class TextAreaAttribute : PropertyAttribute
-	{
-	}
-
-	public sealed class MultilineAttribute : PropertyAttribute
-	{
 	}
 }

@@ -56,18 +56,11 @@ namespace UnityEngine
 		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { gameObjectRef.GetComponentsInChildren(includeInactive, results); }
 		public Component GetComponentInParent(Type type) { return gameObjectRef.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() { return gameObjectRef.GetComponentInParent<T>(); }
-		public T[] GetComponentsInParent<T>() { return gameObjectRef.GetComponentsInParent<T>(); }
-		public T[] GetComponentsInParent<T>(bool includeInactive) { return gameObjectRef.GetComponentsInParent<T>(includeInactive); }
 
 		public void SendMessage(string methodName) { gameObjectRef.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { gameObjectRef.SendMessage(methodName, value); }
 		public void SendMessage(string methodName, SendMessageOptions options) { gameObjectRef.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { gameObjectRef.SendMessage(methodName, value, options); }
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObjectRef.SendMessageUpwards(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { gameObjectRef.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { gameObjectRef.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { gameObjectRef.BroadcastMessage(methodName, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { gameObjectRef.BroadcastMessage(methodName, parameter, options); }
 
 		// Unity 4 component shortcuts.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
@@ -78,7 +71,6 @@ namespace UnityEngine
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 	}
 
 	public class Behaviour : Component
@@ -107,13 +99,6 @@ namespace UnityEngine
 		internal readonly List<Coroutine> coroutines = new List<Coroutine>();
 		internal readonly List<Invocation> invocations = new List<Invocation>();
 
-		public bool useGUILayout { get; set; }
-
-		public static void print(object message)
-		{
-			Debug.Log(message);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			return Coroutines.Start(this, routine, null);
@@ -133,11 +118,6 @@ namespace UnityEngine
 				return null;
 			}
 			return Coroutines.Start(this, routine, methodName);
-		}
-
-		public Coroutine StartCoroutine_Auto(IEnumerator routine)
-		{
-			return StartCoroutine(routine);
 		}
 
 		public void StopCoroutine(string methodName)
@@ -173,11 +153,6 @@ namespace UnityEngine
 		public void Invoke(string methodName, float time)
 		{
 			invocations.Add(new Invocation(methodName, Time.time + time, -1f));
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			invocations.Add(new Invocation(methodName, Time.time + time, repeatRate));
 		}
 
 		public void CancelInvoke()

@@ -13,8 +13,6 @@ namespace UnityEngine
 			get { return true; }
 		}
 
-		public static bool developerConsoleVisible { get; set; }
-
 		static void Write(LogType type, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
@@ -29,19 +27,10 @@ namespace UnityEngine
 		public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
 		public static void LogWarning(object message) { Write(LogType.Warning, message); }
 		public static void LogWarning(object message, Object context) { Write(LogType.Warning, message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
 		public static void LogError(object message) { Write(LogType.Error, message); }
 		public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write(LogType.Exception, exception); }
 		public static void LogException(Exception exception, Object context) { Write(LogType.Exception, exception); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	public enum LogType

@@ -11,16 +11,6 @@ namespace UnityEngine
 		DontRequireReceiver = 1
 	}
 
-	public enum PrimitiveType
-	{
-		Sphere = 0,
-		Capsule = 1,
-		Cylinder = 2,
-		Cube = 3,
-		Plane = 4,
-		Quad = 5
-	}
-
 	public sealed class GameObject : Object
 	{
 		internal readonly List<Component> components = new List<Component>();
@@ -32,7 +22,6 @@ namespace UnityEngine
 		Transform objectTransform;
 
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 
 		public GameObject() : this("New Game Object")
 		{
@@ -70,11 +59,6 @@ namespace UnityEngine
 			get { return objectTransform; }
 		}
 
-		public GameObject gameObject
-		{
-			get { return this; }
-		}
-
 		public string tag
 		{
 			get { return objectTag; }
@@ -104,24 +88,11 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Unity 4's active flag: reading gives activeSelf, setting does SetActive.</summary>
-		public bool active
-		{
-			get { return activeInHierarchy; }
-			set { SetActive(value); }
-		}
-
 		public void SetActive(bool value)
 		{
 			if (selfActive == value)
 				return;
 			Engine.SetActive(this, value);
-		}
-
-		public void SetActiveRecursively(bool state)
-		{
-			foreach (Transform t in objectTransform.SelfAndDescendants())
-				t.gameObject.SetActive(state);
 		}
 
 		public T AddComponent<T>() where T : Component
@@ -284,22 +255,6 @@ namespace UnityEngine
 			return c == null ? default(T) : (T)c;
 		}
 
-		public T[] GetComponentsInParent<T>()
-		{
-			return GetComponentsInParent<T>(false);
-		}
-
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			List<Component> found = new List<Component>();
-			for (Transform t = objectTransform; t != null; t = t.parentRef)
-			{
-				if (includeInactive || t.gameObject.activeInHierarchy)
-					found.AddRange(t.gameObject.GetComponents(typeof(T)));
-			}
-			return Convert<T>(found.ToArray());
-		}
-
 		static T[] Convert<T>(Component[] found)
 		{
 			T[] result = new T[found.Length];
@@ -330,50 +285,9 @@ namespace UnityEngine
 				Debug.LogError("SendMessage " + methodName + " has no receiver on " + name);
 		}
 
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-		{
-			bool received = false;
-			for (Transform t = objectTransform; t != null; t = t.parentRef)
-				received |= Messages.Send(t.gameObject, methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("SendMessageUpwards " + methodName + " has no receiver on " + name);
-		}
-
-		public void BroadcastMessage(string methodName)
-		{
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter)
-		{
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options)
-		{
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = false;
-			foreach (Transform t in objectTransform.SelfAndDescendants())
-			{
-				if (t.gameObject.activeInHierarchy)
-					received |= Messages.Send(t.gameObject, methodName, parameter);
-			}
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver on " + name);
-		}
-
 		public static GameObject Find(string name)
 		{
 			return Engine.FindGameObject(name);
-		}
-
-		public static GameObject FindWithTag(string tag)
-		{
-			return FindGameObjectWithTag(tag);
 		}
 
 		public static GameObject FindGameObjectWithTag(string tag)
@@ -386,46 +300,12 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject go in Engine.LiveObjects())
-			{
-				if (go.activeInHierarchy && go.objectTag == tag)
-					found.Add(go);
-			}
-			return found.ToArray();
-		}
-
-		public static GameObject CreatePrimitive(PrimitiveType type)
-		{
-			GameObject go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
-			switch (type)
-			{
-				case PrimitiveType.Sphere:
-					go.AddComponent<SphereCollider>();
-					break;
-				case PrimitiveType.Capsule:
-					go.AddComponent<CapsuleCollider>();
-					break;
-				default:
-					go.AddComponent<BoxCollider>();
-					break;
-			}
-			return go;
-		}
-
 		// Unity 4 component shortcuts.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Collider collider { get { return GetComponent<Collider>(); } }
 		public Rigidbody rigidbody { get { return GetComponent<Rigidbody>(); } }
-		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
 		public Camera camera { get { return GetComponent<Camera>(); } }
 		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
-		public GUIText guiText { get { return GetComponent<GUIText>(); } }
-		public Light light { get { return GetComponent<Light>(); } }
 	}
 }

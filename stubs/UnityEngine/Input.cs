@@ -225,12 +225,6 @@ namespace UnityEngine.StandIn
 			FrameHooks.Ensure(Apply);
 		}
 
-		/// <summary>True while queued input has not all been played.</summary>
-		public static bool Busy
-		{
-			get { return gestures.Count > 0 || keysQueued.Count > 0 || Input.current.Length > 0 || Input.keysHeld.Count > 0; }
-		}
-
 		public static void Clear()
 		{
 			gestures.Clear();
@@ -301,12 +295,6 @@ namespace UnityEngine.StandIn
 	/// <summary>The host's hands on the on-screen keyboard.</summary>
 	public static class KeyboardFeed
 	{
-		/// <summary>The keyboard that the game has open, or null.</summary>
-		public static TouchScreenKeyboard Open
-		{
-			get { return TouchScreenKeyboard.open; }
-		}
-
 		/// <summary>Types the text into the open keyboard and, when done, closes it as confirmed. False when none is open.</summary>
 		public static bool Type(string text, bool done = true)
 		{
@@ -316,17 +304,6 @@ namespace UnityEngine.StandIn
 			k.m_text = text ?? "";
 			if (done)
 				k.Close();
-			return true;
-		}
-
-		/// <summary>Closes the open keyboard with nothing entered. False when none is open.</summary>
-		public static bool Cancel()
-		{
-			TouchScreenKeyboard k = TouchScreenKeyboard.open;
-			if (k == null)
-				return false;
-			k.m_text = "";
-			k.Close();
 			return true;
 		}
 	}

@@ -18,8 +18,6 @@ namespace UnityEngine
 			set { objectName = value; }
 		}
 
-		public HideFlags hideFlags { get; set; }
-
 		public int GetInstanceID()
 		{
 			return instanceId;
@@ -169,20 +167,6 @@ namespace UnityEngine
 				result[i] = (T)found[i];
 			return result;
 		}
-	}
-
-	[Flags]
-	public enum HideFlags
-	{
-		None = 0,
-		HideInHierarchy = 1,
-		HideInInspector = 2,
-		DontSaveInEditor = 4,
-		NotEditable = 8,
-		DontSaveInBuild = 16,
-		DontUnloadUnusedAsset = 32,
-		DontSave = 52,
-		HideAndDontSave = 61
 	}
 }
 

@@ -248,9 +248,4 @@ namespace UnityEngine
 			m_Force += transform.rotation * relativeForce;
 		}
 	}
-
-	/// <summary>The 2D physics is not simulated: the type is there for the scripts that name it.</summary>
-	public class Collider2D : Behaviour
-	{
-	}
 }

@@ -41,17 +41,6 @@ namespace UnityEngine
 				result[i] = (T)found[i];
 			return result;
 		}
-
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			AsyncOperation op = new AsyncOperation();
-			op.Complete();
-			return op;
-		}
-
-		public static void UnloadAsset(Object assetToUnload)
-		{
-		}
 	}
 }
 

@@ -45,10 +45,5 @@ namespace UnityEngine
 		{
 			get { return content; }
 		}
-
-		public byte[] bytes
-		{
-			get { return data; }
-		}
 	}
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
 		static float scale = 1f;
 		static bool inFixed;
 		static float m_deltaTime;
-		static float levelLoadTime;
 
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
@@ -17,7 +16,6 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		public static float fixedDeltaTime { get; set; }
 		public static float maximumDeltaTime { get; set; }
-		public static int captureFramerate { get; set; }
 
 		static Time()
 		{
@@ -32,7 +30,6 @@ namespace UnityEngine
 			frameCount = 0;
 			fixedDeltaTime = 0.02f;
 			maximumDeltaTime = 1f / 3f;
-			levelLoadTime = 0f;
 		}
 
 		public static float timeScale
@@ -44,16 +41,6 @@ namespace UnityEngine
 		public static float deltaTime
 		{
 			get { return inFixed ? fixedDeltaTime : m_deltaTime; }
-		}
-
-		public static float smoothDeltaTime
-		{
-			get { return m_deltaTime; }
-		}
-
-		public static float timeSinceLevelLoad
-		{
-			get { return time - levelLoadTime; }
 		}
 
 		internal static void BeginFrame()
@@ -76,11 +63,6 @@ namespace UnityEngine
 		internal static void EndFixed()
 		{
 			inFixed = false;
-		}
-
-		internal static void LevelLoaded()
-		{
-			levelLoadTime = time;
 		}
 	}
 }

@@ -93,22 +93,6 @@ namespace UnityEngine
 			parentRef.children.Insert(Mathf.Clamp(index, 0, parentRef.children.Count), this);
 		}
 
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray())
-				c.SetParent(null, true);
-		}
-
 		public bool IsChildOf(Transform parent)
 		{
 			for (Transform t = this; t != null; t = t.parentRef)
@@ -139,11 +123,6 @@ namespace UnityEngine
 				current = next;
 			}
 			return current;
-		}
-
-		public Transform FindChild(string name)
-		{
-			return Find(name);
 		}
 
 		public IEnumerator GetEnumerator()
@@ -217,13 +196,11 @@ namespace UnityEngine
 		public Vector3 right
 		{
 			get { return rotation * Vector3.right; }
-			set { rotation = Quaternion.FromToRotation(Vector3.right, value); }
 		}
 
 		public Vector3 up
 		{
 			get { return rotation * Vector3.up; }
-			set { rotation = Quaternion.FromToRotation(Vector3.up, value); }
 		}
 
 		public Matrix4x4 localToWorldMatrix
@@ -276,11 +253,6 @@ namespace UnityEngine
 		public Vector3 InverseTransformDirection(float x, float y, float z)
 		{
 			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
-		public Vector3 TransformVector(Vector3 vector)
-		{
-			return rotation * Vector3.Scale(lossyScale, vector);
 		}
 
 		public Vector3 InverseTransformVector(Vector3 vector)

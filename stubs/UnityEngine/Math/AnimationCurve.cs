@@ -21,17 +21,6 @@ namespace UnityEngine
 		{
 		}
 
-		// A copy of the keys, in time order; setting sorts the new keys by time.
-		public Keyframe[] keys
-		{
-			get { return m_Keys.ToArray(); }
-			set { SetKeys(value); }
-		}
-
-		public int length { get { return m_Keys.Count; } }
-
-		public Keyframe this[int index] { get { return m_Keys[index]; } }
-
 		void SetKeys(Keyframe[] keys)
 		{
 			m_Keys.Clear();
@@ -152,16 +141,6 @@ namespace UnityEngine
 			return new AnimationCurve(
 				new Keyframe(timeStart, valueStart, 0f, tangent),
 				new Keyframe(timeEnd, valueEnd, tangent, 0f));
-		}
-
-		// An S-shaped curve between two keys, flat at both ends.
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-		{
-			if (timeStart == timeEnd)
-				return new AnimationCurve(new Keyframe(timeStart, valueStart));
-			return new AnimationCurve(
-				new Keyframe(timeStart, valueStart, 0f, 0f),
-				new Keyframe(timeEnd, valueEnd, 0f, 0f));
 		}
 	}
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
 
 		int m_Mask;
 
-		public int value { get { return m_Mask; } set { m_Mask = value; } }
-
 		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 
 		public static implicit operator LayerMask(int intVal)
@@ -40,27 +38,6 @@ namespace UnityEngine
 				if (layerNames[i] == layerName)
 					return i;
 			return -1;
-		}
-
-		// The name of the layer, or "" when it has none.
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= layerNames.Length)
-				return "";
-			return layerNames[layer] ?? "";
-		}
-
-		// Mask with the bits of the named layers set; unknown names are skipped.
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer != -1)
-					mask |= 1 << layer;
-			}
-			return mask;
 		}
 	}
 }

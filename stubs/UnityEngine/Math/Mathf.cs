@@ -18,11 +18,8 @@ namespace UnityEngine
 
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
-		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Asin(float f) { return (float)Math.Asin(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
 		public static float Atan(float f) { return (float)Math.Atan(f); }
-		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 
 		public static float Abs(float f) { return Math.Abs(f); }
@@ -84,13 +81,6 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
-		public static float Exp(float power) { return (float)Math.Exp(power); }
-		public static float Log(float f, float p) { return (float)Math.Log(f, p); }
-		public static float Log(float f) { return (float)Math.Log(f); }
-		public static float Log10(float f) { return (float)Math.Log10(f); }
-
-		public static float Ceil(float f) { return (float)Math.Ceiling(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 		// Halves round to the even neighbour, as System.Math.Round does.
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -146,27 +136,11 @@ namespace UnityEngine
 			return a + delta * Clamp01(t);
 		}
 
-		public static float InverseLerp(float a, float b, float value)
-		{
-			if (a != b)
-				return Clamp01((value - a) / (b - a));
-			return 0f;
-		}
-
 		public static float MoveTowards(float current, float target, float maxDelta)
 		{
 			if (Abs(target - current) <= maxDelta)
 				return target;
 			return current + Sign(target - current) * maxDelta;
-		}
-
-		public static float MoveTowardsAngle(float current, float target, float maxDelta)
-		{
-			float delta = DeltaAngle(current, target);
-			if (-maxDelta < delta && delta < maxDelta)
-				return target;
-			target = current + delta;
-			return MoveTowards(current, target, maxDelta);
 		}
 
 		// Shortest signed difference between two angles in degrees, in -180..180.
@@ -251,11 +225,6 @@ namespace UnityEngine
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		}
 
-		public static bool IsPowerOfTwo(int value)
-		{
-			return value > 0 && (value & (value - 1)) == 0;
-		}
-
 		public static int NextPowerOfTwo(int value)
 		{
 			value--;
@@ -265,83 +234,6 @@ namespace UnityEngine
 			value |= value >> 8;
 			value |= value >> 16;
 			return value + 1;
-		}
-
-		public static int ClosestPowerOfTwo(int value)
-		{
-			int next = NextPowerOfTwo(value);
-			int previous = next >> 1;
-			if (value - previous < next - value)
-				return previous;
-			return next;
-		}
-
-		// Permutation of 0..255 (Ken Perlin's reference table), repeated to avoid index wrapping.
-		static readonly int[] perm = BuildPermutation();
-
-		static int[] BuildPermutation()
-		{
-			int[] p = {
-				151, 160, 137, 91, 90, 15, 131, 13, 201, 95, 96, 53, 194, 233, 7, 225,
-				140, 36, 103, 30, 69, 142, 8, 99, 37, 240, 21, 10, 23, 190, 6, 148,
-				247, 120, 234, 75, 0, 26, 197, 62, 94, 252, 219, 203, 117, 35, 11, 32,
-				57, 177, 33, 88, 237, 149, 56, 87, 174, 20, 125, 136, 171, 168, 68, 175,
-				74, 165, 71, 134, 139, 48, 27, 166, 77, 146, 158, 231, 83, 111, 229, 122,
-				60, 211, 133, 230, 220, 105, 92, 41, 55, 46, 245, 40, 244, 102, 143, 54,
-				65, 25, 63, 161, 1, 216, 80, 73, 209, 76, 132, 187, 208, 89, 18, 169,
-				200, 196, 135, 130, 116, 188, 159, 86, 164, 100, 109, 198, 173, 186, 3, 64,
-				52, 217, 226, 250, 124, 123, 5, 202, 38, 147, 118, 126, 255, 82, 85, 212,
-				207, 206, 59, 227, 47, 16, 58, 17, 182, 189, 28, 42, 223, 183, 170, 213,
-				119, 248, 152, 2, 44, 154, 163, 70, 221, 153, 101, 155, 167, 43, 172, 9,
-				129, 22, 39, 253, 19, 98, 108, 110, 79, 113, 224, 232, 178, 185, 112, 104,
-				218, 246, 97, 228, 251, 34, 242, 193, 238, 210, 144, 12, 191, 179, 162, 241,
-				81, 51, 145, 235, 249, 14, 239, 107, 49, 192, 214, 31, 181, 199, 106, 157,
-				184, 84, 204, 176, 115, 121, 50, 45, 127, 4, 150, 254, 138, 236, 205, 93,
-				222, 114, 67, 29, 24, 72, 243, 141, 128, 195, 78, 66, 215, 61, 156, 180
-			};
-			int[] result = new int[512];
-			for (int i = 0; i < 512; i++)
-				result[i] = p[i & 255];
-			return result;
-		}
-
-		static float Fade(float t) { return t * t * t * (t * (t * 6f - 15f) + 10f); }
-
-		// Dot product of the offset (x, y) with one of eight gradient directions picked by hash.
-		static float Gradient(int hash, float x, float y)
-		{
-			switch (hash & 7)
-			{
-				case 0: return x + y;
-				case 1: return -x + y;
-				case 2: return x - y;
-				case 3: return -x - y;
-				case 4: return x;
-				case 5: return -x;
-				case 6: return y;
-				default: return -y;
-			}
-		}
-
-		// 2D gradient noise, about 0..1, smooth and repeating every 256 units.
-		public static float PerlinNoise(float x, float y)
-		{
-			float fx = Floor(x);
-			float fy = Floor(y);
-			int xi = (int)((long)fx & 255);
-			int yi = (int)((long)fy & 255);
-			x -= fx;
-			y -= fy;
-			float u = Fade(x);
-			float v = Fade(y);
-			int aa = perm[perm[xi] + yi];
-			int ab = perm[perm[xi] + yi + 1];
-			int ba = perm[perm[xi + 1] + yi];
-			int bb = perm[perm[xi + 1] + yi + 1];
-			float n0 = LerpUnclamped(Gradient(aa, x, y), Gradient(ba, x - 1f, y), u);
-			float n1 = LerpUnclamped(Gradient(ab, x, y - 1f), Gradient(bb, x - 1f, y - 1f), u);
-			float n = LerpUnclamped(n0, n1, v);
-			return (n + 1f) * 0.5f;
 		}
 	}
 }

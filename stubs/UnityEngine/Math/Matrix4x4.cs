@@ -106,14 +106,6 @@ namespace UnityEngine
 			return new Vector4(this[i, 0], this[i, 1], this[i, 2], this[i, 3]);
 		}
 
-		public void SetColumn(int i, Vector4 v)
-		{
-			this[0, i] = v.x;
-			this[1, i] = v.y;
-			this[2, i] = v.z;
-			this[3, i] = v.w;
-		}
-
 		public void SetRow(int i, Vector4 v)
 		{
 			this[i, 0] = v.x;

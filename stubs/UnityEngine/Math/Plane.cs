@@ -31,23 +31,6 @@ namespace UnityEngine
 		public Vector3 normal { get { return m_Normal; } set { m_Normal = value; } }
 		public float distance { get { return m_Distance; } set { m_Distance = value; } }
 
-		public void SetNormalAndPosition(Vector3 inNormal, Vector3 inPoint)
-		{
-			m_Normal = Vector3.Normalize(inNormal);
-			m_Distance = -Vector3.Dot(m_Normal, inPoint);
-		}
-
-		// Signed: positive on the side the normal points to.
-		public float GetDistanceToPoint(Vector3 inPt)
-		{
-			return Vector3.Dot(m_Normal, inPt) + m_Distance;
-		}
-
-		public bool GetSide(Vector3 inPt)
-		{
-			return Vector3.Dot(m_Normal, inPt) + m_Distance > 0f;
-		}
-
 		// enter is the distance along the ray to the plane. It is set (negative) even when the
 		// plane lies behind the ray, and is 0 when the ray runs parallel to the plane.
 		public bool Raycast(Ray ray, out float enter)

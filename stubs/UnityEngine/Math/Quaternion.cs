@@ -21,32 +21,6 @@ namespace UnityEngine
 			this.w = w;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Quaternion index!");
-				}
-			}
-		}
-
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
 		public static float Dot(Quaternion a, Quaternion b)
@@ -136,10 +110,6 @@ namespace UnityEngine
 				}
 				const double rad2Deg = 180.0 / Math.PI;
 				return new Vector3(WrapDegrees(ex * rad2Deg), WrapDegrees(ey * rad2Deg), WrapDegrees(ez * rad2Deg));
-			}
-			set
-			{
-				this = Euler(value);
 			}
 		}
 
@@ -248,11 +218,6 @@ namespace UnityEngine
 			return new Quaternion(-rotation.x * inv, -rotation.y * inv, -rotation.z * inv, rotation.w * inv);
 		}
 
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
 		// Interpolates at an even angular rate along the shorter arc.
 		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
@@ -284,28 +249,6 @@ namespace UnityEngine
 				(float)(wa * a.y + wb * by),
 				(float)(wa * a.z + wb * bz),
 				(float)(wa * a.w + wb * bw)));
-		}
-
-		// Normalised linear interpolation along the shorter arc; faster than Slerp, uneven rate.
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			float sign = Dot(a, b) < 0f ? -1f : 1f;
-			float ta = 1f - t;
-			float tb = t * sign;
-			return Normalize(new Quaternion(
-				ta * a.x + tb * b.x,
-				ta * a.y + tb * b.y,
-				ta * a.z + tb * b.z,
-				ta * a.w + tb * b.w));
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			if (angle == 0f)
-				return to;
-			return SlerpUnclamped(from, to, Mathf.Min(1f, maxDegreesDelta / angle));
 		}
 
 		// Angle in degrees of the rotation that turns a into b.

@@ -6,17 +6,6 @@ namespace UnityEngine
 		static int currentSeed = System.Environment.TickCount;
 		static System.Random generator = new System.Random(currentSeed);
 
-		// Setting the seed restarts the sequence, so the same seed gives the same numbers.
-		public static int seed
-		{
-			get { return currentSeed; }
-			set
-			{
-				currentSeed = value;
-				generator = new System.Random(value);
-			}
-		}
-
 		// 0..1, both ends included.
 		public static float value
 		{
@@ -49,35 +38,6 @@ namespace UnityEngine
 					Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
 					if (p.sqrMagnitude <= 1f)
 						return p;
-				}
-			}
-		}
-
-		// A point inside or on a circle of radius 1, evenly spread.
-		public static Vector2 insideUnitCircle
-		{
-			get
-			{
-				while (true)
-				{
-					Vector2 p = new Vector2(Range(-1f, 1f), Range(-1f, 1f));
-					if (p.sqrMagnitude <= 1f)
-						return p;
-				}
-			}
-		}
-
-		// A point on the surface of a sphere of radius 1, evenly spread.
-		public static Vector3 onUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					Vector3 p = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					float sqrLength = p.sqrMagnitude;
-					if (sqrLength <= 1f && sqrLength > 1E-04f)
-						return p / Mathf.Sqrt(sqrLength);
 				}
 			}
 		}

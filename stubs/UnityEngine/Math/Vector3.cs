@@ -38,26 +38,13 @@ namespace UnityEngine
 					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
 				}
 			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector3 index!");
-				}
-			}
 		}
 
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-		public static Vector3 down { get { return new Vector3(0f, -1f, 0f); } }
-		public static Vector3 left { get { return new Vector3(-1f, 0f, 0f); } }
 		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
 		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-		public static Vector3 back { get { return new Vector3(0f, 0f, -1f); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
@@ -123,16 +110,6 @@ namespace UnityEngine
 			if (sqrLength < Mathf.Epsilon)
 				return zero;
 			return onNormal * Dot(vector, onNormal) / sqrLength;
-		}
-
-		public static Vector3 ProjectOnPlane(Vector3 vector, Vector3 planeNormal)
-		{
-			return vector - Project(vector, planeNormal);
-		}
-
-		public static Vector3 Reflect(Vector3 inDirection, Vector3 inNormal)
-		{
-			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		}
 
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
@@ -208,13 +185,6 @@ namespace UnityEngine
 			return v * c + Cross(axis, v) * s + axis * (Dot(axis, v) * (1f - c));
 		}
 
-		// Spherical interpolation: the direction turns at an even angular rate and the length is
-		// interpolated linearly.
-		public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
 		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
 		{
 			float aLength = a.magnitude;
@@ -233,31 +203,6 @@ namespace UnityEngine
 				axis = Normalize(Cross(a, b));
 			float angle = Mathf.Acos(Mathf.Clamp(cos, -1f, 1f)) * t;
 			return RotateAbout(aDir, axis, angle) * length;
-		}
-
-		// Turns current towards target by at most maxRadiansDelta and moves its length towards
-		// target's by at most maxMagnitudeDelta.
-		public static Vector3 RotateTowards(Vector3 current, Vector3 target, float maxRadiansDelta, float maxMagnitudeDelta)
-		{
-			float currentLength = current.magnitude;
-			float targetLength = target.magnitude;
-			if (currentLength < kEpsilon || targetLength < kEpsilon)
-				return MoveTowards(current, target, maxMagnitudeDelta);
-			Vector3 currentDir = current / currentLength;
-			Vector3 targetDir = target / targetLength;
-			float cos = Dot(currentDir, targetDir);
-			float length = Mathf.MoveTowards(currentLength, targetLength, maxMagnitudeDelta);
-			if (cos > 1f - kEpsilon)
-				return targetDir * length;
-			Vector3 axis;
-			if (cos < -1f + kEpsilon)
-				axis = OrthoNormal(currentDir);
-			else
-				axis = Normalize(Cross(currentDir, targetDir));
-			float angle = Mathf.Acos(Mathf.Clamp(cos, -1f, 1f));
-			if (angle <= maxRadiansDelta)
-				return targetDir * length;
-			return RotateAbout(currentDir, axis, maxRadiansDelta) * length;
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -37,38 +37,9 @@ namespace UnityEngine
 			w = 0f;
 		}
 
-		public float this[int index]
-		{
-			get
-			{
-				switch (index)
-				{
-					case 0: return x;
-					case 1: return y;
-					case 2: return z;
-					case 3: return w;
-					default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
-				}
-			}
-			set
-			{
-				switch (index)
-				{
-					case 0: x = value; break;
-					case 1: y = value; break;
-					case 2: z = value; break;
-					case 3: w = value; break;
-					default: throw new IndexOutOfRangeException("Invalid Vector4 index!");
-				}
-			}
-		}
-
 		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-		public static Vector4 one { get { return new Vector4(1f, 1f, 1f, 1f); } }
 
 		public float magnitude { get { return (float)Math.Sqrt(Dot(this, this)); } }
-		public float sqrMagnitude { get { return Dot(this, this); } }
-		public Vector4 normalized { get { return Normalize(this); } }
 
 		public static float Magnitude(Vector4 a) { return (float)Math.Sqrt(Dot(a, a)); }
 		public static float SqrMagnitude(Vector4 a) { return Dot(a, a); }
@@ -87,56 +58,6 @@ namespace UnityEngine
 		}
 
 		public static float Dot(Vector4 a, Vector4 b) { return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w; }
-
-		public static float Distance(Vector4 a, Vector4 b) { return Magnitude(a - b); }
-
-		public static Vector4 Lerp(Vector4 a, Vector4 b, float t)
-		{
-			t = Mathf.Clamp01(t);
-			return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-		}
-
-		public static Vector4 LerpUnclamped(Vector4 a, Vector4 b, float t)
-		{
-			return new Vector4(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-		}
-
-		public static Vector4 MoveTowards(Vector4 current, Vector4 target, float maxDistanceDelta)
-		{
-			Vector4 toTarget = target - current;
-			float distance = toTarget.magnitude;
-			if (distance <= maxDistanceDelta || distance == 0f)
-				return target;
-			return current + toTarget / distance * maxDistanceDelta;
-		}
-
-		public static Vector4 Project(Vector4 a, Vector4 b)
-		{
-			float sqrLength = Dot(b, b);
-			if (sqrLength < Mathf.Epsilon)
-				return zero;
-			return b * Dot(a, b) / sqrLength;
-		}
-
-		public static Vector4 Scale(Vector4 a, Vector4 b) { return new Vector4(a.x * b.x, a.y * b.y, a.z * b.z, a.w * b.w); }
-
-		public void Scale(Vector4 scale)
-		{
-			x *= scale.x;
-			y *= scale.y;
-			z *= scale.z;
-			w *= scale.w;
-		}
-
-		public static Vector4 Min(Vector4 lhs, Vector4 rhs)
-		{
-			return new Vector4(Mathf.Min(lhs.x, rhs.x), Mathf.Min(lhs.y, rhs.y), Mathf.Min(lhs.z, rhs.z), Mathf.Min(lhs.w, rhs.w));
-		}
-
-		public static Vector4 Max(Vector4 lhs, Vector4 rhs)
-		{
-			return new Vector4(Mathf.Max(lhs.x, rhs.x), Mathf.Max(lhs.y, rhs.y), Mathf.Max(lhs.z, rhs.z), Mathf.Max(lhs.w, rhs.w));
-		}
 
 		public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
 		public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }

@@ -248,7 +248,6 @@ namespace UnityEngine
 			get { return done ? 1f : 0f; }
 		}
 
-		public int priority { get; set; }
 		public bool allowSceneActivation { get; set; }
 
 		public AsyncOperation()

@@ -552,7 +552,6 @@ namespace UnityEngine.StandIn
 			}
 			loadedSceneName = name;
 			loadedSceneIndex = sceneOrder.IndexOf(name);
-			Time.LevelLoaded();
 			BeginBatch();
 			try
 			{

@@ -39,11 +39,6 @@ namespace UnityEngine.StandIn
 			return found;
 		}
 
-		public static bool Has(Component target, string name)
-		{
-			return Find(target.GetType(), name).Length > 0;
-		}
-
 		/// <summary>Calls the method; a coroutine method is started as a coroutine when startCoroutine is false,
 		/// and its enumerator returned when it is true. An exception is logged, as Unity does.</summary>
 		public static object Call(Component target, string name, object value, bool returnEnumerator)
