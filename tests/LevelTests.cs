@@ -9,14 +9,17 @@ using PlayerPrefs = PreviewLabs.PlayerPrefs;
 /// level tap loads it): Level01 is short and ends, Level02 has the tutorials, Level03 is endless.</summary>
 public class LevelTests
 {
-	/// <summary>Boots to the intro, lets the caller set what the player did before, then loads the level and waits
+	/// <summary>Boots to the intro, lets the caller set what the player did before (and with fromMenu runs to the
+	/// menu), then loads the level and waits
 	/// until the runner has spawned and the start menu shows.</summary>
-	static Run Level(string level, Action before = null, bool online = false)
+	static Run Level(string level, Action before = null, bool online = false, bool fromMenu = false)
 	{
 		Run run = new Run(online);
 		run.WaitForScene("Intro", 10f);
 		if (before != null)
 			before();
+		if (fromMenu)
+			run.WaitForScene("Menu", 20f);
 		Engine.LoadScene(level);
 		run.Wait(3f);
 		return run;
@@ -135,7 +138,7 @@ public class LevelTests
 	public void DeathOpensTheReviveMenuWhereRevivesOrAWatchedAdRevive()
 	{
 		// The menu sets up the rewarded videos once a level is completed.
-		using (Run run = Level("Level01", () => UnityEngine.Advertisements.Advertisement.Initialize("game", false)))
+		using (Run run = Level("Level01", () => { PlayerPrefs.SetBool("introPlayed", true); Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder = 1"); }, fromMenu: true))
 		{
 			// The barrier stands in the left lane at z 51.
 			run.Do("tap StartButton", "wait 3", "swipe left", "wait 3");

@@ -42,7 +42,7 @@ public class MenuTests
 	/// <summary>Levels up to this LevelOrder completed, and the character's level-up for them already seen.</summary>
 	static void Completed(int levels)
 	{
-		Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= " + levels);
+		Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= @p0", levels);
 		PlayerPrefs.SetInt("lastLevelUpPlayed", levels + 1);
 	}
 

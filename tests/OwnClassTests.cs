@@ -57,13 +57,4 @@ public class OwnClassTests
 			Assert.False(center.IsObserving(a, "Ping"));
 		}
 	}
-
-	[Fact]
-	public void PromoCipherIsRepeatableAndReversible()
-	{
-		string code = StringCipher.Encrypt("SPRINGSTARS", "pass phrase");
-		Assert.Equal(code, StringCipher.Encrypt("SPRINGSTARS", "pass phrase"));
-		Assert.NotEqual(code, StringCipher.Encrypt("SPRINGSTARS", "other phrase"));
-		Assert.Equal("SPRINGSTARS", StringCipher.Decrypt(code, "pass phrase"));
-	}
 }

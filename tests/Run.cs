@@ -54,10 +54,10 @@ public sealed class Run : IDisposable
 	}
 
 	/// <summary>A statement run on the game's DB through the game's own SQLite class (its checksum is kept).</summary>
-	public static void Sql(string statement)
+	public static void Sql(string statement, params object[] values)
 	{
 		SQLite db = new SQLite(GameParameters.Instance.dbName);
-		db.ExecuteNonQuery(statement);
+		db.ExecuteNonQuery(statement, values);
 		db.CloseSqlConnection();
 	}
 

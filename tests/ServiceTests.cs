@@ -45,9 +45,7 @@ public class ServiceTests
 		PlayerPrefs.SetBool("introPlayed", true);
 		if (levelsCompleted > 0)
 		{
-			SQLite db = new SQLite(GameParameters.Instance.dbName);
-			db.ExecuteNonQuery("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= " + levelsCompleted);
-			db.CloseSqlConnection();
+			Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder <= @p0", levelsCompleted);
 			PlayerPrefs.SetInt("lastLevelUpPlayed", levelsCompleted + 1);
 		}
 		run.WaitForScene("Menu", 20f);
@@ -108,17 +106,16 @@ public class ServiceTests
 	{
 		using (Run run = new Run(online: true))
 		{
-			WaitForMenu(run);
-			// What the friends window's join button does (FBHighScores.FBInit); then levels 1-2 from a promo code,
-			// whose menu reload saves to the cloud.
-			Singlet<FBFriendScores>.Instance.Init();
+			WaitForMenu(run, 1);
+			// Joined from the friends window; then levels 1-2 from a promo code, whose menu reload saves to the cloud.
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap CloseFriendsButton");
 			run.Do("wait 0.5", "tap HelpButton", "tap PromoCodeButton", "type skiptwo", "tap OK", "wait 3");
 			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
 
 			Restart(run);
-			WaitForMenu(run);
-			Assert.Equal(0, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
-			Singlet<FBFriendScores>.Instance.Init();
+			WaitForMenu(run, 1);
+			Assert.Equal(1, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap CloseFriendsButton");
 			run.Do("wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 1");
 			Assert.Equal(GameStrings.Get("RESTORESUCCESSFUL"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
 			run.Do("tap OK", "wait 3");
