@@ -141,6 +141,12 @@ public class GameHost
 			case "pinch":
 				Pinch(arg);
 				break;
+			case "focus":
+				if (arg != "lost" && arg != "back")
+					throw new ArgumentException("focus lost|back");
+				Engine.Broadcast("OnApplicationPause", arg == "lost");
+				Wait(Time.frameLength * 2);
+				break;
 			case "key":
 				InputFeed.Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true));
 				Wait(Time.frameLength * 2);
@@ -157,20 +163,27 @@ public class GameHost
 				quit = true;
 				break;
 			default:
-				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME, swipe left|right|up|down, pinch in|out, key NAME, type TEXT, level NAME, screen, quit)");
+				throw new ArgumentException("unknown command " + parts[0] + " (wait S, tap NAME[#N], swipe left|right|up|down, pinch in|out, focus lost|back, key NAME, type TEXT, level NAME, screen, quit)");
 		}
 	}
 
-	/// <summary>Clicks the active object of that name the way the event system would: a uGUI Button or Toggle,
-	/// else the TouchScript gestures (press, release, tap) of the object and its parents.</summary>
-	public void Tap(string name)
+	/// <summary>Clicks the active object of that name (NAME#N: the Nth of that name in scene order) the way the event
+	/// system would: a uGUI Button or Toggle, else the TouchScript gestures (press, release, tap) of the object and its parents.</summary>
+	public void Tap(string arg)
 	{
+		string name = arg;
+		int n;
+		int hash = arg.LastIndexOf('#');
+		if (hash > 0 && int.TryParse(arg.Substring(hash + 1), out n) && n > 0)
+			name = arg.Substring(0, hash);
+		else
+			n = 1;
 		GameObject target = null;
 		foreach (GameObject go in Engine.RootObjects())
 		{
 			foreach (Transform t in go.GetComponentsInChildren<Transform>())
 			{
-				if (t.name == name)
+				if (t.name == name && --n == 0)
 				{
 					target = t.gameObject;
 					break;
@@ -180,7 +193,7 @@ public class GameHost
 				break;
 		}
 		if (target == null)
-			throw new ArgumentException("no active object named " + name);
+			throw new ArgumentException("no active object named " + arg);
 		if (!UIInput.Click(target) && !Gestures.Tap(target))
 			throw new ArgumentException(name + " takes no click or tap");
 		Wait(Time.frameLength * 2);

@@ -122,7 +122,10 @@ public class LevelTests
 			run.Do("wait 1");
 			Assert.False(State.gamePaused);
 			Assert.Equal(1f, Time.timeScale);
-			run.Do("tap PauseButton", "tap QuitButton");
+			// Back from another app, the running level is paused.
+			run.Do("focus lost", "focus back");
+			Assert.Equal(0f, Time.timeScale);
+			run.Do("tap QuitButton");
 			int score = State.playStats.score;
 			Assert.True(score > 0);
 			run.WaitForScene("Menu", 5f);

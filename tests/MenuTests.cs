@@ -60,11 +60,10 @@ public class MenuTests
 	[Fact]
 	public void TappingALevelOnTheMapLoadsItsScene()
 	{
-		using (Run run = Menu())
+		using (Run run = Menu(() => Completed(2)))
 		{
-			run.host.Run("tap LevelPoint(Clone)");
-			run.Wait(5f);
-			Assert.Equal("Level01", Application.loadedLevelName);
+			run.Do("tap LevelPoint(Clone)#3", "wait 5");
+			Assert.Equal("Level03", Application.loadedLevelName);
 			Assert.Equal((int)GameFlowAction.ToLevel, PlayerPrefs.GetInt("lastGameFlowAction"));
 		}
 	}

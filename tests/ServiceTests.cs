@@ -282,9 +282,7 @@ public class ServiceTests
 		{
 			WaitForMenu(run, 1);
 			Assert.False(Push.registered);
-			Engine.Broadcast("OnApplicationPause", true);
-			Engine.Broadcast("OnApplicationPause", false);
-			run.Wait(0.5f);
+			run.Do("focus lost", "focus back", "wait 0.5");
 			Assert.True(Push.registered);
 
 			Push.Deliver("Free revives", new Dictionary<string, object> { { "grantRevives", 1 } });
