@@ -232,16 +232,16 @@ public class MenuTests
 			using (Run run = Menu())
 			{
 				Assert.Equal("La première coureuse.", TextOf("CharacterDescription"));
-				run.host.Run("tap HelpButton");
-				// The list: the template, then English and French (on, the language in use).
-				UIInput.Click(GameObject.Find("Languages").transform.GetChild(1).gameObject);
-				run.Wait(0.5f);
+				// The list's items: English, then French (on, the language in use).
+				run.Do("tap HelpButton", "tap LanguageItem(Clone)", "wait 0.5");
 				Assert.Equal("Passer en English ?", TextOf("Message"));
-				UIInput.Click(GameObject.Find("YES"));
+				run.Do("tap YES");
 				Assert.Equal("en", PlayerPrefs.GetString("systemLanguage"));
-				// The menu is loaded anew in the chosen language.
-				run.Wait(2f);
+				// The menu is loaded anew in the chosen language, and French, picked there, turns English off.
+				run.Do("wait 2");
 				Assert.Equal("The first runner.", TextOf("CharacterDescription"));
+				run.Do("tap HelpButton", "tap LanguageItem(Clone)#2", "wait 0.5", "tap YES", "wait 2");
+				Assert.Equal("La première coureuse.", TextOf("CharacterDescription"));
 			}
 		}
 		finally

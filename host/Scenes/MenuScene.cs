@@ -240,6 +240,7 @@ public static class MenuScene
 		LanguageList languages = Scenes.Add<LanguageList>("Languages", page);
 		languages.template = MenuParts.UI<Toggle>("LanguageItem", languages.transform).transform;
 		languages.template.GetComponent<Toggle>().isOn = false;
+		languages.template.GetComponent<Toggle>().group = languages.gameObject.AddComponent<ToggleGroup>();
 		MenuParts.UI<Image>("Flag", languages.template);
 		MenuParts.Text("LanguageLabel", languages.template);
 		return window;

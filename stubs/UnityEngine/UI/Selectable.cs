@@ -46,8 +46,10 @@ namespace UnityEngine.UI
 
 		public ToggleEvent onValueChanged = new ToggleEvent();
 		bool m_isOn = true;
+		ToggleGroup m_group;
 
-		/// <summary>Setting a new value calls the listeners.</summary>
+		/// <summary>Setting a new value calls the listeners; in a group, a toggle turned on turns the others off, and
+		/// the last one on stays on.</summary>
 		public bool isOn
 		{
 			get { return m_isOn; }
@@ -56,7 +58,24 @@ namespace UnityEngine.UI
 				if (m_isOn == value)
 					return;
 				m_isOn = value;
-				onValueChanged.Invoke(value);
+				if (m_group != null && isActiveAndEnabled && (m_isOn || !m_group.AnyTogglesOn()))
+				{
+					m_isOn = true;
+					m_group.NotifyToggleOn(this);
+				}
+				onValueChanged.Invoke(m_isOn);
+			}
+		}
+
+		/// <summary>Joining a group while on turns the group's other toggles off.</summary>
+		public ToggleGroup group
+		{
+			get { return m_group; }
+			set
+			{
+				m_group = value;
+				if (m_group != null && m_isOn && isActiveAndEnabled)
+					m_group.NotifyToggleOn(this);
 			}
 		}
 
