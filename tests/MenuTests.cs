@@ -97,7 +97,8 @@ public class MenuTests
 		using (Run run = Menu(() => PlayerPrefs.SetString("dailyPrizeLastPickupDate", DateTime.Now.AddDays(-1).ToShortDateString())))
 		{
 			run.Wait(3f);
-			run.host.Run("tap DailyPrize");
+			// Its collider is off once tapped, so the second tap does not reach it.
+			run.Do("tap DailyPrize", "tap DailyPrize");
 			// The prize flies in for about 4.3 s, then stars count up over 2 s.
 			run.Wait(8f);
 			Assert.Equal(DateTime.Now.ToShortDateString(), PlayerPrefs.GetString("dailyPrizeLastPickupDate"));

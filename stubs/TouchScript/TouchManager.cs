@@ -326,7 +326,8 @@ namespace TouchScript
 
 		// ---- host ----
 
-		/// <summary>A touch that begins and ends on the object at once, at its place on the screen.</summary>
+		/// <summary>A touch that begins and ends on the object at once, at its place on the screen; when the object's own
+		/// collider is disabled, the touch begins on whatever the rays there find instead.</summary>
 		internal void TapOn(GameObject go, Vector2? position)
 		{
 			// The camera that shows the object: the topmost one whose ray through the object's place hits it.
@@ -341,11 +342,13 @@ namespace TouchScript
 					break;
 				}
 			}
+			Collider own = go.GetComponent<Collider>();
+			bool reached = cam != null || own == null || own.enabled;
 			if (cam == null)
 				cam = Camera.main;
 			Vector2 pos = position ?? (cam != null ? (Vector2)cam.WorldToScreenPoint(go.transform.position) : Vector2.zero);
 			int id = 1000000 + nextId++;
-			TouchPoint tp = Begin(id, pos, go.transform, cam);
+			TouchPoint tp = reached ? Begin(id, pos, go.transform, cam) : Begin(id, pos);
 			End(new List<TouchPoint> { tp }, false);
 		}
 	}
