@@ -138,7 +138,7 @@ public class LevelTests
 	public void DeathOpensTheReviveMenuWhereRevivesOrAWatchedAdRevive()
 	{
 		// The menu sets up the rewarded videos once a level is completed.
-		using (Run run = Level("Level01", () => UnityEngine.Advertisements.Advertisement.Initialize("game", false)))
+		using (Run run = Level("Level01", () => UnityEngine.Advertisements.Advertisement.Initialize("game", false), true))
 		{
 			// The barrier stands in the left lane at z 51.
 			run.Do("tap StartButton", "wait 3", "swipe left", "wait 3");

@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost SDK (ChartboostSDK): caches interstitials and rewarded videos unless the host set "no ad available"; a shown ad is watched to its end and reports on the next frame.
+// Stand-in for the Chartboost SDK (ChartboostSDK): caches interstitials and rewarded videos unless the host set "no ad available" or there is no network; a shown ad is watched to its end and reports on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -17,7 +17,7 @@ namespace ChartboostSDK
 
 		public static void cacheInterstitial(CBLocation location)
 		{
-			if (AdSettings.noAdAvailable)
+			if (AdSettings.NoAd)
 			{
 				Debug.Log("[ads] chartboost interstitial " + location + " failed to load: no ad found");
 				ServiceQueue.Later(() =>
@@ -34,7 +34,7 @@ namespace ChartboostSDK
 
 		public static bool hasInterstitial(CBLocation location)
 		{
-			return !AdSettings.noAdAvailable && interstitials.Contains(location);
+			return !AdSettings.NoAd && interstitials.Contains(location);
 		}
 
 		/// <summary>Shows the cached interstitial, which is used up; it is dismissed on the next frame.</summary>
@@ -62,7 +62,7 @@ namespace ChartboostSDK
 
 		public static void cacheRewardedVideo(CBLocation location)
 		{
-			if (AdSettings.noAdAvailable)
+			if (AdSettings.NoAd)
 			{
 				Debug.Log("[ads] chartboost rewarded video " + location + " failed to load: no ad found");
 				return;
@@ -74,7 +74,7 @@ namespace ChartboostSDK
 
 		public static bool hasRewardedVideo(CBLocation location)
 		{
-			return !AdSettings.noAdAvailable && rewardedVideos.Contains(location);
+			return !AdSettings.NoAd && rewardedVideos.Contains(location);
 		}
 
 		/// <summary>Shows the cached video, which is used up; it is watched to its end and completes on the next frame with a reward of 1.</summary>

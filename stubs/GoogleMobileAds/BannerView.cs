@@ -1,4 +1,4 @@
-// Stand-in for BannerView (Google Mobile Ads): a banner that loads unless the host set "no ad available", and shows, hides and goes away as told; it draws nothing.
+// Stand-in for BannerView (Google Mobile Ads): a banner that loads unless the host set "no ad available" or there is no network, and shows, hides and goes away as told; it draws nothing.
 using UnityEngine;
 using UnityEngine.StandIn;
 
@@ -20,7 +20,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			loaded = !AdSettings.noAdAvailable;
+			loaded = !AdSettings.NoAd;
 			Debug.Log("[ads] admob banner " + adUnitId + " " + size + " at " + position + (loaded ? " loaded" : " failed to load: no fill") + request.Describe());
 		}
 

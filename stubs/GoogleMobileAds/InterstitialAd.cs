@@ -1,4 +1,4 @@
-// Stand-in for InterstitialAd (Google Mobile Ads): loads unless the host set "no ad available"; a shown ad is watched to its end and reports closed on the next frame.
+// Stand-in for InterstitialAd (Google Mobile Ads): loads unless the host set "no ad available" or there is no network; a shown ad is watched to its end and reports closed on the next frame.
 using System;
 using UnityEngine;
 using UnityEngine.StandIn;
@@ -19,7 +19,7 @@ namespace GoogleMobileAds.Api
 
 		public void LoadAd(AdRequest request)
 		{
-			loaded = !AdSettings.noAdAvailable;
+			loaded = !AdSettings.NoAd;
 			Debug.Log("[ads] admob interstitial " + adUnitId + (loaded ? " loaded" : " failed to load: no fill") + request.Describe());
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads 1.x (UnityEngine.Advertisements): ready once initialized unless the host set "no ad available"; a shown video is watched to its end and reports Finished on the next frame.
+// Stand-in for Unity Ads 1.x (UnityEngine.Advertisements): ready once initialized unless the host set "no ad available" or there is no network; a shown video is watched to its end and reports Finished on the next frame.
 using System;
 using UnityEngine.StandIn;
 
@@ -33,7 +33,7 @@ namespace UnityEngine.Advertisements
 
 		public static bool IsReady()
 		{
-			return initialized && !AdSettings.noAdAvailable;
+			return initialized && !AdSettings.NoAd;
 		}
 
 		/// <summary>Shows the zone's video (the default zone for null); with none ready the result is Failed.</summary>
