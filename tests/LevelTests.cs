@@ -125,7 +125,10 @@ public class LevelTests
 			run.Do("wait 1");
 			Assert.False(State.gamePaused);
 			Assert.Equal(1f, Time.timeScale);
-			run.Do("tap PauseButton", "tap QuitButton");
+			// Back from another app, the running level is paused.
+			run.Do("focus lost", "focus back");
+			Assert.Equal(0f, Time.timeScale);
+			run.Do("tap QuitButton");
 			int score = State.playStats.score;
 			Assert.True(score > 0);
 			run.WaitForScene("Menu", 5f);
@@ -138,7 +141,7 @@ public class LevelTests
 	public void DeathOpensTheReviveMenuWhereRevivesOrAWatchedAdRevive()
 	{
 		// The menu sets up the rewarded videos once a level is completed.
-		using (Run run = Level("Level01", () => { PlayerPrefs.SetBool("introPlayed", true); Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder = 1"); }, fromMenu: true))
+		using (Run run = Level("Level01", () => { PlayerPrefs.SetBool("introPlayed", true); Sql("UPDATE Levels SET LevelCompleted = 1 WHERE LevelOrder = 1"); }, true, true))
 		{
 			// The barrier stands in the left lane at z 51.
 			run.Do("tap StartButton", "wait 3", "swipe left", "wait 3");

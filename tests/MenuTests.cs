@@ -60,11 +60,10 @@ public class MenuTests
 	[Fact]
 	public void TappingALevelOnTheMapLoadsItsScene()
 	{
-		using (Run run = Menu())
+		using (Run run = Menu(() => Completed(2)))
 		{
-			run.host.Run("tap LevelPoint(Clone)");
-			run.Wait(5f);
-			Assert.Equal("Level01", Application.loadedLevelName);
+			run.Do("tap LevelPoint(Clone)#3", "wait 5");
+			Assert.Equal("Level03", Application.loadedLevelName);
 			Assert.Equal((int)GameFlowAction.ToLevel, PlayerPrefs.GetInt("lastGameFlowAction"));
 		}
 	}
@@ -98,7 +97,8 @@ public class MenuTests
 		using (Run run = Menu(() => PlayerPrefs.SetString("dailyPrizeLastPickupDate", DateTime.Now.AddDays(-1).ToShortDateString())))
 		{
 			run.Wait(3f);
-			run.host.Run("tap DailyPrize");
+			// Its collider is off once tapped, so the second tap does not reach it.
+			run.Do("tap DailyPrize", "tap DailyPrize");
 			// The prize flies in for about 4.3 s, then stars count up over 2 s.
 			run.Wait(8f);
 			Assert.Equal(DateTime.Now.ToShortDateString(), PlayerPrefs.GetString("dailyPrizeLastPickupDate"));
@@ -233,16 +233,16 @@ public class MenuTests
 			using (Run run = Menu())
 			{
 				Assert.Equal("La première coureuse.", TextOf("CharacterDescription"));
-				run.host.Run("tap HelpButton");
-				// The list: the template, then English and French (on, the language in use).
-				UIInput.Click(GameObject.Find("Languages").transform.GetChild(1).gameObject);
-				run.Wait(0.5f);
+				// The list's items: English, then French (on, the language in use).
+				run.Do("tap HelpButton", "tap LanguageItem(Clone)", "wait 0.5");
 				Assert.Equal("Passer en English ?", TextOf("Message"));
-				UIInput.Click(GameObject.Find("YES"));
+				run.Do("tap YES");
 				Assert.Equal("en", PlayerPrefs.GetString("systemLanguage"));
-				// The menu is loaded anew in the chosen language.
-				run.Wait(2f);
+				// The menu is loaded anew in the chosen language, and French, picked there, turns English off.
+				run.Do("wait 2");
 				Assert.Equal("The first runner.", TextOf("CharacterDescription"));
+				run.Do("tap HelpButton", "tap LanguageItem(Clone)#2", "wait 0.5", "tap YES", "wait 2");
+				Assert.Equal("La première coureuse.", TextOf("CharacterDescription"));
 			}
 		}
 		finally
