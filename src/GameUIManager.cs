@@ -211,6 +211,10 @@ public class GameUIManager : MonoBehaviour {
 	}
 
 	void OnGameStart () {
+		// A run of an unplayed level started from the start menu, not a revive, spends a point of stamina.
+		if (startMenu.activeSelf && GameParameters.Instance.useStamina && gameState.activeLevelID > gameState.highestCompletedLevelID) {
+			Singlet<StaminaManager>.Instance.UseStamina();
+		}
 		startMenu.SetActive (false);
 		gameMenu.SetActive (true);
 

@@ -295,7 +295,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void StaminaRechargesOverTimeAndItsButtonLeadsToTheStore()
+	public void StaminaRechargesOverTimeOnTheMenusMeter()
 	{
 		using (Run run = Menu(() =>
 		{
@@ -307,10 +307,36 @@ public class MenuTests
 			Assert.Equal(2, Count("EmptyHeart(Clone)"));
 			run.Wait(1.5f);
 			Assert.StartsWith("0:1", TextOf("StaminaTimer"));
-			run.host.Run("tap GetStaminaButton");
-			Assert.Equal("You are out of energy.", TextOf("Message"));
-			run.host.Run("tap YES");
-			Assert.True(Active("ShopWindow"));
+		}
+	}
+
+	[Fact]
+	public void AnUnplayedLevelSpendsStaminaAndWithNoneItsStartMenuOffersEnergyUntilAPointRecharges()
+	{
+		long rechargeDue = DateTime.UtcNow.AddMinutes(-30).AddSeconds(15).Ticks;
+		using (Run run = Menu(() =>
+		{
+			Completed(1);
+			PlayerPrefs.SetInt("stamina", 1);
+			PlayerPrefs.SetLong("staminaChargeStartTime", rechargeDue);
+		}))
+		{
+			run.Do("tap LevelPoint(Clone)", "wait 10", "tap StartButton", "wait 1", "tap PauseButton", "tap QuitButton", "wait 10");
+			Assert.Equal(1, PlayerPrefs.GetInt("stamina"));
+			run.Do("tap LevelPoint(Clone)#2", "wait 10", "tap StartButton", "wait 1");
+			Assert.Equal(0, PlayerPrefs.GetInt("stamina"));
+			run.Do("tap PauseButton", "tap QuitButton", "wait 10", "tap LevelPoint(Clone)#2", "wait 10");
+			Assert.False(Active("StartButton"));
+			run.Do("tap GetStaminaButton", "tap NO", "wait 1");
+			Assert.Equal("Level02", Application.loadedLevelName);
+			run.Do("tap GetStaminaButton", "tap YES", "wait 10");
+			Assert.Equal("Menu", Application.loadedLevelName);
+			run.Do("tap LevelPoint(Clone)#2", "wait 10");
+			Assert.True(Active("GetStaminaButton"));
+			for (DateTime limit = DateTime.UtcNow.AddSeconds(60); !Active("StartButton") && DateTime.UtcNow < limit; )
+				run.Wait(1f);
+			Assert.True(Active("StartButton"));
+			Assert.False(Active("GetStaminaButton"));
 		}
 	}
 

@@ -21,7 +21,11 @@ public static class LevelUI
 
 		ui.startMenu = Panel("StartMenu", canvas);
 		Label("StartText", ui.startMenu.transform, "Tap to start");
-		Button("StartButton", ui.startMenu.transform, ui, "StartGame");
+		StaminaButtonController stamina = ui.startMenu.AddComponent<StaminaButtonController>();
+		stamina.startButton = Button("StartButton", ui.startMenu.transform, ui, "StartGame").gameObject;
+		stamina.staminaButton = Button("GetStaminaButton", ui.startMenu.transform, stamina, "GetStamina").gameObject;
+		stamina.staminaButton.SetActive(false);
+		MenuScene.BuildStaminaMeter(ui.startMenu.transform);
 
 		ui.gameMenu = Panel("GameMenu", canvas);
 		Text stars = Label("Stars", ui.gameMenu.transform, "0");

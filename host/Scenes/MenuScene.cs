@@ -157,14 +157,10 @@ public static class MenuScene
 		ui.characterLevelWindow = Scenes.Add("CharacterLevelWindow", canvas);
 		MenuParts.Button("CloseCharacterLevelButton", ui.characterLevelWindow.transform, ui, "CloseCharacterLevelWindow");
 		ui.characterLevelWindow.SetActive(false);
-		ui.objectivesWindow = Scenes.Add("ObjectivesWindow", canvas);
-		StaminaButtonController stamina = ui.objectivesWindow.AddComponent<StaminaButtonController>();
-		stamina.startButton = Scenes.Add("StartButton", ui.objectivesWindow.transform);
-		stamina.staminaButton = MenuParts.Button("GetStaminaButton", ui.objectivesWindow.transform, stamina, "GetStamina").gameObject;
 		ui.dailyPrize = BuildDailyPrize(canvas, characters.characterInfoBubble);
 	}
 
-	static void BuildStaminaMeter(Transform parent)
+	internal static void BuildStaminaMeter(Transform parent)
 	{
 		StaminaMeter meter = Scenes.Add<StaminaMeter>("StaminaMeter", parent);
 		meter.timerText = MenuParts.Text("StaminaTimer", meter.transform);
