@@ -350,7 +350,7 @@ public class Store : Singlet<Store>, IStoreListener
 
 	/// <summary>
 	/// What a product gives: a bundle when it has Bundles rows or its ProductID starts with
-	/// "bundle"; else by the ProductID naming the shop uses ("…doubler…", "…removeads…"/"…noads…",
+	/// "bundle"; else by the ProductID naming the shop uses ("…doubler…", "…remove_ads…",
 	/// "revive…" as UIReviveMenu looks revives up, "star…"); else a power-up pack when
 	/// ItemDescription names the PlayerPrefs count it adds to (e.g. "Shield").
 	/// </summary>
@@ -366,7 +366,7 @@ public class Store : Singlet<Store>, IStoreListener
 		{
 			return ProductKind.Doubler;
 		}
-		if (id.Contains("removeads") || id.Contains("remove_ads") || id.Contains("noads") || id.Contains("no_ads"))
+		if (id.Contains("remove_ads"))
 		{
 			return ProductKind.RemoveAds;
 		}

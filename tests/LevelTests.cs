@@ -66,9 +66,14 @@ public class LevelTests
 	[Fact]
 	public void SwipesChangeLaneJumpSlideAndTurnTheCornerAndTheBackKeyPauses()
 	{
-		using (Run run = Level("Level03"))
+		// The second runner, who warps as he changes lane.
+		using (Run run = Level("Level03", () => PlayerPrefs.SetString("selectedCharacter", "player01")))
 		{
-			run.Do("tap StartButton", "wait 1", "swipe right", "wait 0.5");
+			run.Do("tap StartButton", "wait 1", "swipe right");
+			Assert.True(Runner.GetComponent<WarpController>().warping);
+			Assert.Contains("[audio] play warp", run.log);
+			run.Do("wait 0.5");
+			Assert.False(Runner.GetComponent<WarpController>().warping);
 			Assert.Equal(1, Runner.currentLane);
 			Assert.Equal(LevelPrefabs.LaneWidth, Runner.transform.position.x, 2);
 			run.Do("swipe left", "wait 0.4", "swipe left", "wait 0.4");
@@ -208,6 +213,8 @@ public class LevelTests
 			Assert.Contains("ObjectiveText: Collect 10 stars", screen);
 			Assert.Contains("ObjectiveText: Score 500 points", screen);
 			Assert.Contains("StarsCollectedCount: " + State.playStats.stars, screen);
+			// The star coin of the last module fell and floats.
+			Assert.True(Find("starCoin").GetComponent<Animation>().IsPlaying("starCoinFloat"));
 			Assert.Equal(1, Scalar("SELECT ObjectiveComplete FROM LevelObjectives WHERE ObjectiveID = 1"));
 			Assert.Equal(0, Scalar("SELECT ObjectiveComplete FROM LevelObjectives WHERE ObjectiveID = 2"));
 			Assert.Equal(2000, State.playStats.bonusScore);
@@ -280,6 +287,28 @@ public class LevelTests
 	}
 
 	[Fact]
+	public void AtCharacterLevelNineADropFromTheLeapStompsAnEnemyAndAShotTheOtherForTheObjective()
+	{
+		// Nine levels of score multiplier make a character of level 9, who stomps from high up.
+		using (Run run = Level("Level03", () => PlayerPrefs.SetInt("scoreMultiplier", 9)))
+		{
+			run.Do("tap StartButton", "wait 4.4", "swipe right");
+			Until(run, () => Runner.powerUpper.IsPowerActive(ItemType.Leap), 30f, "leap");
+			// The enemies stand at x 241 and 261 past the corner.
+			Until(run, () => Runner.transform.position.x >= 235f, 3f, "over the first enemy");
+			Assert.True(Runner.transform.position.y > 4f);
+			run.Do("swipe down");
+			Until(run, () => State.playStats.enemies == 1, 2f, "stomp takedown");
+			Assert.True(Runner.powerUpper.IsPowerActive(ItemType.Stomp));
+			Until(run, () => Runner.transform.position.x >= 249f, 3f, "second enemy in range");
+			run.Do("tap Screen", "wait 0.5");
+			Assert.Equal(2, State.playStats.enemies);
+			Assert.True(GameObject.Find("ObjectiveMeters").transform.GetChild(0).GetComponent<UIObjectiveMeter>().completeStar.activeSelf);
+			Assert.False(Runner.state.dead);
+		}
+	}
+
+	[Fact]
 	public void TheHudButtonsUseTheStoredPowerUpsAndTheFullStarMeterGivesABoost()
 	{
 		using (Run run = Level("Level01", () => { PlayerPrefs.SetInt("Shield", 1); PlayerPrefs.SetInt("Speed", 1); }))
@@ -342,7 +371,7 @@ public class LevelTests
 				Assert.False(tutorials.playing);
 				Assert.Equal(1f, Time.timeScale);
 			}
-			Assert.True(tutorials.tutorials.TrueForAll(t => t.completed));
+			Assert.True(tutorials.tutorials.FindAll(t => t.type != TutorialType.Tap).TrueForAll(t => t.completed));
 			run.Do("wait 3");
 			Assert.False(Runner.state.dead);
 		}
@@ -386,9 +415,14 @@ public class LevelTests
 			// 12: a head wind slows the runner into a struggle that taps win, with a boost.
 			UntilZ(run, 244f);
 			Assert.True(Runner.state.strugglingWind);
+			Assert.Contains("textObject: Tap fast to break free", run.host.Screen());
+			DynamicBone hair = Runner.GetComponentInChildren<DynamicBone>();
+			Assert.NotEqual(Vector3.zero, hair.m_Force);
 			for (int i = 0; i < 10; i++)
 				run.Do("tap Screen");
 			Assert.False(Runner.state.strugglingWind);
+			Assert.True(State.tutorial.GetTutorialByID(0).completed);
+			Assert.Equal(Vector3.zero, hair.m_Force);
 			Assert.Equal(1, State.playStats.starSpeed);
 			// 13: the rail at z 270 (passed boosted); 14: the sinkhole at z 286 holds the runner until taps win.
 			UntilZ(run, 285.5f);
@@ -507,6 +541,9 @@ public class LevelTests
 			Until(run, () => Runner.state.syncMoveActive, 3f, "flyer ride");
 			Assert.Equal(1, s.flyerRides);
 			Assert.False(Runner.forceSyncStartOnContact);
+			// 16: the ride takes down the enemy at z 331.
+			Until(run, () => s.syncedTakeDowns == 1, 6f, "ride takedown");
+			Assert.Equal(1, s.guards);
 			// 18: the light tunnel (z 366) ends the ride; the runner hovers in it until they swerve into its wall.
 			Until(run, () => Runner.state.runningInPlace, 10f, "light tunnel");
 			Assert.False(Runner.state.syncMoveActive);
@@ -520,6 +557,12 @@ public class LevelTests
 			Assert.Equal(1, Runner.currentLane);
 			Until(run, () => !State.mirrorControls, 15f, "end of the look-back stretch");
 			Assert.False(Runner.state.dead);
+			// 25: of the column of three lasers ahead, one or two shine; thunder has rolled on the way.
+			int lit = 0;
+			foreach (LaserBeam beam in UnityEngine.Object.FindObjectOfType<MultiLaserBeam>().GetComponentsInChildren<LaserBeam>())
+				lit++;
+			Assert.InRange(lit, 1, 2);
+			Assert.Contains("[audio] play thunderBG", run.log);
 		}
 	}
 }

@@ -120,19 +120,20 @@ public static class LevelModules
 			roll.theWallCollider = LevelPrefabs.Hazard(go, "wall", new Vector3(0f, 0f, 10f), new Vector3(w, 3f, 1f)).GetComponent<Collider>();
 		});
 		// A laser beam across the lanes at head height, its length and turn computed from its ends: slide under it.
-		LevelPrefabs.Module("Modules/laserBeam", go =>
+		LevelPrefabs.Module("Modules/laserBeam", go => Beam(LevelPrefabs.Child(go, "laserBeam", new Vector3(0f, 1.3f, 12f))));
+		// A column of three lasers over the lanes (low, at head height, high) of which one or two shine, the lit ones
+		// moving up and down the column: jump the low one, slide under the others.
+		Transform beamPrefab = Assets.Prefab("FX/laserBeam", Beam).transform;
+		Transform filler = Assets.Prefab("FX/laserFiller", f => f.AddComponent<MeshRenderer>()).transform;
+		LevelPrefabs.Module("Modules/multiLaser", go =>
 		{
-			GameObject beam = LevelPrefabs.Child(go, "laserBeam", new Vector3(0f, 1.3f, 12f));
-			LaserBeam laser = beam.AddComponent<LaserBeam>();
-			laser.origin = LevelPrefabs.Hazard(beam, "origin", Vector3.zero, new Vector3(1f, 0.2f, 0.2f)).transform;
-			laser.origin.GetComponent<BoxCollider>().center = new Vector3(0.5f, 0f, 0f);
-			laser.target = LevelPrefabs.Child(beam, "target", Vector3.zero).transform;
-			laser.moveOriginTo = new Vector3(-w / 2f, 0f, 0f);
-			laser.moveTargetTo = new Vector3(w / 2f, 0f, 0f);
-			AimConstraint aim = beam.GetComponent<AimConstraint>();
-			aim.constrainedObject = laser.origin;
-			aim.targets = new MayaConstraint.Target[] { new MayaConstraint.Target() };
-			aim.targets[0].target = laser.target;
+			MultiLaserBeam lasers = LevelPrefabs.Child(go, "multiLaserBeam", new Vector3(0f, 0f, 12f)).AddComponent<MultiLaserBeam>();
+			lasers.laserBeam = beamPrefab;
+			lasers.laserFiller = filler;
+			lasers.start = new Vector3(0f, 0.4f, 0f);
+			lasers.offset = new Vector3(0f, 0.9f, 0f);
+			lasers.alternateTime = 1.5f;
+			lasers.fadeInAnimCuve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		});
 		Assets.Prefab("FX/laserHitFlashFX", go => { });
 		// The module that the obstacle manager places the laser gun on.
@@ -293,6 +294,22 @@ public static class LevelModules
 		});
 	}
 
+	/// <summary>A laser beam across the lanes, its length and turn computed from its ends.</summary>
+	static void Beam(GameObject beam)
+	{
+		const float w = 3f * LevelPrefabs.LaneWidth + 1f;
+		LaserBeam laser = beam.AddComponent<LaserBeam>();
+		laser.origin = LevelPrefabs.Hazard(beam, "origin", Vector3.zero, new Vector3(1f, 0.2f, 0.2f)).transform;
+		laser.origin.GetComponent<BoxCollider>().center = new Vector3(0.5f, 0f, 0f);
+		laser.target = LevelPrefabs.Child(beam, "target", Vector3.zero).transform;
+		laser.moveOriginTo = new Vector3(-w / 2f, 0f, 0f);
+		laser.moveTargetTo = new Vector3(w / 2f, 0f, 0f);
+		AimConstraint aim = beam.GetComponent<AimConstraint>();
+		aim.constrainedObject = laser.origin;
+		aim.targets = new MayaConstraint.Target[] { new MayaConstraint.Target() };
+		aim.targets[0].target = laser.target;
+	}
+
 	/// <summary>A point at a lane of a module, raised.</summary>
 	static Transform Point(GameObject module, string name, int lane, float y, float z)
 	{
@@ -380,7 +397,7 @@ public static class LevelModules
 	}
 
 	/// <summary>The last module: the trigger that moves the level on past its last module (the fall limit far below),
-	/// the trigger that ends the level, then the one that lifts the runner away.</summary>
+	/// the trigger that ends the level, a star coin, then the trigger that lifts the runner away.</summary>
 	static void End(GameObject go)
 	{
 		LevelPrefabs.LaneTrigger(go, "endOfLevelModule", 1f).AddComponent<EndOfLevelModuleTrigger>();
@@ -391,5 +408,20 @@ public static class LevelModules
 		elevate.elevateLightFX = LevelPrefabs.Child(elevate.elevateFX, "light", Vector3.zero).AddComponent<ParticleSystem>();
 		elevate.starDustFX = LevelPrefabs.Child(elevate.starSpreadFX, "dust", Vector3.zero).AddComponent<ParticleSystem>();
 		elevate.finalDestination = LevelPrefabs.Child(go, "finalDestination", new Vector3(0f, 25f, 30f)).transform;
+		// A star coin over the centre lane that falls as the runner nears it (or as the level ends) and floats.
+		GameObject coin = LevelPrefabs.Child(go, "starCoin", new Vector3(0f, 0f, 8f));
+		coin.layer = LevelPrefabs.PickupLayer;
+		LevelPrefabs.Trigger<SphereCollider>(coin).center = new Vector3(0f, 0.8f, 0f);
+		LevelPrefabs.Kinematic(coin);
+		Animation clips = coin.AddComponent<Animation>();
+		AnimationSetup.AddClip(clips, AnimationSetup.Clip("starCoinFalling", 0.5f));
+		AnimationSetup.AddClip(clips, AnimationSetup.Clip("starCoinFloat", 1f, WrapMode.Loop));
+		StarCoinFallAnimTrigger fall = coin.AddComponent<StarCoinFallAnimTrigger>();
+		fall.anim = clips;
+		fall.playerDistanceTrigger = coin.GetComponent<PlayerDistanceTrigger>();
+		fall.playerDistanceTrigger.triggerSecondsEarlier = 1f;
+		fall.pickupItem = coin.AddComponent<PickupItem>();
+		fall.pickupItem.pointsWorth = 5;
+		fall.dustFX = LevelPrefabs.Child(coin, "dust", Vector3.zero).AddComponent<ParticleSystem>();
 	}
 }

@@ -92,6 +92,23 @@ public static class LevelPrefabs
 			PlayerState s = motor.state;
 			s.jumpEnabled = s.dodgeDownEnabled = s.laneChangeEnabled = s.vaultEnabled = s.wallRunEnabled = true;
 			s.barJumpEnabled = s.quickVaultEnabled = s.standingUp = true;
+
+			// The hair, blown back by a head wind.
+			WindReaction wind = go.AddComponent<WindReaction>();
+			wind.hairDynamicBone = Child(go, "hair", new Vector3(0f, 1.8f, 0f)).AddComponent<DynamicBone>();
+			wind.minForce = 0.001f;
+			wind.maxForce = 0.005f;
+			wind.axis = Vector3.back;
+			// The second runner, fast on his feet, warps (hidden and untouchable for a moment) as he changes lane,
+			// jumps, drops and slides.
+			if (name == "player01")
+			{
+				WarpController warp = go.AddComponent<WarpController>();
+				warp.playerMotor = motor;
+				warp.objectToHide = new Renderer[] { Child(go, "body", Vector3.zero).AddComponent<SkinnedMeshRenderer>() };
+				warp.fx = Child(go, "warpFX", Vector3.zero).AddComponent<ParticleSystem>();
+				warp.sound = "warp";
+			}
 		});
 	}
 

@@ -50,6 +50,13 @@ public static class LevelScene
 			tutorials.tutorials = design.tutorials;
 			// After the first tutorial passed, the next jump makes a flyer that the runner touches a ride.
 			Scenes.Add<ForceSyncMove>("ForceSyncMove");
+			// The star meter's tutorial, played when the meter locks and passed once a tap has sped the runner up.
+			if (tutorials.GetTutorialByID(111) != null)
+			{
+				PowerUpTutorialTrigger speed = tutorials.gameObject.AddComponent<PowerUpTutorialTrigger>();
+				speed.powerupName = ItemType.Speed.ToString();
+				speed.tutorialID = 111;
+			}
 		}
 
 		GameState state = Scenes.Add<GameState>("GameState");
@@ -66,6 +73,14 @@ public static class LevelScene
 		builder.startModule = Module("start");
 		builder.endModule = Module("end");
 		builder.totalModules = design.totalModules;
+		if (design.lightning)
+		{
+			// Flashes of the fog every few seconds, with thunder; each strikes what a module's lightning strike fells.
+			LightningAnimator lightning = builder.gameObject.AddComponent<LightningAnimator>();
+			lightning.lightningActive = lightning.strikeObjects = true;
+			lightning.frequencyMinMax = new Vector2(3f, 6f);
+			lightning.duration = new Vector2(0.2f, 0.4f);
+		}
 		foreach (KeyValuePair<int, string> m in design.modules)
 		{
 			builder.milestoneIDs.Add(m.Key);

@@ -103,6 +103,10 @@ CREATE TABLE Upgrades (UpgradeID INTEGER PRIMARY KEY, UpgradeName TEXT NOT NULL,
 INSERT INTO Upgrades VALUES (1, 'Shield', 'Shield lasts 6 seconds', 'Bouclier de 6 secondes', 500, 'Shield', 1, 1, 0, 1, 6, 'seconds', 'UpgradeItem');
 INSERT INTO Upgrades VALUES (2, 'Shield', 'Shield lasts 7 seconds', 'Bouclier de 7 secondes', 1000, 'Shield', 1, 1, 0, 1, 7, 'seconds', 'UpgradeItem');
 INSERT INTO Upgrades VALUES (3, 'Magnet', 'Magnet lasts 8 seconds', 'Aimant de 8 secondes', 800, 'Magnet', 1, 1, 0, 1, 8, 'seconds', 'UpgradeItem');
+-- The last tier of each upgrade (a negative price, a value past the others so that it comes last): shown as maxed
+-- once the tiers before it are bought.
+INSERT INTO Upgrades VALUES (4, 'Shield', 'Shield lasts 7 seconds', 'Bouclier de 7 secondes', -1, 'Shield', 1, 1, 0, 1, 99, 'seconds', 'UpgradeItem');
+INSERT INTO Upgrades VALUES (5, 'Magnet', 'Magnet lasts 8 seconds', 'Aimant de 8 secondes', -1, 'Magnet', 1, 1, 0, 1, 99, 'seconds', 'UpgradeItem');
 
 CREATE TABLE Products (ItemID INTEGER PRIMARY KEY, ProductID TEXT NOT NULL, AltProductID1 TEXT, ItemName TEXT NOT NULL, ItemName_fr TEXT NOT NULL, ItemDescription TEXT, ItemDescription_fr TEXT, ItemSpecialText TEXT, ItemSpecialText_fr TEXT, ItemImage TEXT, ItemPrice REAL NOT NULL, ItemValue INTEGER NOT NULL, ItemOnSale INTEGER NOT NULL DEFAULT 0, ItemSalePrice REAL, PaymentTypeID INTEGER NOT NULL, ItemActive INTEGER NOT NULL DEFAULT 1, ItemOrder INTEGER NOT NULL, ItemPrefab TEXT NOT NULL, ItemLimitedCount INTEGER NOT NULL DEFAULT 0);
 INSERT INTO Products VALUES (1, 'shield_pack', NULL, 'Shield pack', 'Lot de boucliers', 'Shield', 'Shield', NULL, NULL, 'Shield', 300, 3, 0, NULL, 1, 1, 1, 'PowerupItem', 0);
@@ -110,6 +114,8 @@ INSERT INTO Products VALUES (2, 'revive_pack_stars', NULL, '5 Revives', '5 vies'
 INSERT INTO Products VALUES (3, 'stars_10000', NULL, '10000 Stars', '10000 étoiles', 'Stars', 'Étoiles', 'Best value', 'Meilleur prix', 'Stars', 1.99, 10000, 0, NULL, 2, 1, 3, 'OtherItem', 0);
 INSERT INTO Products VALUES (4, 'revive_pack_small', NULL, '3 Revives', '3 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 0.99, 3, 0, NULL, 2, 1, 4, 'OtherItem', 0);
 INSERT INTO Products VALUES (5, 'starter_bundle', NULL, 'Starter bundle', 'Lot de départ', 'Starter bundle', 'Lot de départ', NULL, NULL, 'Bundle', 2.99, 1, 0, NULL, 2, 1, 5, 'BundleItem', 1);
+INSERT INTO Products VALUES (6, 'star_doubler', NULL, 'Star doubler', 'Doubleur d''étoiles', 'Doubles the stars', 'Double les étoiles', NULL, NULL, 'Doubler', 2.99, 2, 0, NULL, 2, 1, 6, 'DoublerItem', 1);
+INSERT INTO Products VALUES (7, 'remove_ads', NULL, 'No ads', 'Sans publicités', 'Removes the ads', 'Supprime les publicités', NULL, NULL, 'NoAds', 1.99, 1, 0, NULL, 2, 1, 7, 'NoAdsItem', 1);
 
 CREATE TABLE Bundles (BundleID INTEGER PRIMARY KEY, ProductItemID INTEGER NOT NULL, ItemIncluded INTEGER NOT NULL DEFAULT 1, CharacterLevel INTEGER NOT NULL DEFAULT 1, IncludedCount INTEGER NOT NULL, ItemImage TEXT NOT NULL);
 INSERT INTO Bundles VALUES (1, 5, 1, 1, 5000, 'Stars');
