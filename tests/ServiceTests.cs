@@ -131,7 +131,7 @@ public class ServiceTests
 		{
 			WaitForMenu(run, 2);
 			// The store opens on the first visit; its items are listed from the next one.
-			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "tap BuyDoublerButton", "tap BuyNoAdsButton", "wait 1");
+			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "tap BuyOtherButton#4", "tap BuyOtherButton#5", "wait 1");
 			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(30, Singlet<GameState>.Instance.playerRevives);
 			Assert.Equal(1, PlayerPrefs.GetInt("starMultiplier", 1));
@@ -145,11 +145,12 @@ public class ServiceTests
 			Assert.Equal(1, Scalar("SELECT COUNT(TransactionID) FROM Transactions"));
 			// Paid, the doubler doubles the stars of each run from now on, and the ad removal turns the ads off.
 			Billing.approveNextPurchase = true;
-			run.Do("tap BuyDoublerButton", "wait 1");
+			run.Do("tap BuyOtherButton#4", "wait 1");
 			Assert.Equal(2, PlayerPrefs.GetInt("starMultiplier", 1));
 			Assert.Equal(2, Singlet<GameState>.Instance.starMultiplier);
+			// The doubler, limited to one purchase, has left the list.
 			Billing.approveNextPurchase = true;
-			run.Do("tap BuyNoAdsButton", "wait 1");
+			run.Do("tap BuyOtherButton#4", "wait 1");
 			Assert.False(PlayerPrefs.GetBool("showAds", true));
 			run.host.Run("tap CloseShopButton");
 			Assert.Contains("StarCount: 5000", run.host.Screen());

@@ -98,7 +98,7 @@ public static class LevelPrefabs
 			wind.hairDynamicBone = Child(go, "hair", new Vector3(0f, 1.8f, 0f)).AddComponent<DynamicBone>();
 			wind.minForce = 0.001f;
 			wind.maxForce = 0.005f;
-			wind.axis = Vector3.back;
+			wind.axis = -Vector3.forward;
 			// The second runner, fast on his feet, warps (hidden and untouchable for a moment) as he changes lane,
 			// jumps, drops and slides.
 			if (name == "player01")

@@ -57,16 +57,12 @@ public static class MenuPrefabs
 			item.currencyImage = MenuParts.UI<Image>("Currency", t);
 			item.currentNumber = MenuParts.Text("HaveCount", t);
 		});
-		// The other products, and the star doubler and the ad removal in their own items.
-		foreach (string kind in new string[] { "Other", "Doubler", "NoAds" })
+		StoreItem<UIOtherItem>("UI/OtherItem", "BuyOtherButton", (item, t) =>
 		{
-			StoreItem<UIOtherItem>("UI/" + kind + "Item", "Buy" + kind + "Button", (item, t) =>
-			{
-				item.title = MenuParts.Text("Title", t);
-				item.priceText = MenuParts.Text("Price", t);
-				item.currencyImage = MenuParts.UI<Image>("Currency", t);
-			});
-		}
+			item.title = MenuParts.Text("Title", t);
+			item.priceText = MenuParts.Text("Price", t);
+			item.currencyImage = MenuParts.UI<Image>("Currency", t);
+		});
 		StoreItem<UIBundleItem>("UI/BundleItem", "BuyBundleButton", (item, t) =>
 		{
 			item.title = MenuParts.Text("Title", t);

@@ -114,8 +114,8 @@ INSERT INTO Products VALUES (2, 'revive_pack_stars', NULL, '5 Revives', '5 vies'
 INSERT INTO Products VALUES (3, 'stars_10000', NULL, '10000 Stars', '10000 étoiles', 'Stars', 'Étoiles', 'Best value', 'Meilleur prix', 'Stars', 1.99, 10000, 0, NULL, 2, 1, 3, 'OtherItem', 0);
 INSERT INTO Products VALUES (4, 'revive_pack_small', NULL, '3 Revives', '3 vies', 'Revives', 'Vies', NULL, NULL, 'Revive', 0.99, 3, 0, NULL, 2, 1, 4, 'OtherItem', 0);
 INSERT INTO Products VALUES (5, 'starter_bundle', NULL, 'Starter bundle', 'Lot de départ', 'Starter bundle', 'Lot de départ', NULL, NULL, 'Bundle', 2.99, 1, 0, NULL, 2, 1, 5, 'BundleItem', 1);
-INSERT INTO Products VALUES (6, 'star_doubler', NULL, 'Star doubler', 'Doubleur d''étoiles', 'Doubles the stars', 'Double les étoiles', NULL, NULL, 'Doubler', 2.99, 2, 0, NULL, 2, 1, 6, 'DoublerItem', 1);
-INSERT INTO Products VALUES (7, 'remove_ads', NULL, 'No ads', 'Sans publicités', 'Removes the ads', 'Supprime les publicités', NULL, NULL, 'NoAds', 1.99, 1, 0, NULL, 2, 1, 7, 'NoAdsItem', 1);
+INSERT INTO Products VALUES (6, 'star_doubler', NULL, 'Star doubler', 'Doubleur d''étoiles', 'Doubles the stars', 'Double les étoiles', NULL, NULL, 'Doubler', 2.99, 2, 0, NULL, 2, 1, 6, 'OtherItem', 1);
+INSERT INTO Products VALUES (7, 'remove_ads', NULL, 'No ads', 'Sans publicités', 'Removes the ads', 'Supprime les publicités', NULL, NULL, 'NoAds', 1.99, 1, 0, NULL, 2, 1, 7, 'OtherItem', 1);
 
 CREATE TABLE Bundles (BundleID INTEGER PRIMARY KEY, ProductItemID INTEGER NOT NULL, ItemIncluded INTEGER NOT NULL DEFAULT 1, CharacterLevel INTEGER NOT NULL DEFAULT 1, IncludedCount INTEGER NOT NULL, ItemImage TEXT NOT NULL);
 INSERT INTO Bundles VALUES (1, 5, 1, 1, 5000, 'Stars');
