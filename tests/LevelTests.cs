@@ -10,8 +10,7 @@ using PlayerPrefs = PreviewLabs.PlayerPrefs;
 public class LevelTests
 {
 	/// <summary>Boots to the intro, lets the caller set what the player did before (and with fromMenu runs to the
-	/// menu), then loads the level and waits
-	/// until the runner has spawned and the start menu shows.</summary>
+	/// menu), then loads the level and waits until the runner has spawned and the start menu shows.</summary>
 	static Run Level(string level, Action before = null, bool online = false, bool fromMenu = false)
 	{
 		Run run = new Run(online);
