@@ -319,12 +319,11 @@ public class MenuTests
 	[Fact]
 	public void AnUnplayedLevelSpendsStaminaAndWithNoneItsStartMenuOffersEnergyUntilAPointRecharges()
 	{
-		long rechargeDue = DateTime.UtcNow.AddMinutes(-30).AddSeconds(15).Ticks;
 		using (Run run = Menu(() =>
 		{
 			Completed(1);
 			PlayerPrefs.SetInt("stamina", 1);
-			PlayerPrefs.SetLong("staminaChargeStartTime", rechargeDue);
+			PlayerPrefs.SetLong("staminaChargeStartTime", DateTime.UtcNow.Ticks);
 		}))
 		{
 			run.Do("tap LevelPoint(Clone)", "wait 10", "tap StartButton", "wait 1", "tap PauseButton", "tap QuitButton", "wait 10");
@@ -339,8 +338,10 @@ public class MenuTests
 			Assert.Equal("Menu", Application.loadedLevelName);
 			run.Do("tap LevelPoint(Clone)#2", "wait 10");
 			Assert.True(Active("GetStaminaButton"));
-			for (DateTime limit = DateTime.UtcNow.AddSeconds(60); !Active("StartButton") && DateTime.UtcNow < limit; )
-				run.Wait(1f);
+			// Half an hour passes: the charge is taken as started that long ago, and the meter finds the point.
+			PlayerPrefs.SetLong("staminaChargeStartTime", DateTime.UtcNow.AddMinutes(-31).Ticks);
+			Singlet<StaminaManager>.Instance.GetLastChargeStartTime();
+			run.Wait(1.5f);
 			Assert.True(Active("StartButton"));
 			Assert.False(Active("GetStaminaButton"));
 		}
