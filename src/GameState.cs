@@ -127,6 +127,8 @@ public class GameState : Singlet<GameState>{
 		
 		scoreMultiplier = PreviewLabs.PlayerPrefs.GetInt("scoreMultiplier", 1);
 		
+		starMultiplier = PreviewLabs.PlayerPrefs.GetInt("starMultiplier", 1);
+		
 		lastCompletedLevelID = PreviewLabs.PlayerPrefs.GetInt("lastCompletedLevelID", 0); 
  		
 		selectedCharacter = PreviewLabs.PlayerPrefs.GetString("selectedCharacter", selectedCharacter);

@@ -53,6 +53,8 @@ public class StaminaManager : Singlet<StaminaManager> {
             
             playerStamina = (ObscuredInt)ExtensionMethods.Clamp(playerStamina.GetDecrypted()+add,0,maxStamina.GetDecrypted());
             chargeStartTime = (ObscuredLong)(chargeStartTime.GetDecrypted() + add * rechargeMinutesTicks.GetDecrypted());
+            PlayerPrefs.SetInt("stamina",playerStamina.GetDecrypted() );
+            PlayerPrefs.SetLong("staminaChargeStartTime",(long)chargeStartTime );
             
             if ( playerStamina < maxStamina )
 			{
@@ -212,6 +214,7 @@ public class StaminaManager : Singlet<StaminaManager> {
 				add = Mathf.Min(maxStamina.GetDecrypted()-playerStamina.GetDecrypted(),add);
 			
 				playerStamina = (ObscuredInt)(playerStamina.GetDecrypted()+add);
+				PlayerPrefs.SetInt("stamina",playerStamina.GetDecrypted() );
 
 				if(Debug.isDebugBuild)	Debug.Log( "playerStamina is now: "+playerStamina.GetDecrypted()+ " staminaCharged: "+add);
 			

@@ -292,7 +292,7 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void AtCharacterLevelNineADropFromTheLeapStompsAnEnemyAndAShotTheOtherForTheObjective()
+	public void AtCharacterLevelNineADropFromTheLeapStompsAnEnemyAndAShotTakesDownTheOther()
 	{
 		// Nine levels of score multiplier make a character of level 9, who stomps from high up.
 		using (Run run = Level("Level03", () => PlayerPrefs.SetInt("scoreMultiplier", 9)))
@@ -308,7 +308,6 @@ public class LevelTests
 			Until(run, () => Runner.transform.position.x >= 249f, 3f, "second enemy in range");
 			run.Do("tap Screen", "wait 0.5");
 			Assert.Equal(2, State.playStats.enemies);
-			Assert.True(GameObject.Find("ObjectiveMeters").transform.GetChild(0).GetComponent<UIObjectiveMeter>().completeStar.activeSelf);
 			Assert.False(Runner.state.dead);
 		}
 	}
@@ -582,6 +581,16 @@ public class LevelTests
 				lit++;
 			Assert.InRange(lit, 1, 2);
 			Assert.Contains("[audio] play thunderBG", run.log);
+			// Past the column (a revive goes on when a lit beam hit), the end records the takedown objective.
+			Until(run, () => Runner.state.dead || Runner.transform.position.z > 513f, 5f, "laser column");
+			if (Runner.state.dead)
+				run.Do("wait 1.5", "tap ReviveButton");
+			Until(run, () => run.host.Screen().Contains("ObjectiveText: Take down an enemy"), 20f, "end window");
+			run.Do("wait 2");
+			Assert.Equal(1, Scalar("SELECT ObjectiveComplete FROM LevelObjectives WHERE ObjectiveID = 4"));
+			// Two tutorials were played: the multi-lane one, and the star meter's, once, when the meter locked.
+			Assert.True(State.starStreakLock >= 0);
+			Assert.Equal(2, s.tutorials);
 		}
 	}
 }

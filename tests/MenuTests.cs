@@ -150,7 +150,9 @@ public class MenuTests
 			PlayerPrefs.SetInt("stars", 600);
 		}))
 		{
-			run.host.Run("tap ShopButton");
+			// Offline, each visit lists the upgrades alone.
+			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton");
+			Assert.Equal("Connect to internet to see available items.", TextOf("ShopMessage"));
 			run.host.Run("tap BuyUpgradeButton");
 			Assert.Equal(1, Scalar("SELECT Upgraded FROM Upgrades WHERE UpgradeID = 1"));
 			Assert.Equal(100, PlayerPrefs.GetInt("stars"));
@@ -175,7 +177,7 @@ public class MenuTests
 		{
 			Completed(2);
 			PlayerPrefs.SetInt("stars", 1000);
-		}))
+		}, online: true))
 		{
 			// The store opens on the first visit; its items are listed from the next one.
 			run.host.Run("tap ShopButton");
@@ -301,7 +303,7 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void StaminaRechargesOverTimeOnTheMenusMeter()
+	public void StaminaRechargesOverTimeOnTheMenusMeterAndASpentPointStaysSpentAfterARestart()
 	{
 		using (Run run = Menu(() =>
 		{
@@ -313,11 +315,15 @@ public class MenuTests
 			Assert.Equal(2, Count("EmptyHeart(Clone)"));
 			run.Wait(1.5f);
 			Assert.StartsWith("0:1", TextOf("StaminaTimer"));
+			// A point spent after the credit stays spent at the next start: the credit is not counted again.
+			run.Do("tap LevelPoint(Clone)", "wait 10", "tap StartButton", "wait 1");
+			Restart(run);
+			Assert.Equal(2, Count("FullHeart(Clone)"));
 		}
 	}
 
 	[Fact]
-	public void AnUnplayedLevelSpendsStaminaAndWithNoneItsStartMenuOffersEnergyUntilAPointRecharges()
+	public void AnUnplayedLevelSpendsStaminaAndWithNoneItsStartMenuOffersEnergyUntilAPointRechargesThatIsKept()
 	{
 		using (Run run = Menu(() =>
 		{
@@ -344,6 +350,8 @@ public class MenuTests
 			run.Wait(1.5f);
 			Assert.True(Active("StartButton"));
 			Assert.False(Active("GetStaminaButton"));
+			Restart(run);
+			Assert.Equal(1, Count("FullHeart(Clone)"));
 		}
 	}
 

@@ -147,7 +147,6 @@ public class ServiceTests
 			Billing.approveNextPurchase = true;
 			run.Do("tap BuyOtherButton#4", "wait 1");
 			Assert.Equal(2, PlayerPrefs.GetInt("starMultiplier", 1));
-			Assert.Equal(2, Singlet<GameState>.Instance.starMultiplier);
 			// The doubler, limited to one purchase, has left the list.
 			Billing.approveNextPurchase = true;
 			run.Do("tap BuyOtherButton#4", "wait 1");
@@ -155,6 +154,12 @@ public class ServiceTests
 			run.host.Run("tap CloseShopButton");
 			Assert.Contains("StarCount: 5000", run.host.Screen());
 			Assert.Contains("ReviveCount: 35", run.host.Screen());
+			// In a run, the first star picked up counts two.
+			run.Do("tap LevelPoint(Clone)", "wait 10", "tap StartButton");
+			PlayStats stats = Singlet<GameState>.Instance.playStats;
+			for (int frame = 0; frame < 120 && stats.stars == 0; frame++)
+				run.Wait(1f / 60f);
+			Assert.Equal(2, stats.stars);
 		}
 	}
 

@@ -69,7 +69,7 @@ public class LevelDesign
 				Place(d.obstacles, 12, Lane.Right, 5, "barrier");
 				Place(d.obstacles, 13, Lane.Center, 7, "barrier");
 				Place(d.powerUps, 13, Lane.Center, 1, "shieldPowerUp");
-				// An enemy on the way of the flyer ride, which the ride takes down.
+				// An enemy on the way of the flyer ride, which the ride takes down, for the level's objective.
 				Place(d.obstacles, 16, Lane.Center, 5, "guard");
 				// The tutorial that the multi-lane trigger plays: a swipe back towards the centre.
 				d.tutorials = new List<Tutorial>();
@@ -96,7 +96,7 @@ public class LevelDesign
 				string[] items = { "magnetPowerUp", "multiplierPowerUp", "shieldPowerUp", "leapPowerUp", "stompPowerUp", "flythroughPowerUp", "speedPowerUp" };
 				for (int i = 0; i < items.Length; i++)
 					Place(d.powerUps, 1 + 4 * i, Lane.Center, 5, items[i]);
-				// Two enemies under the leap's flight, for the objective of taking down two.
+				// Two enemies under the leap's flight, for a stomp and a shot.
 				Place(d.obstacles, 14, Lane.Center, 5, "guard");
 				Place(d.obstacles, 15, Lane.Center, 5, "guard");
 				GameEventTrigger faster = new GameEventTrigger();

@@ -130,8 +130,9 @@ public static class LevelModules
 			MultiLaserBeam lasers = LevelPrefabs.Child(go, "multiLaserBeam", new Vector3(0f, 0f, 12f)).AddComponent<MultiLaserBeam>();
 			lasers.laserBeam = beamPrefab;
 			lasers.laserFiller = filler;
-			lasers.start = new Vector3(0f, 0.4f, 0f);
-			lasers.offset = new Vector3(0f, 0.9f, 0f);
+			// Each beam is at the runner's height and above its step, so a lit one is hit.
+			lasers.start = new Vector3(0f, 0.6f, 0f);
+			lasers.offset = new Vector3(0f, 0.6f, 0f);
 			lasers.alternateTime = 1.5f;
 			lasers.fadeInAnimCuve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 		});

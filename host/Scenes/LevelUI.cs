@@ -80,6 +80,8 @@ public static class LevelUI
 	{
 		GameObject go = Panel("StarMeter", parent);
 		UIStarMeter meter = go.AddComponent<UIStarMeter>();
+		// The level's PowerUpTutorialTrigger plays the meter's tutorial (111) when the meter locks.
+		meter.tutorialID = -1;
 		meter.button = go.AddComponent<Button>();
 		EventWiring.AddPersistentListener(meter.button.onClick, meter, "Activate");
 		meter.animator = Animated(go, "starMeter", "pop");

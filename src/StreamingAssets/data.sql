@@ -77,13 +77,13 @@ CREATE TABLE LevelObjectives (ObjectiveID INTEGER PRIMARY KEY, LevelID INTEGER N
 INSERT INTO LevelObjectives VALUES (1, 1, 'Collect 10 stars', 'Ramasser 10 étoiles', 0, 0);
 INSERT INTO LevelObjectives VALUES (2, 1, 'Score 500 points', 'Marquer 500 points', 0, 0);
 INSERT INTO LevelObjectives VALUES (3, 2, 'Collect 20 stars', 'Ramasser 20 étoiles', 0, 0);
-INSERT INTO LevelObjectives VALUES (4, 3, 'Take down 2 enemies', 'Abattre 2 ennemis', 0, 0);
+INSERT INTO LevelObjectives VALUES (4, 4, 'Take down an enemy', 'Abattre un ennemi', 0, 0);
 
 CREATE TABLE LevelObjectiveConditions (ConditionID INTEGER PRIMARY KEY, ObjectiveID INTEGER NOT NULL, CompareFactor TEXT NOT NULL, CompareOperand TEXT NOT NULL, CompareValue INTEGER NOT NULL);
 INSERT INTO LevelObjectiveConditions VALUES (1, 1, 'stars', 'GE', 10);
 INSERT INTO LevelObjectiveConditions VALUES (2, 2, 'score', 'GE', 500);
 INSERT INTO LevelObjectiveConditions VALUES (3, 3, 'stars', 'GE', 20);
-INSERT INTO LevelObjectiveConditions VALUES (4, 4, 'enemies', 'GE', 2);
+INSERT INTO LevelObjectiveConditions VALUES (4, 4, 'enemies', 'GE', 1);
 
 CREATE VIEW ObjectiveCompareFactors AS SELECT lo.LevelID AS LevelID, lo.ObjectiveID AS ObjectiveID, lo.ObjectiveComplete AS ObjectiveComplete, c.CompareFactor AS CompareFactor, c.CompareOperand AS CompareOperand, c.CompareValue AS CompareValue FROM LevelObjectives lo JOIN LevelObjectiveConditions c ON c.ObjectiveID = lo.ObjectiveID;
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Purchasing's set-up and purchases (Unity IAP): the products the builder defined are offered when the store's list (UnityEngine.StandIn.Billing) has them; a purchase is paid only when a test set Billing.approveNextPurchase, else it fails as cancelled. Answers come on the next frame.
+// Stand-in for UnityEngine.Purchasing's set-up and purchases (Unity IAP): the products the builder defined are offered when the store's list (UnityEngine.StandIn.Billing) has them; a purchase is paid only when a test set Billing.approveNextPurchase, else it fails as cancelled. Answers come on the next frame; with no network the set-up never completes.
 using System;
 using System.Collections.Generic;
 using UnityEngine.StandIn;
@@ -100,10 +100,16 @@ namespace UnityEngine.Purchasing
 	{
 		/// <summary>
 		/// Looks the defined products up in the store's list on the next frame, then calls
-		/// OnInitialized, or OnInitializeFailed when the list has none of them.
+		/// OnInitialized, or OnInitializeFailed when the list has none of them. With no network
+		/// neither comes, as the ad stand-ins load nothing then.
 		/// </summary>
 		public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
 		{
+			if (Application.internetReachability == NetworkReachability.NotReachable)
+			{
+				Debug.Log("[billing] Unity IAP: no network, waiting");
+				return;
+			}
 			List<ProductDefinition> definitions = new List<ProductDefinition>(builder.definitions);
 			ServiceQueue.Later(() =>
 			{
