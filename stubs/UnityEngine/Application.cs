@@ -10,8 +10,6 @@ namespace UnityEngine
 	{
 		public static string persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data");
 		public static string streamingAssetsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets");
-		public static string dataPath = AppDomain.CurrentDomain.BaseDirectory;
-		public static string temporaryCachePath = Path.GetTempPath();
 		public static NetworkReachability internetReachability = NetworkReachability.NotReachable;
 		public static SystemLanguage systemLanguage = SystemLanguage.English;
 		public static RuntimePlatform platform = RuntimePlatform.Android;
@@ -106,7 +104,6 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
 	public static class Screen
@@ -128,7 +125,5 @@ namespace UnityEngine
 	public static class SystemInfo
 	{
 		public static string deviceUniqueIdentifier = "local-device";
-		public static string deviceModel = "stand-in";
-		public static int systemMemorySize = 2048;
 	}
 }

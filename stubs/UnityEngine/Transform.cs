@@ -245,49 +245,11 @@ namespace UnityEngine
 			return TransformDirection(new Vector3(x, y, z));
 		}
 
-		public Vector3 InverseTransformDirection(Vector3 direction)
-		{
-			return Quaternion.Inverse(rotation) * direction;
-		}
-
-		public Vector3 InverseTransformDirection(float x, float y, float z)
-		{
-			return InverseTransformDirection(new Vector3(x, y, z));
-		}
-
 		public Vector3 InverseTransformVector(Vector3 vector)
 		{
 			Vector3 local = Quaternion.Inverse(rotation) * vector;
 			Vector3 s = lossyScale;
 			return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
-		}
-
-		public void Translate(Vector3 translation)
-		{
-			Translate(translation, Space.Self);
-		}
-
-		public void Translate(Vector3 translation, Space relativeTo)
-		{
-			if (relativeTo == Space.World)
-				position += translation;
-			else
-				position += TransformDirection(translation);
-		}
-
-		public void Translate(float x, float y, float z)
-		{
-			Translate(new Vector3(x, y, z), Space.Self);
-		}
-
-		public void Translate(float x, float y, float z, Space relativeTo)
-		{
-			Translate(new Vector3(x, y, z), relativeTo);
-		}
-
-		public void Translate(Vector3 translation, Transform relativeTo)
-		{
-			position += relativeTo == null ? translation : relativeTo.TransformDirection(translation);
 		}
 
 		public void Rotate(Vector3 eulerAngles)

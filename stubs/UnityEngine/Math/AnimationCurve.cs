@@ -46,36 +46,6 @@ namespace UnityEngine
 			return index;
 		}
 
-		// Adds a key with the given tangents; returns its index, or -1 when a key already has
-		// that time.
-		public int AddKey(Keyframe key)
-		{
-			foreach (Keyframe existing in m_Keys)
-				if (existing.time == key.time)
-					return -1;
-			return Insert(key);
-		}
-
-		// Adds a key whose slope follows the line through its neighbours, so the curve stays
-		// smooth; returns its index, or -1 when a key already has that time.
-		public int AddKey(float time, float value)
-		{
-			int index = AddKey(new Keyframe(time, value));
-			if (index < 0)
-				return index;
-			float slope = 0f;
-			bool hasPrevious = index > 0;
-			bool hasNext = index < m_Keys.Count - 1;
-			if (hasPrevious && hasNext)
-				slope = (m_Keys[index + 1].value - m_Keys[index - 1].value) / (m_Keys[index + 1].time - m_Keys[index - 1].time);
-			else if (hasPrevious)
-				slope = (value - m_Keys[index - 1].value) / (time - m_Keys[index - 1].time);
-			else if (hasNext)
-				slope = (m_Keys[index + 1].value - value) / (m_Keys[index + 1].time - time);
-			m_Keys[index] = new Keyframe(time, value, slope, slope);
-			return index;
-		}
-
 		static float WrapTime(float time, float start, float end, WrapMode mode)
 		{
 			float span = end - start;

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Bounds (Unity engine): an axis-aligned box given by its centre and extents (half the size).
-using System;
 using System.Globalization;
 
 namespace UnityEngine
@@ -36,57 +35,6 @@ namespace UnityEngine
 		{
 			Encapsulate(bounds.center - bounds.extents);
 			Encapsulate(bounds.center + bounds.extents);
-		}
-
-		public bool IntersectRay(Ray ray)
-		{
-			float distance;
-			return IntersectRay(ray, out distance);
-		}
-
-		// Slab test. distance is where the ray enters the box; it is negative when the ray starts
-		// inside.
-		public bool IntersectRay(Ray ray, out float distance)
-		{
-			Vector3 origin = ray.origin;
-			Vector3 direction = ray.direction;
-			Vector3 lo = min;
-			Vector3 hi = max;
-			float enter = float.NegativeInfinity;
-			float exit = float.PositiveInfinity;
-			for (int axis = 0; axis < 3; axis++)
-			{
-				float o = origin[axis];
-				float d = direction[axis];
-				if (Math.Abs(d) < 1E-12f)
-				{
-					if (o < lo[axis] || o > hi[axis])
-					{
-						distance = 0f;
-						return false;
-					}
-					continue;
-				}
-				float t1 = (lo[axis] - o) / d;
-				float t2 = (hi[axis] - o) / d;
-				if (t1 > t2)
-				{
-					float temp = t1;
-					t1 = t2;
-					t2 = temp;
-				}
-				if (t1 > enter)
-					enter = t1;
-				if (t2 < exit)
-					exit = t2;
-			}
-			if (enter > exit || exit < 0f)
-			{
-				distance = 0f;
-				return false;
-			}
-			distance = enter;
-			return true;
 		}
 
 		public static bool operator ==(Bounds lhs, Bounds rhs)

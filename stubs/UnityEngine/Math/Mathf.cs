@@ -136,22 +136,6 @@ namespace UnityEngine
 			return a + delta * Clamp01(t);
 		}
 
-		public static float MoveTowards(float current, float target, float maxDelta)
-		{
-			if (Abs(target - current) <= maxDelta)
-				return target;
-			return current + Sign(target - current) * maxDelta;
-		}
-
-		// Shortest signed difference between two angles in degrees, in -180..180.
-		public static float DeltaAngle(float current, float target)
-		{
-			float delta = Repeat(target - current, 360f);
-			if (delta > 180f)
-				delta -= 360f;
-			return delta;
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return Clamp(t - Floor(t / length) * length, 0f, length);
@@ -204,36 +188,9 @@ namespace UnityEngine
 			return result;
 		}
 
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, Infinity, defaultDeltaTime);
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed)
-		{
-			return SmoothDampAngle(current, target, ref currentVelocity, smoothTime, maxSpeed, defaultDeltaTime);
-		}
-
-		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
-		}
-
 		public static bool Approximately(float a, float b)
 		{
 			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
-		public static int NextPowerOfTwo(int value)
-		{
-			value--;
-			value |= value >> 1;
-			value |= value >> 2;
-			value |= value >> 4;
-			value |= value >> 8;
-			value |= value >> 16;
-			return value + 1;
 		}
 	}
 }

@@ -218,39 +218,6 @@ namespace UnityEngine
 			return new Quaternion(-rotation.x * inv, -rotation.y * inv, -rotation.z * inv, rotation.w * inv);
 		}
 
-		// Interpolates at an even angular rate along the shorter arc.
-		public static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
-		{
-			double cos = Dot(a, b);
-			double bx = b.x, by = b.y, bz = b.z, bw = b.w;
-			if (cos < 0.0)
-			{
-				cos = -cos;
-				bx = -bx;
-				by = -by;
-				bz = -bz;
-				bw = -bw;
-			}
-			double wa, wb;
-			if (cos > 0.9999)
-			{
-				wa = 1.0 - t;
-				wb = t;
-			}
-			else
-			{
-				double angle = Math.Acos(Math.Min(cos, 1.0));
-				double sin = Math.Sin(angle);
-				wa = Math.Sin((1.0 - t) * angle) / sin;
-				wb = Math.Sin(t * angle) / sin;
-			}
-			return Normalize(new Quaternion(
-				(float)(wa * a.x + wb * bx),
-				(float)(wa * a.y + wb * by),
-				(float)(wa * a.z + wb * bz),
-				(float)(wa * a.w + wb * bw)));
-		}
-
 		// Angle in degrees of the rotation that turns a into b.
 		public static float Angle(Quaternion a, Quaternion b)
 		{

@@ -87,39 +87,6 @@ namespace UnityEngine
 			return insideX && insideY;
 		}
 
-		static Rect OrderMinMax(Rect rect)
-		{
-			if (rect.xMin > rect.xMax)
-			{
-				float temp = rect.xMin;
-				rect.xMin = rect.xMax;
-				rect.xMax = temp;
-			}
-			if (rect.yMin > rect.yMax)
-			{
-				float temp = rect.yMin;
-				rect.yMin = rect.yMax;
-				rect.yMax = temp;
-			}
-			return rect;
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
-		public bool Overlaps(Rect other, bool allowInverse)
-		{
-			Rect self = this;
-			if (allowInverse)
-			{
-				self = OrderMinMax(self);
-				other = OrderMinMax(other);
-			}
-			return self.Overlaps(other);
-		}
-
 		public static bool operator ==(Rect lhs, Rect rhs)
 		{
 			return lhs.x == rhs.x && lhs.y == rhs.y && lhs.width == rhs.width && lhs.height == rhs.height;

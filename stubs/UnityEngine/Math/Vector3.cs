@@ -89,27 +89,10 @@ namespace UnityEngine
 			return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 		}
 
-		public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
-		{
-			Vector3 toTarget = target - current;
-			float distance = toTarget.magnitude;
-			if (distance <= maxDistanceDelta || distance == 0f)
-				return target;
-			return current + toTarget / distance * maxDistanceDelta;
-		}
-
 		// Unsigned angle in degrees between the two directions.
 		public static float Angle(Vector3 from, Vector3 to)
 		{
 			return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-		}
-
-		public static Vector3 Project(Vector3 vector, Vector3 onNormal)
-		{
-			float sqrLength = Dot(onNormal, onNormal);
-			if (sqrLength < Mathf.Epsilon)
-				return zero;
-			return onNormal * Dot(vector, onNormal) / sqrLength;
 		}
 
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
@@ -168,41 +151,6 @@ namespace UnityEngine
 				currentVelocity = (result - originalTarget) / deltaTime;
 			}
 			return result;
-		}
-
-		// Any unit vector perpendicular to the given unit vector.
-		static Vector3 OrthoNormal(Vector3 n)
-		{
-			Vector3 other = Mathf.Abs(n.x) < 0.9f ? right : up;
-			return Normalize(Cross(n, other));
-		}
-
-		// Turns a unit vector by the given radians about a unit axis (Rodrigues' formula).
-		static Vector3 RotateAbout(Vector3 v, Vector3 axis, float radians)
-		{
-			float c = Mathf.Cos(radians);
-			float s = Mathf.Sin(radians);
-			return v * c + Cross(axis, v) * s + axis * (Dot(axis, v) * (1f - c));
-		}
-
-		public static Vector3 SlerpUnclamped(Vector3 a, Vector3 b, float t)
-		{
-			float aLength = a.magnitude;
-			float bLength = b.magnitude;
-			if (aLength < kEpsilon || bLength < kEpsilon)
-				return LerpUnclamped(a, b, t);
-			float length = aLength + (bLength - aLength) * t;
-			Vector3 aDir = a / aLength;
-			float cos = Dot(a, b) / (aLength * bLength);
-			if (cos > 1f - kEpsilon)
-				return LerpUnclamped(a, b, t);
-			Vector3 axis;
-			if (cos < -1f + kEpsilon)
-				axis = OrthoNormal(aDir);
-			else
-				axis = Normalize(Cross(a, b));
-			float angle = Mathf.Acos(Mathf.Clamp(cos, -1f, 1f)) * t;
-			return RotateAbout(aDir, axis, angle) * length;
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }

@@ -1,11 +1,7 @@
-// Stand-in for UnityEngine.SceneManagement (Unity engine): scene loading forwarded to Application.LoadLevel.
+// Stand-in for UnityEngine.SceneManagement (Unity engine): empty; it keeps the namespace that src/UILevelButton.cs names.
 namespace UnityEngine.SceneManagement
 {
 	public static class SceneManager
 	{
-		public static void LoadScene(string sceneName)
-		{
-			Application.LoadLevel(sceneName);
-		}
 	}
 }

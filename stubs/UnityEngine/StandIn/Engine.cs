@@ -502,11 +502,6 @@ namespace UnityEngine.StandIn
 			sceneBuilders[name] = build;
 		}
 
-		public static int SceneCount
-		{
-			get { return sceneOrder.Count; }
-		}
-
 		public static string SceneName(int index)
 		{
 			return index >= 0 && index < sceneOrder.Count ? sceneOrder[index] : null;
@@ -528,11 +523,6 @@ namespace UnityEngine.StandIn
 			pendingScene = name;
 			pendingOperation = new AsyncOperation();
 			return pendingOperation;
-		}
-
-		public static string PendingScene
-		{
-			get { return pendingScene; }
 		}
 
 		/// <summary>Unloads the scene (all roots not kept on load) and builds the named one.</summary>
