@@ -45,7 +45,6 @@ public class GameHost
 			SocialSettings.AddFriend(friend.id, friend.name, friend.score);
 		Analytics.lines.Clear();
 		Push.registered = false;
-		AdSettings.noAdAvailable = false;
 		WebSettings.hostMap.Clear();
 		if (settings.online)
 		{

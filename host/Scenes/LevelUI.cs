@@ -88,12 +88,6 @@ public static class LevelUI
 		meter.particleObject.AddComponent<ParticleSystem>();
 		meter.starIcon = Panel("StarIcon", go.transform).AddComponent<Image>();
 		meter.speedIcon = Panel("SpeedIcon", go.transform).AddComponent<Image>();
-		// What the meter's tutorial (111) waits for: the meter's button turned on.
-		SpeedMeterTutorialTrigger tutorial = go.AddComponent<SpeedMeterTutorialTrigger>();
-		tutorial.tutorialIndex = meter.tutorialID;
-		tutorial.triggerType = TutorialTriggerType.Activate;
-		tutorial.triggerName = go.name;
-		tutorial.triggerObject = go;
 		return go;
 	}
 

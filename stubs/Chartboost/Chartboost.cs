@@ -1,4 +1,4 @@
-// Stand-in for the Chartboost SDK (ChartboostSDK): caches interstitials and rewarded videos unless the host set "no ad available" or there is no network; a shown ad is watched to its end and reports on the next frame.
+// Stand-in for the Chartboost SDK (ChartboostSDK): caches interstitials and rewarded videos unless there is no network; a shown ad is watched to its end and reports on the next frame.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

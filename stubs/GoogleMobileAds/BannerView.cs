@@ -1,4 +1,4 @@
-// Stand-in for BannerView (Google Mobile Ads): a banner that loads unless the host set "no ad available" or there is no network, and shows, hides and goes away as told; it draws nothing.
+// Stand-in for BannerView (Google Mobile Ads): a banner that loads unless there is no network, and shows, hides and goes away as told; it draws nothing.
 using UnityEngine;
 using UnityEngine.StandIn;
 

@@ -1,4 +1,4 @@
-// Stand-in for InterstitialAd (Google Mobile Ads): loads unless the host set "no ad available" or there is no network; a shown ad is watched to its end and reports closed on the next frame.
+// Stand-in for InterstitialAd (Google Mobile Ads): loads unless there is no network; a shown ad is watched to its end and reports closed on the next frame.
 using System;
 using UnityEngine;
 using UnityEngine.StandIn;

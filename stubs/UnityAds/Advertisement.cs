@@ -1,4 +1,4 @@
-// Stand-in for Unity Ads 1.x (UnityEngine.Advertisements): ready once initialized unless the host set "no ad available" or there is no network; a shown video is watched to its end and reports Finished on the next frame.
+// Stand-in for Unity Ads 1.x (UnityEngine.Advertisements): ready once initialized unless there is no network; a shown video is watched to its end and reports Finished on the next frame.
 using System;
 using UnityEngine.StandIn;
 
