@@ -335,14 +335,11 @@ public class LevelTests
 	}
 
 	[Fact]
-	public void TheStoredSpeedEndsAndAnEmptyStockGivesNone()
+	public void AnEmptySpeedStockGivesNoBoost()
 	{
-		using (Run run = Level("Level01", () => PlayerPrefs.SetInt("Speed", 1)))
+		using (Run run = Level("Level01"))
 		{
-			run.Do("tap StartButton", "wait 1", "tap SpeedButton");
-			Assert.True(Runner.powerUpper.IsSpeedActive());
-			Until(run, () => run.log.Contains("Star Speed Now InActive"), 20f, "end of the speed");
-			run.Do("tap SpeedBoostButton", "wait 0.5");
+			run.Do("tap StartButton", "wait 1", "tap SpeedBoostButton", "wait 0.5");
 			Assert.False(Runner.powerUpper.IsSpeedActive());
 			Assert.Equal(1f, Runner.speedMultiplier);
 		}

@@ -160,8 +160,8 @@ public class MenuTests
 			Assert.Equal(0, Scalar("SELECT Upgraded FROM Upgrades WHERE UpgradeID = 2"));
 			Assert.Equal("Not enough stars.", TextOf("Message"));
 			// With the stars, the last tier is bought and the item shows the upgrade maxed.
-			Singlet<GameState>.Instance.gameStats.stars = 1000;
-			run.Do("tap OK", "tap BuyUpgradeButton", "wait 1");
+			Restart(run, () => PlayerPrefs.SetInt("stars", 1000));
+			run.Do("tap ShopButton", "tap BuyUpgradeButton", "wait 1");
 			Assert.Equal(1, Scalar("SELECT Upgraded FROM Upgrades WHERE UpgradeID = 2"));
 			Assert.Equal("MAX", TextOf("Price"));
 			Assert.False(GameObject.Find("BuyUpgradeButton").GetComponent<Button>().interactable);

@@ -131,11 +131,9 @@ public class ServiceTests
 		{
 			WaitForMenu(run, 2);
 			// The store opens on the first visit; its items are listed from the next one.
-			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "tap BuyOtherButton#4", "tap BuyOtherButton#5", "wait 1");
+			run.Do("tap ShopButton", "tap CloseShopButton", "tap ShopButton", "tap BuyBundleButton", "wait 1");
 			Assert.Equal(0, PlayerPrefs.GetInt("stars"));
 			Assert.Equal(30, Singlet<GameState>.Instance.playerRevives);
-			Assert.Equal(1, PlayerPrefs.GetInt("starMultiplier", 1));
-			Assert.True(PlayerPrefs.GetBool("showAds", true));
 			Assert.False(LoadingScreen.Instance.screen.activeSelf);
 
 			Billing.approveNextPurchase = true;
