@@ -127,7 +127,7 @@ public class GameState : Singlet<GameState>{
 		
 		scoreMultiplier = PreviewLabs.PlayerPrefs.GetInt("scoreMultiplier", 1);
 		
-		starMultiplier = PreviewLabs.PlayerPrefs.GetInt("starMultiplier", 1);
+		ResetStarMultiplier();
 		
 		lastCompletedLevelID = PreviewLabs.PlayerPrefs.GetInt("lastCompletedLevelID", 0); 
  		
