@@ -157,6 +157,12 @@ public class AdsManager : Singlet<AdsManager>
 				}
 				else
 				{
+					// The interstitial on screen keeps its close handler: its close ends the showing.
+					if(!_showingInterstitial || adPlacement != lastShownAdPlacement)
+					{
+						adMobInterstitial[adPlacement].OnAdClosed -= HandleOnAdClosed;
+						adMobInterstitial[adPlacement].Destroy();
+					}
 					adMobInterstitial[adPlacement] = new InterstitialAd(adUnitId);
 				}
 			}
@@ -283,7 +289,7 @@ public class AdsManager : Singlet<AdsManager>
 					_showingInterstitial = true;
 				}
 
-                if (OnInterstitialOpen != null)
+                if (_showingInterstitial && OnInterstitialOpen != null)
                 {
                     OnInterstitialOpen();
                 }
@@ -396,6 +402,11 @@ public class AdsManager : Singlet<AdsManager>
 		if(adUnitId != null)
 		{
 			// Create a 320x50 banner at the bottom of the screen.
+			if(adMobBanner != null)
+			{
+				adMobBanner.Destroy();
+			}
+
 			adMobBanner = new BannerView(adUnitId, AdSize.Banner, AdPosition.Bottom);
 
 			// Create an empty ad request.
