@@ -21,11 +21,11 @@ public class Billboard : MonoBehaviour {
 		Vector3 originalAngles = transform.localEulerAngles;
 		
 		if (upTarget != null) {
-			transform.LookAt(upTarget.position + upVector);
+			transform.LookAt(target, upTarget.up);
 		}
 		else {
-			// Without upTarget, upVector is used as a world-space point to look at.
-			transform.LookAt(upVector);
+			// Without upTarget, upVector is used as the world-space up direction.
+			transform.LookAt(target, upVector);
 		}
 		
 		// Cancel angle changes on any axis not included.
