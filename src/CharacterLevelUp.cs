@@ -6,7 +6,7 @@ public class CharacterLevelUp : MonoBehaviour {
     VisibilityToggler toggler;
 
     /// <summary>
-    /// Each enable adds one handler, and only a finished toggle removes it again.
+    /// Each enable leaves exactly one handler, and only a finished toggle removes it again.
     /// </summary>
     void OnEnable()
     {
@@ -21,6 +21,7 @@ public class CharacterLevelUp : MonoBehaviour {
         }
         if (toggler != null)
         {
+            toggler.OnEnd -= HandleOnEnd;
             toggler.OnEnd += HandleOnEnd;
         }
     }
