@@ -2405,7 +2405,7 @@ public class CharacterMotor : MonoBehaviour {
             if (tweenManager.IsTweenReady("wallJump"))
             {
                 tweenManager.Remove("wallJump");
-                tweenManager.Remove("wallrun");
+                tweenManager.Remove("wallRun");
             }
 
             EaseType easeType = EaseType.Out;
