@@ -51,8 +51,8 @@ public class CullingModifier : MonoBehaviour {
 		if (this.cam == cam) {
 			// Undo the skew and FOV before drawing, so they affect only culling and not the
 			// rendered image.
-			SetFrustumObliqueness (0, 0);
 			this.cam.fieldOfView = fov;
+			this.cam.ResetProjectionMatrix ();
 		}
 	}
 }

@@ -78,6 +78,12 @@ namespace UnityEngine
 			return m;
 		}
 
+		/// <summary>Goes back to the projection from the lens settings.</summary>
+		public void ResetProjectionMatrix()
+		{
+			customProjection = false;
+		}
+
 		/// <summary>The projection from the lens settings, unless one was assigned.</summary>
 		public Matrix4x4 projectionMatrix
 		{
