@@ -149,9 +149,9 @@ public class FBManager : Singlet<FBManager>
         }
 
         accessToken = AccessToken.CurrentAccessToken;
-        // An existing access token skips the login dialog even if it lacks the requested
+        // An existing access token skips the login dialog only if it has the requested
         // permissions.
-        if ((accessToken != null) || (FB.IsLoggedIn && ((publish && HasPublishPermissions()) || (!publish && HasReadPermissions()))))
+        if (FB.IsLoggedIn && ((publish && HasPublishPermissions()) || (!publish && HasReadPermissions())))
 		{
             if (Debug.isDebugBuild && accessToken != null)
             {
@@ -390,9 +390,9 @@ public class FBManager : Singlet<FBManager>
     public int GetScoreByUserId(string userid)
     {
         FBUser user = null;
-        users.TryGetValue(userid, out user); 
-        // Unknown users score 0. A null userid, which happens when there is no token, makes
-        // TryGetValue throw.
+        if (userid != null) users.TryGetValue(userid, out user); 
+        // Unknown users score 0. A null userid, which happens when there is no token, also
+        // scores 0.
         return user?.userScore ?? 0;
     }
 
