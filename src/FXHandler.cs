@@ -18,6 +18,7 @@ public class FXHandler : MonoBehaviour {
         public float duration = 0.5f;
     }
     public List<CharacterFX> fxList = new List<CharacterFX>();
+    private Dictionary<int, Transform> prefabs = new Dictionary<int, Transform>();
 
     public void PlayLevelUpFx()
     {
@@ -40,6 +41,7 @@ public class FXHandler : MonoBehaviour {
         if (!tempFX.instanced)
         {
             // From here on, fx refers to the instance, so the prefab is never cloned twice.
+            prefabs[index] = tempFX.fx;
             tempFX.fx = (Transform)Instantiate(tempFX.fx);
             tempFX.fxController = tempFX.fx.GetComponent<FxController>();
             tempFX.instanced = true;
@@ -122,11 +124,18 @@ public class FXHandler : MonoBehaviour {
         // Destroy all instanced fx
         for (int i = 0; i < fxList.Count; i++)
         {
-            // Destroys the pooled instances, but instanced stays true and fx is then a destroyed
-            // object. A later PlayFX uses the destroyed instance instead of cloning again.
+            // Destroys the pooled instances and puts the prefab back, so a later PlayFX
+            // clones it again.
             if (fxList[i].instanced && fxList[i].fx != null)
             {
                 Destroy(fxList[i].fx.gameObject);
+            }
+
+            if (fxList[i].instanced && prefabs.ContainsKey(i))
+            {
+                fxList[i].fx = prefabs[i];
+                fxList[i].fxController = null;
+                fxList[i].instanced = false;
             }
         }
     }
