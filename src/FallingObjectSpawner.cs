@@ -89,7 +89,7 @@ public class FallingObjectSpawner : MonoBehaviour {
 			if (spawnPoints.Length > 0) {
 				spawnPoint = spawnPoints[Random.Range(0, spawnPoints.Length)];
 			} else {
-				spawnPoint = spawnPoints[0];
+				spawnPoint = transform;
 			}
 
 			int index = Random.Range(0, totalPrefabWeight);
