@@ -121,10 +121,9 @@ public class GameFonts : Singlet<GameFonts>
 									if (Debug.isDebugBuild)
 										Debug.Log (bundle.error);
 									
-									break;
 								}
 								
-								AssetBundle bun = bundle.assetBundle;
+								AssetBundle bun = string.IsNullOrEmpty(bundle.error) ? bundle.assetBundle : null;
 								
 								if (bun != null)
 								{
