@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// This class controls and manages the game flow, the game play and other gaems system like spawning managers
@@ -588,8 +589,8 @@ public class GameManager : MonoBehaviour
 	
 	void SetObstacleToRoadRatio(GameEvent pe)
 	{
-		int inputValue = StringToInt(pe.inputValue);
-		// The ratio is read as an integer, so a fractional value such as "0.5" becomes 0.
+		float inputValue = StringToFloat(pe.inputValue);
+		// The ratio is read as a float, so a fractional value such as "0.5" is kept.
 		levelBuilder.SetObstacleRatio(inputValue, levelBuilder.modulesLoaded, 0);
 		
 		pe.triggered = true;
@@ -784,6 +785,7 @@ public class GameManager : MonoBehaviour
 			else
 				rareItemManager.isActive = int.Parse(pe.inputValue) == 0? false: true;
 		}
+		pe.triggered = true;
 	}
 
 	void DeactivateTutorial(GameEvent pe)
@@ -818,11 +820,11 @@ public class GameManager : MonoBehaviour
 	
 	void SetModuleOffsetFrequency(GameEvent pe)
 	{
-		if(powerUpManager == null)
+		if(levelBuilder == null)
 			return;
 
 		var moduleOffsetFrequency = 0f;
-		if(float.TryParse (pe.inputValue, out moduleOffsetFrequency))
+		if(float.TryParse (pe.inputValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out moduleOffsetFrequency))
 		{
 			levelBuilder.offsetModuleFrequency = moduleOffsetFrequency;
 		}
@@ -854,7 +856,7 @@ public class GameManager : MonoBehaviour
 	float StringToFloat(string str)
 	{
 		float val = 0;
-		if(float.TryParse(str, out val))
+		if(float.TryParse(str, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 			return val;
 		else
 			return 0;
@@ -911,7 +913,7 @@ public class GameManager : MonoBehaviour
 		{
 			// float.Parse throws on a value it cannot read, which stops Awake before any pool or
 			// coroutine is set up.
-			gameEventTriggers[i].triggerValue = float.Parse(gameEventTriggers[i].value);
+			gameEventTriggers[i].triggerValue = float.Parse(gameEventTriggers[i].value, CultureInfo.InvariantCulture);
 		}
 	}
 
