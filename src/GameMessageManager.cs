@@ -171,7 +171,12 @@ public class GameMessageManager : Singlet<GameMessageManager>
 		{
 			Animator anim = message.messageObject.AddComponent<Animator>();
 			anim.runtimeAnimatorController = message.animatorController;
-			message.duration = anim.GetCurrentAnimatorStateInfo(0).length;
+			anim.Update(0f);
+			float animLength = anim.GetCurrentAnimatorStateInfo(0).length;
+			if (animLength > 0f)
+			{
+				message.duration = animLength;
+			}
 		}
 		else
 		{
@@ -185,7 +190,10 @@ public class GameMessageManager : Singlet<GameMessageManager>
 		// Uses the same clock as Update, so expiry is measured in game-elapsed time.
 		message.startTime = Singlet<GameState>.Instance.GetGameElapsedTime();
 		
-		messages.Add(message);
+		if (!messages.Contains(message))
+		{
+			messages.Add(message);
+		}
 	}
 	
 	public void RemoveMessage(GameMessage message)

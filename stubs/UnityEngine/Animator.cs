@@ -490,6 +490,12 @@ namespace UnityEngine
 			return info;
 		}
 
+		/// <summary>Takes the pending transitions now; time here follows the game clock, so deltaTime adds nothing.</summary>
+		public void Update(float deltaTime)
+		{
+			Evaluate(null);
+		}
+
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
 		{
 			Evaluate(null);
