@@ -36,7 +36,7 @@ public class GameParameters : ScriptableObject
 			Debug.Log("GameParameters - getting default");
 		}
 		
-		Instance = (GameParameters)Resources.Load("GameParameters", typeof(GameParameters));
+		instance = (GameParameters)Resources.Load("GameParameters", typeof(GameParameters));
 		
 		if (Instance == null)
 		{
@@ -49,6 +49,10 @@ public class GameParameters : ScriptableObject
 			// Resets the stored bundle version to 0. GameParametersHelper reads this value as its
 			// cache version.
 			PreviewLabs.PlayerPrefs.SetInt("GameParametersVersion", 0);
+		}
+		else
+		{
+			Instance = instance;
 		}
 		
 	}
