@@ -66,6 +66,7 @@ public class GameParametersHelper : Singlet<GameParametersHelper>
 		{
 			//don't die! use default.
 			GetDefaultParameters();
+			if (OnComplete != null) OnComplete(gameParameters);
 		}
 	}
 	
@@ -103,15 +104,15 @@ public class GameParametersHelper : Singlet<GameParametersHelper>
 			AssetBundle bundleContent = www.assetBundle;
 			www.Dispose();
 			
-			if (Debug.isDebugBuild)
+			if (Debug.isDebugBuild && bundleContent != null)
 			{
 				Debug.Log("Asset Bundle contains GameParameters: " + bundleContent.Contains(assetName));
 			}
 			
-			gameParameters = (GameParameters)bundleContent.mainAsset;
+			if (bundleContent != null) gameParameters = (GameParameters)bundleContent.mainAsset;
 			
 			// Unload(false) frees the bundle while keeping the already loaded mainAsset alive.
-			bundleContent.Unload(false);
+			if (bundleContent != null) bundleContent.Unload(false);
 		}
 		
 		if (gameParameters == null)
