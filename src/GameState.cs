@@ -1344,6 +1344,11 @@ public class GameState : Singlet<GameState>{
 			}
 		}
 		
+		if (!foundSafe) {
+			trans = lb.activeModules[activeIndex];
+			lm = trans.GetComponent<LevelModule>();
+		}
+		
 		// Index 0 is not reached by the loop. If it is also unsafe, a plain road module from the
 		// same set is inserted ahead of it. modulesCrossed is lowered to account for the extra
 		// module.
