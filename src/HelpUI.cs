@@ -189,18 +189,17 @@ public class HelpUI : MonoBehaviour {
 
 	public void ToggleSignIntoGameServices(){
 		if(Debug.isDebugBuild) Debug.Log ("authenticated: " + Singlet<GameServices>.Instance.isAuthenticated + " loginBusy: " + loginBusy);
-		// The counter never resets, so after the first tap every later one only shows the attempts
-		// dialog.
+		// The counter resets once sign-in succeeds or sign-out completes, so only repeated failed
+		// sign-ins show the attempts dialog.
+		if (loginBusy)
+			return;
+
 		signinAttempts += 1;
 
 		if (signinAttempts > 1) {
 			DialogWindowManager.Open( GameStrings.Get("SIGNINATTEMPTS") );
-			loginBusy = false;
 			return;
 		}
-
-		if (loginBusy)
-			return;
 
 		loginBusy = true;
 
@@ -248,6 +247,7 @@ public class HelpUI : MonoBehaviour {
 	void HandleSignIntoGameServices(bool success) {
 		Singlet<GameServices>.Instance.OnAuthenticate -= HandleSignIntoGameServices;
 			if(success){
+				signinAttempts = 0;
 				loginLabel.text = GameStrings.Get("LOGOUT");
 				DialogWindowManager.Open( GameStrings.Get("LOGGEDINTOPLAYSERVICES") );
 			}
@@ -258,6 +258,7 @@ public class HelpUI : MonoBehaviour {
 	
 	void HandleSignOutOfGameServices() {
 		Singlet<GameServices>.Instance.OnSignout -= HandleSignOutOfGameServices;
+		signinAttempts = 0;
 
 			loginLabel.text = GameStrings.Get("LOGIN");
 			DialogWindowManager.Open( GameStrings.Get("LOGGEDOUTOFPLAYSERVICES") );
