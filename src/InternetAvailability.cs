@@ -109,17 +109,35 @@ public class InternetAvailability : Singlet<InternetAvailability>
     }
 
     /// <summary>
-    /// Dns.GetHostAddresses is synchronous, so the calling thread waits until the name resolves or
-    /// fails.
+    /// The lookup runs asynchronously and is polled from a coroutine, so the calling thread does
+    /// not wait until the name resolves or fails.
     /// </summary>
     private void CheckWithDNS()
     {
         checking = true;
+        checkCoroutine = CheckWithDNSRoutine();
+        StartCoroutine(checkCoroutine);
+    }
+
+    private IEnumerator CheckWithDNSRoutine()
+    {
+        IAsyncResult lookup = null;
+        try
+        {
+            lookup = Dns.BeginGetHostAddresses(GetHost(), null, null);
+        }
+        catch
+        {
+            lookup = null;
+        }
+
+        while (lookup != null && !lookup.IsCompleted)
+            yield return null;
 
         IPAddress[] addresses = null;
         try
         { 
-            addresses = Dns.GetHostAddresses(GetHost());
+            addresses = Dns.EndGetHostAddresses(lookup);
         }
         catch
         {
@@ -129,7 +147,7 @@ public class InternetAvailability : Singlet<InternetAvailability>
             if (Debug.isDebugBuild)
                 Debug.Log("Done Checking Internet Connectivity - NOT CONNECTED");
             ReportBackAvailability(false);
-            return;
+            yield break;
         }
         
         checking = false;
