@@ -132,9 +132,14 @@ public class IntroController : MonoBehaviour {
 				}
 				
 				LoadMenu();		//call this pass so the next level loading will at lease be somewhat ready			
-				MasterAudio.FadeAllPlaylistsToVolume(0, cameraTransition.duration);
-				cameraTransition.OnEnd += OnTransitionEnd;
-				cameraTransition.PlayTransition();
+				if (cameraTransition != null) {
+					MasterAudio.FadeAllPlaylistsToVolume(0, cameraTransition.duration);
+					cameraTransition.OnEnd += OnTransitionEnd;
+					cameraTransition.PlayTransition();
+				} else {
+					startMenuCoroutine = StartMenu();
+					StartCoroutine(startMenuCoroutine);
+				}
 				yield break;
 			}
 			
