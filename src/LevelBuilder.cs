@@ -680,8 +680,10 @@ public class LevelBuilder : Singlet<LevelBuilder>
             firstModule.localPosition = pos - newPos;
             LevelModule lvl = firstModule.GetComponent<LevelModule>();
         } else {
+            nextModule = module;
             LoadModule();
             firstModule = lastLoadedLevelModule.transform;
+            return;
         }
 
         activeModules.Insert(0, firstModule);
