@@ -206,7 +206,8 @@ public class LevelMap : Singlet<LevelMap>
                 mapBounds.yMin = Mathf.Min(mapBounds.yMin, levelMapPointPosition.y);
                 mapBounds.yMax = Mathf.Max(mapBounds.yMax, levelMapPointPosition.y);
 
-                if (stars.GetBoolean(stars.GetOrdinal("PlotStar"))) { //create transform based on LevelsAndStars data
+                bool plotStar = stars.GetBoolean(stars.GetOrdinal("PlotStar"));
+                if (plotStar) { //create transform based on LevelsAndStars data
                     lastLevelMapPoint = new LevelMapPoint();
 
                     lastLevelMapPoint.levelID = levelID;
@@ -317,7 +318,7 @@ public class LevelMap : Singlet<LevelMap>
 
                             // Stars for the level being moved to are created hidden and are
                             // switched on one by one at the end of the move or switch coroutine.
-                            if (moveToNextLevel || switchConstellations) {
+                            if ((moveToNextLevel && !switchConstellations) || allowConstellationSwitching) {
                                 for (int i = 0; i < numOfObjectives; i++) {
                                     lastLevelMapPoint.objectives[i] = (Transform)Instantiate(animatedStar, new Vector3(iconPos.x + (i * starSpacing.x), iconPos.y, iconPos.z - 2.0f), Quaternion.identity);
                                     lastLevelMapPoint.objectives[i].SetParent(transform, true);
@@ -353,7 +354,7 @@ public class LevelMap : Singlet<LevelMap>
 
                 // A count of zero means the previous row had no position, so no line is drawn from
                 // it; this also skips a line before the first positioned row.
-                if (levelMapPointCount > 0) { //have we iterated past the first level map point?
+                if (levelMapPointCount > 0 && plotStar) { //have we iterated past the first level map point?
                     //create line between previous level map point and this one (if not a fake level map point)
                     Vector3 lineScale = line.localScale;
                     lineScale.x = 1f;
@@ -410,8 +411,10 @@ public class LevelMap : Singlet<LevelMap>
                     }
                 }
 
-                levelMapPointCount++;
-                previousLevelMapPointPosition = levelMapPointPosition;
+                if (plotStar) {
+                    levelMapPointCount++;
+                    previousLevelMapPointPosition = levelMapPointPosition;
+                }
             } else { //reset level count so we don't create a line over nulled star info
                 // Rows without RA break the chain, so the next positioned row starts a new run
                 // with no line joining it to the last one.
@@ -625,7 +628,7 @@ public class LevelMap : Singlet<LevelMap>
         yield return Yielders.Get(1.0f);
 
         foreach (Transform icon in levelMapPoints[lastCompletedLevelIndex].objectives) {
-            Animator iconAnim = icon.GetComponent<Animator>();
+            Animator iconAnim = icon != null ? icon.GetComponent<Animator>() : null;
             if (iconAnim != null) {
                 iconAnim.Play("starPop");
 
@@ -779,7 +782,7 @@ public class LevelMap : Singlet<LevelMap>
 
         //animated stars
         foreach (Transform icon in levelMapPoints[lastCompletedLevelIndex].objectives) {
-            Animator iconAnim = icon.GetComponent<Animator>();
+            Animator iconAnim = icon != null ? icon.GetComponent<Animator>() : null;
 
             if (iconAnim != null) {
                 iconAnim.Play("starPop");
