@@ -31,7 +31,7 @@ public class LightningTrigger : ObstacleTrigger
 	{
 		// Gives the slot back if the object is disabled while its lightning is visible; Deactivate
 		// also gives it back.
-		if(onScreen) instancesOnScreen--;	
+		if(onScreen) { instancesOnScreen--; onScreen = false; }
 	}
 
 	void OnTriggerEnter()
@@ -66,7 +66,7 @@ public class LightningTrigger : ObstacleTrigger
 	{
 		lightningGroup.SetActive(false);
 		DarkTonic.MasterAudio.MasterAudio.StopAllSoundsOfTransform(lightningGroupTrans);
-		instancesOnScreen--;
+		if(onScreen) instancesOnScreen--;
 		onScreen = false;
 	}
 }
