@@ -112,6 +112,9 @@ public class LookBackGameManager : MonoBehaviour {
 						// RestoreManagerStates() resets lastGameplayIndex to -1, and a later call
 						// would then index the array with -1.
 						levelBuilder.OnModuleLoaded -= RestoreManagerStates;
+						if( lightningAnimator != null ) {
+							lightningAnimator.strikeObjects = false;
+						}
 					}
 				
 					// check if we should disable managers I.E. obstacleManager, pickupManager etc...
@@ -143,7 +146,9 @@ public class LookBackGameManager : MonoBehaviour {
 				if( levelBuilder.modulesLoaded == lookBackGameplays[i].startModuleNumber - startBuffer ) {
 					// Saved here and put back in RestoreManagerStates.
 					if( lightningAnimator != null ) {
-						lightningAnimatorStrikesObjects = lightningAnimator.strikeObjects;
+						if( lastGameplayIndex == -1 ) {
+							lightningAnimatorStrikesObjects = lightningAnimator.strikeObjects;
+						}
 						lightningAnimator.strikeObjects = false;
 					}
 					
