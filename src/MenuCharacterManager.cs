@@ -133,9 +133,9 @@ public class MenuCharacterManager : Singlet<MenuCharacterManager> {
             characterSpacing *= screenRatio / minScreenRatio;
         }
 
-        // The wrap span is charactersOnScreen times the spacing, so it only matches the list
-        // length while no more than charactersOnScreen characters are loaded.
-        maxBound = charactersOnScreen * characterSpacing / 2;
+        // The wrap span is the list length times the spacing, so every loaded character keeps
+        // its own slot on the loop.
+        maxBound = characterList.Count * characterSpacing / 2;
         minBound = -maxBound;
 
         NotificationCenter.DefaultCenter.AddObserver(this, "OnUnlockCharacterComplete");
