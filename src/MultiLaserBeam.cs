@@ -22,6 +22,7 @@ public class MultiLaserBeam : MonoBehaviour {
 
 	Transform[] lasers;
 	LaserBeam[] laserBeams;
+	Vector3[] originScales;
 	Transform[] fillers;
 	new protected Transform transform;
 
@@ -34,6 +35,7 @@ public class MultiLaserBeam : MonoBehaviour {
 		transform = gameObject.transform;
 		lasers = new Transform[laserCount];
 		laserBeams = new LaserBeam[laserCount];
+		originScales = new Vector3[laserCount];
 		// Fillers sit between neighbours, so there is one fewer than lasers; laserCount must be at
 		// least 1.
 		fillers = new Transform[laserCount - 1];
@@ -45,6 +47,7 @@ public class MultiLaserBeam : MonoBehaviour {
 			lasers[i].localPosition = pos;
 			lasers[i].localRotation = Quaternion.Euler(angle);
 			laserBeams[i] = lasers[i].GetComponent<LaserBeam>();
+			originScales[i] = laserBeams[i].origin.localScale;
 			laserBeams[i].PositionReflection(new Vector3(laserBeams[i].moveOriginTo.x, -pos.y + 0.1f, laserBeams[i].moveOriginTo.z));
 		}
 
@@ -103,6 +106,10 @@ public class MultiLaserBeam : MonoBehaviour {
 
     void OnDisable() {
 		StopAllCoroutines();
+		for (int i = 0; i < laserCount; i++) {
+			laserBeams[i].origin.localScale = originScales[i];
+			laserBeams[i].origin.collider.enabled = true;
+		}
 	}
 
 	IEnumerator Alternate () {
@@ -128,11 +135,23 @@ public class MultiLaserBeam : MonoBehaviour {
 		for (int i = 0; i < laserCount; i++) {
 			lasers[i].gameObject.SetActive(false);
 		}
+		if (maxOnScreen > 1) {
+			for (int i = 0; i < laserCount - 1; i++) {
+				fillers[i].gameObject.SetActive(false);
+			}
+		}
 	}
 
 	void Activate () {
 		for (int i = startIndex; i < endIndex; i++) {
 			lasers[i].gameObject.SetActive(true);
+			if (maxOnScreen > 1 && i > startIndex) {
+				fillers[i - 1].gameObject.SetActive(true);
+				fillers[i - 1].localPosition = new Vector3(laserBeams[i].moveOriginTo.x,
+					(lasers[i].localPosition.y + lasers[i-1].localPosition.y) / 2, 0.01f);
+				Vector3 scale = fillers[i - 1].localScale;
+				fillers[i - 1].localScale = new Vector3(laserBeams[i].laserLength, offset.y, scale.z);
+			}
 			StartCoroutine(FadeIn(laserBeams[i].origin));
 		}
 	}
