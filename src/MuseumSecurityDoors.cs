@@ -141,6 +141,8 @@ public class MuseumSecurityDoors : MonoBehaviour {
 						break;
 					} else if (!consoleBroken || doorIndex < (doorCount - 2)) {
 						doorIndex++;
+						leftPos = leftDoors[doorIndex].localPosition;
+						rightPos = rightDoors[doorIndex].localPosition;
 						yield return Yielders.Get(interval);
 					}
 				}
