@@ -137,6 +137,8 @@ public class ObjectivesWindow : MonoBehaviour {
 			
 			spawnObjectiveReader.Close();
 			spawnObjectiveReader = null;
+			sql.CloseSqlConnection();
+			sql = null;
 			
 			// The template is hidden only after all the clones are made from it.
 			objectiveItem.gameObject.SetActive( false );
