@@ -464,7 +464,7 @@
 		}
 	
 		public Transform Add(LevelModule parentModule, Transform item, Lane lane, Transform point, bool createInstance = true) {
-			return Add(parentModule, item, lane, pointSet.GetIndexOf(point), createInstance);
+			return Add(parentModule, item, lane, parentModule.Points(lane).GetIndexOf(point), createInstance);
 		}
 		
 		public Transform Add(LevelModule parentModule, Transform item, Lane theLane, int thePointIndex, bool createInstance = true) {
