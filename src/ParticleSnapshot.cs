@@ -11,8 +11,8 @@ public class ParticleSnapshot : MonoBehaviour {
     }
 
     /// <summary>
-    /// The new particles are added after the stored map instead of replacing it, so every call
-    /// makes the saved map longer.
+    /// The new particles replace the stored map, so every call saves only the current
+    /// snapshot.
     /// </summary>
     public void TakeSnapshot(ParticleSystem theParticleSystem) {
         int particles = theParticleSystem.particleCount;
@@ -36,7 +36,7 @@ public class ParticleSnapshot : MonoBehaviour {
                 Debug.Log(v.x.ToString() + " " + v.y.ToString() + " " + v.z.ToString() + " " + p.rotation.ToString() + " " + p.size.ToString());
         }
 
-        PreviewLabs.PlayerPrefs.SetString("starMap", PreviewLabs.PlayerPrefs.GetString("starMap", string.Empty) + sb.ToString());
+        PreviewLabs.PlayerPrefs.SetString("starMap", sb.ToString());
     }
 
     public void GetSnapshot() {
