@@ -101,8 +101,12 @@ public class PlaySound : MonoBehaviour {
         {
             if (audioClipGroup.groupName == groupName)
             {
-                // playIndex is shared by all groups, so an index left over from a longer group can
-                // overrun a shorter one.
+                // playIndex is shared by all groups, so an index left over from a longer group is
+                // wrapped back to 0 for a shorter one.
+                if (playIndex >= audioClipGroup.clips.Count)
+                {
+                    playIndex = 0;
+                }
                 Play(audioClipGroup.clips[playIndex], volume);
 
                 if (playInReverse)
