@@ -4,6 +4,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using PreviewLabs;
 using UnityEngine;
+using PlayerPrefs = PreviewLabs.PlayerPrefs;
 
 /// <summary>
 /// Stores objects in preferences as Base64-encoded BinaryFormatter output.
