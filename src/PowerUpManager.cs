@@ -192,11 +192,11 @@ public class PowerUpManager : WorldItemManager {
 		}
 
 		Transform parentModule = module.transform;
-		// The item is positioned at the requested spot even when the free point found lies
-		// elsewhere.
+		// The item is positioned at the free point found, which may differ from the requested
+		// spot.
 		lastItemAdded = Add(parentModule, 
 		                    item, 
-		                    itemSpot.position + itemOffset, 
+		                    itemPt.transform.position + itemOffset, 
 		                    parentModule.rotation, 
 						    createInstance);
 		lastItemAdded.GetComponent<WorldItem>().Init(theLane, thePointIndex);
