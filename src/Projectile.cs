@@ -134,7 +134,7 @@ public class Projectile : MonoBehaviour {
 	}//ReleaseItem()
 
 	public bool IsActive() {
-		return (itemAtParent && movingToTarget);
+		return (itemAtParent || movingToTarget);
 	}//IsActive()
 
 	public ShootingManager manager {
@@ -146,12 +146,12 @@ public class Projectile : MonoBehaviour {
 		manager.Remove(transform);
 	}//Deactivate()
 
-	void OnColliderEnter (Collision col) {
+	void OnCollisionEnter (Collision col) {
 		// Hits are matched by name, so any object sharing the target's name counts.
 		if (col.collider.name == targetObj.name) {
 			collided=true;
 		}
-	}//OnColliderEnter()
+	}//OnCollisionEnter()
 
 	void OnTriggerEnter (Collider col) {
 		if (col.name == targetObj.name) {
