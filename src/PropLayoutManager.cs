@@ -175,17 +175,19 @@ public class PropLayoutManager : WorldItemManager {
 			        foreach (Transform prop in instLayout) {
 			            // A child scale that names no size, e.g. 3 by 1, makes Enum.Parse throw.
 			            PropLayoutItemSize size = (PropLayoutItemSize) System.Enum.Parse(typeof(PropLayoutItemSize), "W" + prop.localScale.x + "_H" + prop.localScale.y);
-			            if ( sizeCache != size ) {
-			                // The candidate list is rebuilt only when the size changes, so
-			                // consecutive same-size slots take distinct props.
+			            if ( sizeCache != size || propTypes.Count == 0 ) {
+			                // The candidate list is rebuilt when the size changes or runs out, so
+			                // consecutive same-size slots take distinct props while any remain.
 			                propTypes = GetPropIndexes(size);
 			                sizeCache = size;
 			            }
+			            if ( propTypes.Count == 0 )
+			                continue;
 			                
 			            rndProp = Random.Range(0, propTypes.Count);
                         nextProp = itemBank[propTypes[rndProp]];
-			            // Removing the pick prevents repeats; once a size runs out,
-			            // Random.Range(0, 0) returns 0 and indexing the empty list throws.
+			            // Removing the pick prevents repeats until the size runs out;
+			            // a size with no props leaves its slot empty.
 			            propTypes.RemoveAt(rndProp);
                         
 			            if ( nextProp != null )
