@@ -62,10 +62,10 @@ public class PropManager : WorldItemManager {
 			    continue;
 			
 			// Counts modules until everyNthModule is reached; e.g. 3 places on every third module.
-			// Breaking leaves the rest of the queue unfilled.
+			// Skipped modules still leave the rest of the queue to be checked.
 			if ( moduleSinceLastItem < everyNthModule ) {
 				moduleSinceLastItem++;
-				break;
+				continue;
 			}
 			
 			// The loaded count minus the modules still queued after this one gives this module's
