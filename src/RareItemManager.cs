@@ -40,9 +40,8 @@ public class RareItemManager : WorldItemManager
 			PlaceMilestone(levelModule);
 			
 			if(!populate || itemBank.Count == 0) continue;
-			// Sections flagged as obstacles end this pass for every section still queued behind
-			// them.
-			if(levelModule.obstacle) break;
+			// Sections flagged as obstacles get no rare item.
+			if(levelModule.obstacle) continue;
 
 			Point point;
 			PointSet pointSet;
@@ -92,7 +91,7 @@ public class RareItemManager : WorldItemManager
 				}
 			}//for j
 		}//for i
-		// Every queued section is treated as handled, including those skipped by the break above.
+		// Every queued section is treated as handled.
 		moduleQueue.Clear();
 	}
 	
