@@ -120,5 +120,6 @@ public class RollTrigger : PushOutTrigger
 		// shield.
 		playerMotor.powerUpper.GetPowerUp(ItemType.Shield).OnStartToDeactivate -= OnShieldDeactivate;
 		playerMotor.tweenManager.Remove("pushOut");
+		playerMotor.OnLand -= LieDown;
 	}
 }
