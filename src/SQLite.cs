@@ -166,9 +166,12 @@ public class SQLite
                 dbExists = false;
             }
 			
-			// Runs even when no file was copied, so GenerateHashString is called on a path that
-			// may not exist.
-			SaveDBHash();
+			// Runs only when a file was copied, so GenerateHashString is called on an existing
+			// path.
+			if (dbExists == true)
+			{
+				SaveDBHash();
+			}
         }
 
 		if(dbExists == true)
