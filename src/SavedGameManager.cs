@@ -125,6 +125,9 @@ public class SavedGameManager : Singlet<SavedGameManager>
 		{
 			if(info.userId == 0)
 			{
+				Singlet<LoadingScreen>.Instance.HideLoadingScreen();
+				if(OnRestoreComplete != null)
+					OnRestoreComplete(false);
 				AndroidCheckAndSaveGame();
 			}
 			else
@@ -300,6 +303,8 @@ public class SavedGameManager : Singlet<SavedGameManager>
 		{
 			if(Debug.isDebugBuild) Debug.Log("User not logged into any social services.");
 			gettingFromServer = false;
+			if(OnGetInfoComplete != null)
+				OnGetInfoComplete(false);
 			yield break;
 		}
 				
