@@ -64,6 +64,7 @@ public class ScreenCapture : Singlet<ScreenCapture>
 		}
 		
 		else {
+			imagePlaneTrans = imagePlane.transform;
 			imagePlane.SetActive(true);
 		}
 		
@@ -211,7 +212,7 @@ public class ScreenCapture : Singlet<ScreenCapture>
 		
 		mat.color = new Color(col.r, col.g, col.b, 1f);
 		
-		if (disableOtherCams == true)
+		if (disableOtherCams == true && isShowing)
 		{
 			foreach(Camera cam in cams)
 			{
