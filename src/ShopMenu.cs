@@ -102,6 +102,8 @@ public class ShopMenu : MonoBehaviour {
 			// under the mask are ignored; the top margin is 0.2 and the bottom 0.7.
 			if (pos.y < maxBound + 0.2f && pos.y > minBound + 0.7f) {
 				itemList[i].GetComponent<Collider>().enabled = true;
+			} else {
+				itemList[i].GetComponent<Collider>().enabled = false;
 			}
 		}
 	}
