@@ -50,6 +50,14 @@ public class StarCoinFallAnimTrigger : MonoBehaviour
 
 	private void OnEnable()
 	{
+		if (this.anim == null)
+		{
+			this.anim = this.animation;
+		}
+		if (this.playerDistanceTrigger == null)
+		{
+			this.playerDistanceTrigger = base.GetComponent<PlayerDistanceTrigger>();
+		}
 		this.playerDistanceTrigger.enabled = true;
 		foreach (AnimationState item in this.anim)
 		{
