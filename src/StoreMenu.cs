@@ -95,9 +95,9 @@ public class StoreMenu : Singlet<StoreMenu>
 				RemoveAllItems();
 			}
 			
-			// Added before the clear-if-needed check matters: the dictionary must be empty here or
-			// Add throws on the duplicate key, which RemoveAllItems guarantees only when items
-			// existed.
+			// The dictionary must be empty here or Add throws on the duplicate key, so it is
+			// cleared even when no items existed.
+			bookmarks.Clear();
 			bookmarks.Add("UpgradeItem", 0);
 			// Upgrades start at child index 2, leaving the first two children of content in place.
 			siblingIndex = 2;
