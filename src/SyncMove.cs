@@ -69,6 +69,7 @@ public class SyncMove : MonoBehaviour {
 		}
 
 		syncMoveActive = true;
+		enabled = true;
 
 		// Saved update mode is restored in EndSyncMove; Normal keeps the creature stepping with
 		// the runner.
@@ -147,7 +148,7 @@ public class SyncMove : MonoBehaviour {
 				OnEnd();
 			}
 
-			// Disabling stops Update from snapping to the player; a new sync does not re-enable
+			// Disabling stops Update from snapping to the player; a new sync re-enables
 			// this component.
 			enabled = false;
 
