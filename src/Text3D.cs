@@ -168,7 +168,7 @@ public class Text3D : MonoBehaviour
 	{
 		if (Debug.isDebugBuild)
 			Debug.Log("Refreshing Text3D");
-		// Deactivates the previous glyph objects and empties the lists before this layout fills
+		// Destroys the previous glyph objects and empties the lists before this layout fills
 		// them again.
 		Reset();
 		float stringWidth = 0;
@@ -252,7 +252,7 @@ public class Text3D : MonoBehaviour
 						}
 						// The glyph is centred on its slot, e.g. with 0.2 laid out and width 0.15
 						// it sits at x 0.275.
-						glyph.localPosition = new Vector3(stringWidth + characterWidth*.5f, 0, 0);
+						glyph.localPosition = new Vector3(stringWidth + characterWidth*.5f, characterPosition.y, 0);
 						glyph.Rotate(characterRotate);
 						glyphs[j].instances[glyphs[j].instanceIndex].SetActive(true);
 						//this lets it animate nicely in the text creator
@@ -321,7 +321,7 @@ public class Text3D : MonoBehaviour
 			{
 				if (glyphs[i].instances[j] != null)
 				{
-					glyphs[i].instances[j].SetActive(false);
+					Destroy(glyphs[i].instances[j]);
 				}
 			}
 			glyphs[i].instances.Clear();
