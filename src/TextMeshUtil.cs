@@ -104,7 +104,7 @@ public class TextMeshUtil : MonoBehaviour
                 // A character's width is measured by rendering it alone and reading the bounds,
                 // then cached. The text is restored at the end.
                 textMesh.text = string.Empty + c;
-                t = renderer.bounds.size.x;
+                t = textMesh.renderer.bounds.size.x;
                 dict.Add(c, t);
             }
 
