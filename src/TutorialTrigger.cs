@@ -21,6 +21,8 @@ public class TutorialTrigger : MonoBehaviour
 	private void OnEnable()
 	{
 		this.triggered = false;
+		this.startTutorial = false;
+		this.tutorial = null;
 		// With no tutorial system the trigger marks itself done and disables itself.
 		if (this.gameState.tutorial == null)
 		{
