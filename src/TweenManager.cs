@@ -150,7 +150,10 @@ public class TweenManager : MonoBehaviour
 			tweenQueue.Insert(index, tween);
 		
 		if (triggerRightAway && index == 0)
+		{
+			StopAllCoroutines();
 			StartTween();
+		}
 	}
 	
 	public void Remove(int index = 0)
@@ -205,12 +208,13 @@ public class TweenManager : MonoBehaviour
 			for (int i = 0; i < tweenQueue.Count; i++)
 			{
 				if (tweenQueue[i].tweenName != name)
-					tweenQueue.RemoveAt(i);
+					tweenQueue.RemoveAt(i--);
 				else
 					break;
 			}
 			
-			StartCoroutine(Tween());
+			if (tweenQueue.Count > 0)
+				StartCoroutine(Tween());
 		}
 	}
 
