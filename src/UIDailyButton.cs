@@ -106,6 +106,10 @@ public class UIDailyButton : UITapButton {
 		if (Debug.isDebugBuild)
 			Debug.Log("itemIndexes.Count: " + itemIndexes.Count);
 
+		if (itemIndexes.Count == 0) {
+			return -1;
+		}
+
 		return itemIndexes[Random.Range(0, itemIndexes.Count)];
 	}
 
