@@ -79,15 +79,15 @@ public class UIImageDeformer : BaseMeshEffect
 
             // Each corner offset is blended in bilinearly, so a vertex at a corner gets that
             // corner's full weight and vertices in the middle get a mix.
-            float topMovementRate = (1 - v2.x) * offset[0].x - v2.x * offset[2].x;
-            float bottomMovementRate = (1 - v2.x) * offset[1].x - v2.x * offset[3].x;
-            float leftMovementRate = (1 - v2.y) * offset[0].y - v2.y * offset[1].y;
-            float rightMovementRate = (1 - v2.y) * offset[2].y - v2.y * offset[3].y;
+            float topMovementRate = (1 - v2.x) * offset[0].x + v2.x * offset[2].x;
+            float bottomMovementRate = (1 - v2.x) * offset[1].x + v2.x * offset[3].x;
+            float leftMovementRate = (1 - v2.y) * offset[0].y + v2.y * offset[1].y;
+            float rightMovementRate = (1 - v2.y) * offset[2].y + v2.y * offset[3].y;
 
             float xCor = topMovementRate * (1 - v2.y) + bottomMovementRate * v2.y;
             float yCor = leftMovementRate * (1 - v2.x) + rightMovementRate * v2.x;
-            // The pivot is subtracted from the computed shift before it is added to the position.
-            Vector3 v = new Vector3(xCor - pivot.x, yCor - pivot.y);
+            // The computed shift is added to the position.
+            Vector3 v = new Vector3(xCor, yCor);
 
             // Every vertex field except the position is copied unchanged, so colors and UVs stay
             // the same while the shape is warped.
