@@ -23,7 +23,7 @@ public class UIMeshObject : MonoBehaviour {
 			Vector3[] meshVerts = mesh.vertices;
 			Vector3[] normals = mesh.normals;
 			Color[] colors = mesh.colors;
-			Vector2[] uvs = mesh.uv1;
+			Vector2[] uvs = mesh.uv;
 			int[] triangles = mesh.triangles;
 			
 			// Scale is baked into the vertex positions, so localScale is reset to one below to
@@ -39,7 +39,7 @@ public class UIMeshObject : MonoBehaviour {
 				UIVertex	vertex = new UIVertex();
 				
 				vertex.position=meshVerts[index]*multiplier;
-				vertex.color=colors[index];
+				vertex.color=colors.Length!=0 ? colors[index] : Color.white;
 				
 				if (uvsLength!=0)
 				{
