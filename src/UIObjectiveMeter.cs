@@ -41,10 +41,11 @@ public class UIObjectiveMeter : MonoBehaviour {
 	
 	void OnEnable () 
 	{
-		// This only redraws. Init is what starts the polling coroutine.
+		// Init starts the polling coroutine; after a disable this redraws and resumes polling.
 		if (inited) 
 		{
 			Refresh ();
+			StartCoroutine (PollMeter ());
 		}
 	}
 	
@@ -115,6 +116,11 @@ public class UIObjectiveMeter : MonoBehaviour {
 			material.SetFloat ("_Threshold", 1f);
 		}
 		
+		yield return StartCoroutine (PollMeter ());
+	}
+	
+	private IEnumerator PollMeter()
+	{
 		while(inited)
 		{
 			if(IsObjectiveComplete()){
@@ -130,7 +136,7 @@ public class UIObjectiveMeter : MonoBehaviour {
 			yield return null;
 		}
 	}
-	
+
 	public bool IsObjectiveComplete()
 	{
 		bool objectiveCompleted = true;
