@@ -59,18 +59,24 @@ public class UIShake : MonoBehaviour
 	public void Shake()
 	{
 		// Stored so that StopShake can return the panel to its resting layout.
-		originalOffsetMin = rectTrans.offsetMin;
-		originalOffsetMax = rectTrans.offsetMax;
-		originalRotation = rectTrans.localEulerAngles;
+		if (!shaking)
+		{
+			originalOffsetMin = rectTrans.offsetMin;
+			originalOffsetMax = rectTrans.offsetMax;
+			originalRotation = rectTrans.localEulerAngles;
+		}
 		intensity = shakeIntensity;
 		shaking = true;
 	}
 	
 	public void DoShake(float theIntensity, float decay)
 	{
-		originalOffsetMin = rectTrans.offsetMin;
-		originalOffsetMax = rectTrans.offsetMax;
-		originalRotation = rectTrans.localEulerAngles;
+		if (!shaking)
+		{
+			originalOffsetMin = rectTrans.offsetMin;
+			originalOffsetMax = rectTrans.offsetMax;
+			originalRotation = rectTrans.localEulerAngles;
+		}
 		shakeIntensity = theIntensity;
 		intensity = theIntensity;
 		shakeDecay = decay;
@@ -83,8 +89,9 @@ public class UIShake : MonoBehaviour
 		shakeDecay = 0.0f;
 		shakeIntensity = 0.0f;
 		intensity = 0.0f;
-		// Only the offsets are put back; the rotation keeps its last shaken angle.
+		// The offsets and the rotation are put back to their resting values.
 		rectTrans.offsetMin = originalOffsetMin;
 		rectTrans.offsetMax = originalOffsetMax;
+		rectTrans.localEulerAngles = originalRotation;
 	}
 }
