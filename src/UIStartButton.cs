@@ -19,7 +19,7 @@ public class UIStartButton : UIMenuButton
 		
 		if (Singlet<GameState>.Instance.playMusic && MasterAudio.SoundsReady)
 		{
-			// Queue the configured track and jump to its start time
+			// Play the configured track and jump to its start time
 			if (masterAudioClip != null)
 			{
 				// Only the first configured track is used, and the named playlist controller must
@@ -29,7 +29,7 @@ public class UIStartButton : UIMenuButton
 				List<MusicSetting> playlist = controller.CurrentPlaylist.MusicSettings;
 				string clipName = playlist[track.clipIndex].songName;
 				
-				MasterAudio.QueuePlaylistClip(track.playlistName, clipName);
+				MasterAudio.TriggerPlaylistClip(track.playlistName, clipName);
 				// Converts a start time in seconds to samples; for example, 2.5 seconds at 44100
 				// Hz gives sample 110250.
 				controller.ActiveAudioSource.timeSamples = (int)(playlist[track.clipIndex].clip.frequency * track.startTime);
