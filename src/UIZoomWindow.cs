@@ -115,6 +115,7 @@ public class UIZoomWindow: MonoBehaviour
             easedTime = Utils.Ease (t, EaseType.Out);
        		levelMapCameraTrans.localPosition = Vector3.Lerp (startPoint, levelMap.focalPoint, easedTime);
 			levelMapCamera.orthographicSize = Mathf.Lerp (startOrthoSize, originalOrthoSize, easedTime);
+			AdjustFallingStars ();
 			
             // t goes from 0 to 1 over focusTime seconds. For example, with a duration of 2 at 60
             // fps, each frame adds about 0.0083.
