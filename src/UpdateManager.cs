@@ -201,7 +201,12 @@ public class UpdateManager : Singlet<UpdateManager>
 		}
 		
 		//Try again in 5 seconds
-		Invoke("StartUpdate", 5);
+		Invoke("RetryStartUpdate", 5);
+	}
+	
+	private void RetryStartUpdate()
+	{
+		StartUpdate();
 	}
 	
 	IEnumerator CheckAppVersion ()
@@ -366,6 +371,7 @@ public class UpdateManager : Singlet<UpdateManager>
 				{
 					Debug.Log("No updates available");
 				}
+				StartCoroutine(GetAssetBundles());
 				yield break;
 			}
 			
@@ -1036,6 +1042,9 @@ public class UpdateManager : Singlet<UpdateManager>
 			{
 				Debug.LogError("Was unable to find database: " + dbFile);
 			}
+			sql.CloseSqlConnection();
+			sql = null;
+			updatingDb = false;
 			return;
 		}
 		
