@@ -51,7 +51,7 @@ public class VaultTrigger : MonoBehaviour
 		{
 			// During a wall run the vault is inserted at the front of the queue, and the next
 			// queued tween waits for it to end, then starts the wall jump.
-			this.playerMotor.tweenManager.Insert(new Tween("vault", this.targetPoint, EaseType.Out, this.animContactTime, TweenTrigger.None, null, null), 0, false);
+			this.playerMotor.tweenManager.Insert(new Tween("vault", this.targetPoint, EaseType.Out, this.animContactTime, TweenTrigger.None, null, new Action(() => this.playerMotor.state.vaultActive = false)), 0, false);
 			if (this.playerMotor.tweenManager.tweenQueue.Count > 1)
 			{
 				this.playerMotor.tweenManager.tweenQueue[1].tweenStartTrigger = TweenTrigger.OnTweenEnded;
