@@ -26,7 +26,8 @@ public class WarpController : MonoBehaviour
 			playerMotor = GetComponent<CharacterMotor>();
 
 		thisTrans = transform;
-		fxTrans = fx.transform;
+		if (fx != null)
+			fxTrans = fx.transform;
 
 		NotificationCenter.DefaultCenter.AddObserver(this, "OnPlayerDead");
 
