@@ -350,6 +350,7 @@ public class WorldItemManager : MonoBehaviour {
 				}
 			}
 		}
+		moduleQueue.Clear();
 	}
 	
 	protected virtual void FirstModuleUnloaded() {
@@ -427,7 +428,7 @@ public class WorldItemManager : MonoBehaviour {
 
 		// Placement needs an active point unless forced.
 		if (p.pointActive || forcePlacement) {
-			Transform loadedItem = Add(module.transform, item, pointT.position + itemOffset + (item.GetComponent<WorldItem>().offset), pointT.rotation, createInstance);
+			Transform loadedItem = Add(module.transform, item, pointT.position + itemOffset, pointT.rotation, createInstance);
 			loadedItem.GetComponent<WorldItem>().Init(lane, pointIndex);
 		}
 	}
