@@ -32,6 +32,9 @@ public class ShooterAnimator : BreakableObstacle
 		
 		//randomize frame so that all the enemies don't move in sync
 		float rand = Random.Range(0f, 0.7f);
+		if(animator == null) {
+			animator = GetComponent<Animator>();
+		}
 		animator.Play(HashIDs.navGuard, 0, rand);
 		transform.localPosition += transform.forward * rand * travelSpeed;//now it'll look like it's not sync'd up!
 	}
