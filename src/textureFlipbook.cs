@@ -52,6 +52,7 @@ public class TextureFlipbook : MonoBehaviour
 				if(mode == FlipbookMode.Once) {
 					increment = 1;
 					counter = -1;
+					return;//keep the last frame already shown
 				}
 				else if(mode == FlipbookMode.Loop) {
 					increment = 1;
