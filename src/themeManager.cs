@@ -107,8 +107,8 @@ public class ThemeManager : MonoBehaviour
 			// take effect.
 			skyAndFogManager.selectedIndex = theme.skyIndex;
 			skyAndFogManager.fogDensity = theme.fogDensity;
-			if(lightRayManager != null) {
-				// Indexes the list with skyIndex directly, which throws when the theme uses -1 for
+			if(lightRayManager != null && theme.skyIndex >= 0) {
+				// Indexes the list with skyIndex directly, so it is skipped when the theme uses -1 for
 				// random.
 				lightRayManager.tint = skyAndFogManager.skyAndFog[theme.skyIndex].fogColor + new Color(0.2f, 0.2f, 0.2f, -0.45f);
 			}
@@ -234,12 +234,17 @@ public class ThemeManager : MonoBehaviour
 				}
 			}
 
+			// A clip that is still null, because it is not cached or the version is 0, leaves the
+			// playlist slot as it is.
+			if(theme.music[i].audioFile == null) {
+				continue;
+			}
+
 			musicPlaylist.MusicSettings[i].clip = theme.music[i].audioFile;
 			musicPlaylist.MusicSettings[i].isLoop = theme.music[i].loop;
 			musicPlaylist.MusicSettings[i].customStartTime = theme.music[i].startTime;
 			musicPlaylist.MusicSettings[i].volume = theme.music[i].volume;
-			// A clip that is still null, because it is not cached or the version is 0, throws
-			// here.
+			// The clip is known to be set here, so its name can be read.
 			musicPlaylist.MusicSettings[i].songName = theme.music[i].audioFile.name;
 			musicPlaylist.MusicSettings[i].songIndex = i;
 		}
