@@ -1,4 +1,8 @@
 using UnityEngine;
+#if UNITY_EDITOR
+using UnityEngine.SceneManagement;
+using UnityEditor.SceneManagement;
+#endif
 
 [ExecuteInEditMode]
 public class ScaleJitter : MonoBehaviour
@@ -25,6 +29,20 @@ public class ScaleJitter : MonoBehaviour
 			uniMax = Mathf.Max(max.x, max.y, max.z);
 		}
 	}
+	
+#if UNITY_EDITOR
+	private void OnEnable () {
+		EditorSceneManager.sceneSaving += OnSceneSaving;
+	}
+	
+	private void OnDisable () {
+		EditorSceneManager.sceneSaving -= OnSceneSaving;
+	}
+	
+	private void OnSceneSaving (Scene scene, string path) {
+		if(thisTrans != null) thisTrans.localScale = originalScale;
+	}
+#endif
 	
 	private void Update () {
 		t += Time.deltaTime;

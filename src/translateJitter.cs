@@ -1,4 +1,8 @@
 using UnityEngine;
+#if UNITY_EDITOR
+using UnityEngine.SceneManagement;
+using UnityEditor.SceneManagement;
+#endif
 
 /// <summary>
 /// Offsets the position each tick around the position captured at Start.
@@ -20,6 +24,20 @@ public class TranslateJitter : MonoBehaviour
 		// Moving the object in edit mode after Start gets overwritten by the stored position.
 		originalPos = thisTrans.localPosition;
 	}
+	
+#if UNITY_EDITOR
+	private void OnEnable () {
+		EditorSceneManager.sceneSaving += OnSceneSaving;
+	}
+	
+	private void OnDisable () {
+		EditorSceneManager.sceneSaving -= OnSceneSaving;
+	}
+	
+	private void OnSceneSaving (Scene scene, string path) {
+		if(thisTrans != null) thisTrans.localPosition = originalPos;
+	}
+#endif
 	
 	private void Update () {
 		t += Time.deltaTime;
