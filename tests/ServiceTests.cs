@@ -181,6 +181,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void Job34_TheHelpWindowSignsInAgainAfterASignOut()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Param("m_googleGameCenterActive", true);
+			WaitForMenu(run, 1);
+			run.Do("tap HelpButton", "tap LoginButton", "tap OK", "tap LoginButton", "wait 0.5");
+			Assert.True(Singlet<GameServices>.Instance.isAuthenticated);
+			Assert.Equal(GameStrings.Get("LOGGEDINTOPLAYSERVICES"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
+		}
+	}
+
+	[Fact]
 	public void Job40_TheGamesAnalyticsEventsAreKept()
 	{
 		using (Run run = new Run(online: true))
