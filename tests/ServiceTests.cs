@@ -125,6 +125,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void Job35_ARestoreWithNoCloudSaveYetLiftsTheLoadingScreenAndSavesTheProgress()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap CloseFriendsButton");
+			run.Do("wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 2");
+			Assert.False(Singlet<LoadingScreen>.Instance.showingLoadingScreen);
+			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
+		}
+	}
+
+	[Fact]
 	public void Job26_ARealMoneyPurchaseIsRefusedUnpaid_APaidOneCreditsTheBundle()
 	{
 		using (Run run = new Run(online: true))
