@@ -102,6 +102,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void Job01_AnUpdateListWithNoEntriesStillLoadsTheIntro()
+	{
+		string updates = UpdatesWithVersion("1.0.0");
+		File.WriteAllText(Path.Combine(updates, "sc", "Android", "updateList.txt"), "\n");
+		using (Run run = new Run(online: true))
+		{
+			Restart(run, updates);
+			run.WaitForScene("Intro", 10f);
+		}
+		Directory.Delete(updates, true);
+	}
+
+	[Fact]
 	public void Job35_ProgressSavedToTheCloudIsRestoredOnAFreshDataFolder()
 	{
 		using (Run run = new Run(online: true))
