@@ -102,6 +102,19 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void Job01_AnUpdateListWithNoEntriesStillLoadsTheIntro()
+	{
+		string updates = UpdatesWithVersion("1.0.0");
+		File.WriteAllText(Path.Combine(updates, "sc", "Android", "updateList.txt"), "\n");
+		using (Run run = new Run(online: true))
+		{
+			Restart(run, updates);
+			run.WaitForScene("Intro", 10f);
+		}
+		Directory.Delete(updates, true);
+	}
+
+	[Fact]
 	public void Job35_ProgressSavedToTheCloudIsRestoredOnAFreshDataFolder()
 	{
 		using (Run run = new Run(online: true))
@@ -121,6 +134,19 @@ public class ServiceTests
 			run.Do("tap OK", "wait 3");
 			Assert.Equal("Menu", Application.loadedLevelName);
 			Assert.Equal(2, Scalar("SELECT COUNT(LevelID) FROM Levels WHERE LevelCompleted > 0"));
+		}
+	}
+
+	[Fact]
+	public void Job35_ARestoreWithNoCloudSaveYetLiftsTheLoadingScreenAndSavesTheProgress()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap CloseFriendsButton");
+			run.Do("wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 2");
+			Assert.False(Singlet<LoadingScreen>.Instance.showingLoadingScreen);
+			Assert.Equal(1, Singlet<SavedGameManager>.Instance.info.userId);
 		}
 	}
 
@@ -177,6 +203,19 @@ public class ServiceTests
 			Assert.False(Singlet<GameServices>.Instance.isAuthenticated);
 			Assert.Equal(GameStrings.Get("LOGGEDOUTOFPLAYSERVICES"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
 			Assert.False(PlayerPrefs.GetBool("initGameServices", true));
+		}
+	}
+
+	[Fact]
+	public void Job34_TheHelpWindowSignsInAgainAfterASignOut()
+	{
+		using (Run run = new Run(online: true))
+		{
+			Param("m_googleGameCenterActive", true);
+			WaitForMenu(run, 1);
+			run.Do("tap HelpButton", "tap LoginButton", "tap OK", "tap LoginButton", "wait 0.5");
+			Assert.True(Singlet<GameServices>.Instance.isAuthenticated);
+			Assert.Equal(GameStrings.Get("LOGGEDINTOPLAYSERVICES"), UnityEngine.Object.FindObjectOfType<DialogWindow>().message);
 		}
 	}
 
