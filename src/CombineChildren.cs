@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Empty behaviour with no fields or methods; attaching it changes nothing at runtime.
+/// This part holds no fields or methods; the mesh combining is in CombineChildren.MeshCombining.cs.
 /// </summary>
 public partial class CombineChildren : MonoBehaviour
 {
