@@ -59,7 +59,7 @@ public partial class CombineChildren : MonoBehaviour
 				if (GetComponent (typeof(MeshFilter)) == null) {
 					gameObject.AddComponent (typeof(MeshFilter));
 				}
-				if ((bool)!GetComponent ("MeshRenderer")) {
+				if (!GetComponent ("MeshRenderer")) {
 					gameObject.AddComponent ("MeshRenderer");
 				}
 				MeshFilter filter = (MeshFilter)GetComponent (typeof(MeshFilter));
