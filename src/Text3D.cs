@@ -221,9 +221,8 @@ public class Text3D : MonoBehaviour
 							obj = (GameObject)GameObject.Instantiate(glyphs[j].obj);
 							obj.layer = parent.layer;
 							glyph = parentObject.transform;
-							Transform obj3 = obj.transform;
-							obj3.SetParent(glyph, false);
-							obj3.localPosition = characterPosition;
+							obj.transform.SetParent(glyph, false);
+							obj.transform.localPosition = characterPosition;
 							glyphs[j].instances.Add(parentObject);
 							glyph.SetParent(transform, false);
 							glyph.localPosition = characterPosition;
