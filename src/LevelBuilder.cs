@@ -682,7 +682,6 @@ public class LevelBuilder : Singlet<LevelBuilder>
         } else {
             nextModule = module;
             LoadModule();
-            firstModule = lastLoadedLevelModule.transform;
             return;
         }
 
