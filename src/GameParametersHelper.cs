@@ -104,15 +104,18 @@ public class GameParametersHelper : Singlet<GameParametersHelper>
 			AssetBundle bundleContent = www.assetBundle;
 			www.Dispose();
 			
-			if (Debug.isDebugBuild && bundleContent != null)
+			if (bundleContent != null)
 			{
-				Debug.Log("Asset Bundle contains GameParameters: " + bundleContent.Contains(assetName));
+				if (Debug.isDebugBuild)
+				{
+					Debug.Log("Asset Bundle contains GameParameters: " + bundleContent.Contains(assetName));
+				}
+				
+				gameParameters = (GameParameters)bundleContent.mainAsset;
+				
+				// Unload(false) frees the bundle while keeping the already loaded mainAsset alive.
+				bundleContent.Unload(false);
 			}
-			
-			if (bundleContent != null) gameParameters = (GameParameters)bundleContent.mainAsset;
-			
-			// Unload(false) frees the bundle while keeping the already loaded mainAsset alive.
-			if (bundleContent != null) bundleContent.Unload(false);
 		}
 		
 		if (gameParameters == null)
