@@ -26,6 +26,11 @@ public class AdsEventListener : MonoBehaviour
     private Reward reward;
     private string failMessage;
     private float timeElapsed;
+    /// <summary>
+    /// Set by a reward until the next video opens, so the close that follows the reward is not
+    /// taken as a close without one.
+    /// </summary>
+    private bool rewarded;
 
     private void Awake()
     {
@@ -152,12 +157,16 @@ public class AdsEventListener : MonoBehaviour
 
     private void AdMobOnAdOpening(object sender, System.EventArgs e)
     {
+        rewarded = false;
         status = RewardAdStatus.Opened;
     }
 
     private void AdMobOnAdClosed(object sender, System.EventArgs e)
     {
-        status = RewardAdStatus.Closed;
+        if (!rewarded)
+        {
+            status = RewardAdStatus.Closed;
+        }
     }
 
     /// <summary>
@@ -166,6 +175,7 @@ public class AdsEventListener : MonoBehaviour
     private void AdMobOnAdRewarded(object sender, Reward e)
     {
         reward = e;
+        rewarded = true;
         status = RewardAdStatus.Closed;
     }
 

@@ -129,7 +129,8 @@ public class BundledMusicManager : MonoBehaviour {
 			
 			if (!cached) { 
 				if (Debug.isDebugBuild) { Debug.LogWarning(clipUrl + " is NOT cached."); }
-				// Ends with loadingMusic still true and the playlist unchanged.
+				// Ends with the playlist unchanged, which PlayMusic then starts.
+				loadingMusic = false;
 				yield break;
 			}
 		}

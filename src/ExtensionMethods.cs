@@ -41,7 +41,7 @@ public static class ExtensionMethods
 	/// </summary>
 	/// <param name="color">The color to modify.</param>
 	/// <param name="alpha">The new alpha value (between 0 and 1).</param>
-	public static void SetAlpha(this Color color, float alpha) 
+	public static void SetAlpha(ref this Color color, float alpha) 
 	{
 		Color newColor = new Color(color.r, color.g, color.b, alpha);
 		color = newColor;

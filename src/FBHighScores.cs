@@ -176,13 +176,13 @@ public class FBHighScores : MonoBehaviour {
 			}
 			
 			bool sameUser = false;
-			// Name and score text are written only when the row now holds a different user.
+			// The name is written only when the row now holds a different user; the score always.
 			if( myitem.fbScoreItem.userID != score.Value.UserId ) {
 				myitem.fbScoreItem.userID			= score.Value.UserId;
 				myitem.fbScoreItem.userName.text	= score.Value.UserName;
-				myitem.fbScoreItem.userScore.text	= score.Value.value.ToString();
 			}
 			else sameUser = true;
+			myitem.fbScoreItem.userScore.text	= score.Value.value.ToString();
 			
 			//Update Profile Images
 			if( !sameUser || items[count].fbScoreItem.userImage.texture == null ) {

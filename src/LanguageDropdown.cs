@@ -65,10 +65,10 @@ public class LanguageDropdown : MonoBehaviour
 
 		reader.Close();
 		reader = null;
-        // The value is set before options are added and before the listener is attached, so no
-        // change event fires while filling.
-        dropdown.value = currentIndex;
+        // The value is set after the options are added, which it indexes, and before the listener
+        // is attached, so no change event fires while filling.
 		dropdown.AddOptions(options);
+        dropdown.value = currentIndex;
         dropdown.onValueChanged.AddListener(OnValueChangedHandler);
 	}
 

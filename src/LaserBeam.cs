@@ -154,7 +154,10 @@ public class LaserBeam : MonoBehaviour {
 			float t = Mathf.Clamp01(Mathf.Abs(pos.y) / 5);
 			floorReflection.localPosition = pos;
 			floorReflection.localScale = new Vector3(Vector3.Distance(origin.position,target.position),Mathf.Clamp(t*8,2,10),orgScale.z);
-			floorReflection.GetComponent<SpriteRenderer>().color.SetAlpha(Mathf.Lerp(1,0,t));
+			SpriteRenderer reflection = floorReflection.GetComponent<SpriteRenderer>();
+			Color color = reflection.color;
+			color.SetAlpha(Mathf.Lerp(1,0,t));
+			reflection.color = color;
 		}
 	}
 }

@@ -291,9 +291,10 @@ public class LaserGunTrigger : ObstacleTrigger
 
     private void OnPlayerDead()
     {
+        // A gun still appearing or charging stops too, so it fires no beam after the death.
+        StopAllCoroutines();
         if (isActive)
         {
-            StopAllCoroutines();
             // On death the beam is frozen one second of travel behind the player so it stays
             // visible without following.
             AdjustBeamLength(transform.position - (playerMotor.moveDirection) * playerMotor.speed);

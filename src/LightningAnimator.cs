@@ -44,16 +44,14 @@ public class LightningAnimator : MonoBehaviour {
             // Re-read before each flash so fog changes made by others between flashes are kept as
             // the base colour.
             originalFogColor = RenderSettings.fogColor;
+            // Plays thunder once per flash, with a random volume between 0.25 and 1.
+            MasterAudio.PlaySoundAndForget("thunderBG", Random.Range(0.25f, 1f));
             while(timePassed<randDuration) {
                 value = fogAnims[randAnim].Evaluate(timePassed);
                 // Adds the curve value to each channel; the new Color has alpha 1.
                 RenderSettings.fogColor = new Color(originalFogColor.r+value, originalFogColor.g+value, originalFogColor.b+value);
                 timePassed+= Time.deltaTime;
                 yield return Yielders.FixedUpdate;
-
-                // Plays thunder once per step of the flash, with a random volume between 0.25 and
-                // 1.
-                MasterAudio.PlaySoundAndForget("thunderBG", Random.Range(0.25f, 1f));
             }
             RenderSettings.fogColor = originalFogColor;
         }

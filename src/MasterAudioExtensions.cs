@@ -4,8 +4,9 @@ using UnityEngine;
 using System.Linq;
 
 /// <summary>
-/// Wrappers that trigger or queue a playlist clip by name or index. The timed overloads then seek
-/// the controller's active audio source to startTime, given in seconds.
+/// Wrappers that trigger or queue a playlist clip by name or index. The timed trigger overloads
+/// then seek the controller's active audio source to startTime, given in seconds; the timed queue
+/// overloads give the queued clip that start time.
 /// </summary>
 public static class MasterAudioExtensions 
 {
@@ -83,11 +84,9 @@ public static class MasterAudioExtensions
         {
             if (clips[i].clip.name == clipName)
             {
+                // The queued clip starts at its own start time when its turn comes.
+                clips[i].customStartTime = startTime;
                 MasterAudio.QueuePlaylistClip(playlistControllerName, clipName);
-
-                // The seek applies to the controller's active source right after the clip is
-                // queued.
-                controller.ActiveAudioSource.timeSamples = (int) (clips[i].clip.frequency*startTime);
                 break;
             }
         }
@@ -107,9 +106,8 @@ public static class MasterAudioExtensions
         {
             if (clips[i].clip.name == clipName)
             {
+                clips[i].customStartTime = startTime;
                 MasterAudio.QueuePlaylistClip(clipName);
-
-                controller.ActiveAudioSource.timeSamples = (int) (clips[i].clip.frequency*startTime);
                 break;
             }
         }

@@ -313,7 +313,8 @@ public class SavedGameManager : Singlet<SavedGameManager>
 		yield return www;
 
 		string[] results = null;
-		if(string.IsNullOrEmpty(www.error))
+		bool requestSucceeded = string.IsNullOrEmpty(www.error);
+		if(requestSucceeded)
 		{
 			if(!string.IsNullOrEmpty(www.text))
 			{
@@ -346,7 +347,7 @@ public class SavedGameManager : Singlet<SavedGameManager>
 		gettingFromServer = false;
 
 		if(OnGetInfoComplete != null)
-			OnGetInfoComplete(true);
+			OnGetInfoComplete(requestSucceeded);
 	}
 
 	IEnumerator GetDataFromServer()

@@ -112,8 +112,9 @@ public class StruggleMiniGame : MonoBehaviour
 		{
 			this.playerMotor.EndSyncMove(false);
 		}
-		// An active speed power cancels the struggle before any state is changed, so Recover
-		// restores no clone captured this run.
+		// The state is cloned before the speed check and the overrides so Recover and Fail can
+		// restore it wholesale; an active speed power cancels the struggle before it is changed.
+		this.originalState = (PlayerState)this.playerMotor.state.Clone();
 		if (this.playerMotor.powerUpper.IsSpeedActive())
 		{
 			this.StopStruggle();
@@ -123,8 +124,6 @@ public class StruggleMiniGame : MonoBehaviour
 		{
 			this.playerMotor.animator.SetBool(this.animStateName, true);
 		}
-		// The state is cloned before the overrides so Recover and Fail can restore it wholesale.
-		this.originalState = (PlayerState)this.playerMotor.state.Clone();
 		this.playerMotor.state.jumping = !this.disableJump;
 		this.playerMotor.state.running = !this.disableRun;
 		this.playerMotor.state.runEnabled = !this.disableRun;

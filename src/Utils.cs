@@ -95,7 +95,7 @@ public static class Utils
     /// Rotates in X-axis.
     /// </summary>
     /// <param name="angle">angle in radian.</param>
-    public static void RotateX(this Vector3 v, float angle)
+    public static void RotateX(ref this Vector3 v, float angle)
     {
         var s = Mathf.Sin(angle);
         var c = Mathf.Cos(angle);
@@ -111,7 +111,7 @@ public static class Utils
     /// Rotates in Y-axis.
     /// </summary>
     /// <param name="angle">angle in radian.</param>
-    public static void RotateY(this Vector3 v, float angle)
+    public static void RotateY(ref this Vector3 v, float angle)
     {
         var s = Mathf.Sin(angle);
         var c = Mathf.Cos(angle);
@@ -127,7 +127,7 @@ public static class Utils
     /// Rotates in Z-axis.
     /// </summary>
     /// <param name="angle">angle in radian.</param>
-    public static void RotateZ(this Vector3 v, float angle)
+    public static void RotateZ(ref this Vector3 v, float angle)
     {
         var s = Mathf.Sin(angle);
         var c = Mathf.Cos(angle);

@@ -456,6 +456,24 @@ public class LevelTests
 		}
 	}
 
+	[Fact]
+	public void ALaserGunThatIsChargingWhenTheRunnerDiesFiresNoBeam()
+	{
+		using (Run run = Level("Level04", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
+		{
+			// Boosted past the first set pieces, then a slide under the laser beam at z 112; the gun at z 121 appears.
+			run.Do("tap StartButton", "wait 0.5");
+			Runner.powerUpper.Activate(ItemType.Speed, 6f, false);
+			UntilZ(run, 108f);
+			run.Do("swipe down");
+			LaserGunTrigger gun = null;
+			Until(run, () => (gun = UnityEngine.Object.FindObjectOfType<LaserGunTrigger>()) != null && gun.animator.GetBool(HashIDs.appear), 5f, "laser gun");
+			Runner.PlayerDead("wall", 0f);
+			run.Do("wait 1");
+			Assert.False(gun.laserBeam.activeSelf);
+		}
+	}
+
 	static GameObject Find(string name)
 	{
 		foreach (GameObject root in Engine.RootObjects())
@@ -472,6 +490,7 @@ public class LevelTests
 		using (Run run = Level("Level04", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
 		{
 			PlayStats s = State.playStats;
+			float start = Time.time;
 			run.Do("tap StartButton");
 			// Module 2 (z 40): from the left lane, the jump in the zone carries the runner onto the wall, and along it.
 			UntilZ(run, 36f);
@@ -578,6 +597,8 @@ public class LevelTests
 				lit++;
 			Assert.InRange(lit, 1, 2);
 			Assert.Contains("[audio] play thunderBG", run.log);
+			// Thunder rolls once a flash, and flashes are at least 3 s apart (the level loaded 3 s before the start).
+			Assert.InRange(run.log.FindAll(l => l.StartsWith("[audio] play thunderBG")).Count, 1, (int)((Time.time - start + 3f) / 3f) + 1);
 			// Past the column (a revive goes on when a lit beam hit), the end records the takedown objective.
 			Until(run, () => Runner.state.dead || Runner.transform.position.z > 513f, 5f, "laser column");
 			if (Runner.state.dead)

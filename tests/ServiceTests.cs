@@ -151,6 +151,20 @@ public class ServiceTests
 	}
 
 	[Fact]
+	public void Job35_WithTheSaveServerDownARestoreFailsAndNoFirstSaveIsMade()
+	{
+		using (Run run = new Run(online: true))
+		{
+			WaitForMenu(run, 1);
+			WebSettings.hostMap[HostSettings.saveServerHost] = "http://127.0.0.1:1";
+			run.Do("tap FriendsButton", "tap JoinButton", "wait 0.5", "tap CloseFriendsButton");
+			run.Do("wait 0.5", "tap HelpButton", "tap RestoreButton", "tap YES", "wait 2");
+			Assert.Contains("Restore Failed due to no info.", run.log);
+			Assert.DoesNotContain(run.log, l => l.StartsWith("Saving Data to server"));
+		}
+	}
+
+	[Fact]
 	public void Job26_ARealMoneyPurchaseIsRefusedUnpaid_APaidOneCreditsTheBundle()
 	{
 		using (Run run = new Run(online: true))
@@ -267,6 +281,10 @@ public class ServiceTests
 			string screen = run.host.Screen();
 			Assert.Contains("UserName: Ann\n  UserScore: 1200\n  UserRank: 2\n  UserName: " + SocialSettings.playerName + "\n  UserScore: 0", screen);
 			Assert.Equal(5000, PlayerPrefs.GetInt("stars"));
+			// Reopened after Ann's score rose, her row keeps her and shows the new score.
+			SocialRecord.scores["f1"] = 1500;
+			run.Do("tap CloseFriendsButton", "tap FriendsButton", "wait 0.5");
+			Assert.Contains("UserName: Ann\n  UserScore: 1500", run.host.Screen());
 
 			run.Do("tap ShareButton", "tap InviteButton", "wait 0.5");
 			Assert.Contains(SocialRecord.posts, p => p.StartsWith("[social] facebook feed"));
