@@ -459,7 +459,7 @@ public class LevelTests
 	[Fact]
 	public void ALaserGunThatIsChargingWhenTheRunnerDiesFiresNoBeam()
 	{
-		using (Run run = Level("Level04", () => PlayerPrefs.SetInt("scoreMultiplier", 6)))
+		using (Run run = Level("Level04"))
 		{
 			// Boosted past the first set pieces, then a slide under the laser beam at z 112; the gun at z 121 appears.
 			run.Do("tap StartButton", "wait 0.5");
